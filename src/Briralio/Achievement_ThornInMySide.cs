@@ -1,0 +1,44 @@
+using UnityEngine;
+
+namespace Briralio {
+    /// <summary>
+    /// Unlocks at 200 PORCUPINE_KILLS and rewards 2 once unlocked.
+    /// </summary>
+    public class Achievement_ThornInMySide : Achievement {
+        private const int GOAL = 200;
+        
+        public Achievement_ThornInMySide(float offset) : base(AchievementID.KILL_PORCUPINES, offset) { }
+
+        public override bool IsPreReqsMets() {
+            return GetTally() >= GOAL;
+        }
+
+        public override string GetDescription() {
+            // The localized description needs a {0} slot to show the goal.
+            return string.Format(base.GetDescription(), GOAL);
+        }
+
+        public override string GetAmountValue() {
+            if (HasAchieved) {
+                return base.GetAmountValue();
+            }
+            // Shows e.g. "50 / 200" until unlocked.
+            return string.Format("{0} / {1}", GetTally(), GOAL);
+        }
+
+        public override int GetPerkValue() {
+            return HasAchieved ? 2 : base.GetPerkValue();
+        }
+
+        private int GetTally() {
+            return ServiceLocator<RecordsProvider>.GetService().GetTally(RecordType.PORCUPINE_KILLS);
+        }
+
+        public override bool ShouldHide => !HasAchieved && Progress01 <= 0;
+
+        /// <summary>
+        /// Clamped, so 50 kills gives 0.25. Hidden while locked at zero.
+        /// </summary>
+        public override float Progress01 => Mathf.Clamp01(GetTally() / (float)GOAL);
+    }
+}

@@ -1,0 +1,43 @@
+using UnityEngine;
+
+namespace Briralio {
+    /// <summary>
+    /// Unlocks at 1000 BEAVER_KILLS and rewards 2 once unlocked.
+    /// </summary>
+    public class Achievement_Timber : Achievement {
+        private const int GOAL = 1000;
+        
+        public Achievement_Timber(float offset) : base(AchievementID.KILL_BEAVERS, offset) { }
+
+        public override bool IsPreReqsMets() {
+            return GetTally() >= GOAL;
+        }
+
+        public override string GetDescription() {
+            // The localized description needs a {0} slot to show the goal.
+            return string.Format(base.GetDescription(), GOAL);
+        }
+
+        public override string GetAmountValue() {
+            if (HasAchieved) {
+                return base.GetAmountValue();
+            }
+            // Shows e.g. "400 / 1000" until unlocked.
+            return string.Format("{0} / {1}", GetTally(), GOAL);
+        }
+
+        public override int GetPerkValue() {
+            return HasAchieved ? 2 : base.GetPerkValue();
+        }
+
+        private int GetTally() {
+            return ServiceLocator<RecordsProvider>.GetService().GetTally(RecordType.BEAVER_KILLS);
+        }
+        public override bool ShouldHide => !HasAchieved && Progress01 <= 0;
+
+        /// <summary>
+        /// Clamped, so 400 kills gives 0.4. Hidden while locked at zero.
+        /// </summary>
+        public override float Progress01 => Mathf.Clamp01(GetTally()/ (float)GOAL);
+    }
+}

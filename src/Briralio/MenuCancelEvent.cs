@@ -1,0 +1,46 @@
+using UnityEngine;
+
+
+namespace Briralio
+{
+    /// <summary>
+    /// Menu cancel from a navigation handler, aimed at a target selectable. Listeners may retarget
+    /// it with UpdateSelectable before later listeners see it. ShouldPlaySound lets the sender
+    /// suppress the sound.
+    /// </summary>
+    public class MenuCancelEvent : GameEvent
+    {
+        [SerializeField]
+        private MenuNavigationHandler source_MenuNavigationHandler;
+
+        [SerializeField]
+        private Selectable target_Selectable;
+
+        public bool ShouldPlaySound { get; private set; }
+
+
+        public MenuNavigationHandler m_MenuNavigationHandler => source_MenuNavigationHandler;
+        public Selectable m_Selectable => target_Selectable;
+
+
+        #region Constructors
+        public MenuCancelEvent(object sender,
+            MenuNavigationHandler menuNavHandler, Selectable selectable,
+            bool shouldPlaySound = true,
+            float dispatchDelay = 0.0f)
+            : base(sender, dispatchDelay)
+        {
+            source_MenuNavigationHandler = menuNavHandler;
+            target_Selectable = selectable;
+
+            ShouldPlaySound = shouldPlaySound;
+        }
+        #endregion Constructors
+        #region External Methods
+        public void UpdateSelectable(Selectable s)
+        {
+            target_Selectable = s;
+        }
+        #endregion External Methods
+    }
+}

@@ -1,0 +1,54 @@
+using UnityEngine;
+
+namespace Briralio
+{
+    /**
+    * ScreenshotProvider_Standard
+    *
+    * @desc Screenshot logic, handles screenshots & time stepping
+    **/
+    public class ScreenshotProvider_Standard : ScreenshotProvider
+  {
+
+    #region Constructor
+    public ScreenshotProvider_Standard() : base() { }
+    #endregion
+
+    #region Cleanup
+    public override void Cleanup() { }
+    #endregion
+
+    #region Update
+    public override void m_Update(bool enableTimeStepping)
+    {
+
+      // Step
+      if (step)
+      {
+        step = false;
+        if (!GetTimeService().ContainsPauseSource(obj))
+        {
+          PauseToggle();
+        }
+      }
+
+      if (enableTimeStepping)
+      {
+        if (Input.GetKeyDown(KeyCode.F8))
+        {
+          PauseToggle();
+        }
+        else if (Input.GetKeyDown(KeyCode.F9))
+        {
+          Step();
+        }
+      }
+
+      if (Input.GetKeyDown(KeyCode.F12))
+      {
+        SnapScreenshot();
+      }
+    }
+    #endregion
+  }
+}
