@@ -1,3 +1,4 @@
+using Briralio;
 using UnityEngine;
 
 public static class Extensions_Camera

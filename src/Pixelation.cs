@@ -83,10 +83,10 @@ public class Pixelation : MonoBehaviour
         int width;
         int height;
 
-        if (Screen.width * scale > maxResolution.x || Screen.height * scale > maxResolution.z)
+        if (Screen.width * scale > maxResolution.x || Screen.height * scale > maxResolution.y)
         {
             width = maxResolution.x;
-            height = maxResolution.z;
+            height = maxResolution.y;
         }
         else
         {
@@ -115,10 +115,10 @@ public class Pixelation : MonoBehaviour
         int width;
         int height;
 
-        if (Screen.width * scale > maxResolution.x || Screen.height * scale > maxResolution.z)
+        if (Screen.width * scale > maxResolution.x || Screen.height * scale > maxResolution.y)
         {
             width = maxResolution.x;
-            height = maxResolution.z;
+            height = maxResolution.y;
         }
         else
         {

@@ -634,7 +634,7 @@ namespace Briralio
             OnBlock.Fire(this, EventArgs.Empty);
         }
 
-        internal void FireOnSlammedEvent(bool value)
+        internal void FireOnSlammedEvent(bool value = true)
         {
             boolArgs.SetValue(value);
             OnSlammed.Fire(this, boolArgs);
@@ -662,7 +662,7 @@ namespace Briralio
             OnGroundPoundHit.Fire(this, EventArgs.Empty);
         }
 
-        internal void FireOnSupineEvent(bool value)
+        internal void FireOnSupineEvent(bool value = true)
         {
             boolArgs.SetValue(value);
             OnSupine.Fire(this, boolArgs);

@@ -14,21 +14,21 @@ namespace Briralio
     public class AttackSetData : Databases.DatabaseEntry
     {
         [XmlArray("Attacks"), XmlArrayItem("AttackDataRef")]
-        public List<Databases.DatabaseEntryRef<AttackData>> Attacks { get; private set; }
+        public List<Databases.DatabaseEntryRef<AttackData>> Attacks { get; set; }
         [XmlElement("JumpAttack")]
-        public Databases.DatabaseEntryRef<AttackData> JumpAttack { get; private set; }
+        public Databases.DatabaseEntryRef<AttackData> JumpAttack { get; set; }
         [XmlElement("PowerAttack")]
-        public Databases.DatabaseEntryRef<AttackData> PowerAttack { get; private set; }
+        public Databases.DatabaseEntryRef<AttackData> PowerAttack { get; set; }
         [XmlElement("LungeAttack")]
-        public Databases.DatabaseEntryRef<AttackData> LungeAttack { get; private set; }
+        public Databases.DatabaseEntryRef<AttackData> LungeAttack { get; set; }
         [XmlElement("SlideAttack")]
-        public Databases.DatabaseEntryRef<AttackData> SlideAttack { get; private set; }
+        public Databases.DatabaseEntryRef<AttackData> SlideAttack { get; set; }
         [XmlElement("GroundPoundAttack")]
-        public Databases.DatabaseEntryRef<AttackData> GroundPoundAttack { get; private set; }
+        public Databases.DatabaseEntryRef<AttackData> GroundPoundAttack { get; set; }
         [XmlElement("HeftableHurl")]
-        public Databases.DatabaseEntryRef<AttackData> HeftableHurl { get; private set; }
+        public Databases.DatabaseEntryRef<AttackData> HeftableHurl { get; set; }
         [XmlElement("SwiftKickAttack")]
-        public Databases.DatabaseEntryRef<AttackData> SwiftKickAttack { get; private set; }
+        public Databases.DatabaseEntryRef<AttackData> SwiftKickAttack { get; set; }
 
         /// <summary>
         /// The reach of the last attack in the combo list, or 0 when the list is empty.
@@ -51,10 +51,10 @@ namespace Briralio
     public class AttackData : Databases.DatabaseEntry
     {
         [XmlArray("Attacks"), XmlArrayItem("AttackDataRef")]
-        public List<Databases.DatabaseEntryRef<AttackData>> Attacks { get; private set; }
+        public List<Databases.DatabaseEntryRef<AttackData>> Attacks { get; set; }
 
         [XmlAttribute("AttackType")]
-        public AttackType AttackType { get; private set; }
+        public AttackType AttackType { get; set; }
         [XmlAttribute("AnimationID")]
         public string AnimationID { get; set; }
         /// <summary>
@@ -64,25 +64,25 @@ namespace Briralio
         public float AttackLength { get { return WindupDuration + Cooldown; } }
 
         [XmlElement("Power")]
-        public int Power { get; private set; }
+        public int Power { get; set; }
         [XmlElement("Reach")]
-        public float Reach { get; private set; }
+        public float Reach { get; set; }
         [XmlElement("Chance01")]
-        public float Chance01 { get; private set; }
+        public float Chance01 { get; set; }
         [XmlElement("WindupDuration")]
         public float WindupDuration { get; set; }
         [XmlElement("ComboWindow")]
-        public float ComboWindow { get; private set; }
+        public float ComboWindow { get; set; }
         [XmlElement("Cooldown")]
-        public float Cooldown { get; private set; }
+        public float Cooldown { get; set; }
         [XmlElement("MissSound")]
-        public SoundType MissSound { get; private set; }
+        public SoundType MissSound { get; set; }
         [XmlElement("HitSound")]
-        public SoundType HitSound { get; private set; }
+        public SoundType HitSound { get; set; }
         [XmlElement("HitCountReq")]
-        public int HitCountReq { get; private set; }
+        public int HitCountReq { get; set; }
         [XmlElement("MaxDistance01")]
-        public float MaxDistance01 { get; private set; }
+        public float MaxDistance01 { get; set; }
 
         /// <summary>
         /// Chance01 defaults to 1 so attacks not given a chance in the data always qualify.

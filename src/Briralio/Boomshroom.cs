@@ -137,11 +137,11 @@ namespace Briralio
             // Two smoke plumes on each side, a quarter of the box width from centre; a box 4 wide
             // puts them 1 unit left and right.
             ServiceLocator<ParticleFXProvider>.GetService().EnqueueEffect(ParticleType.SmokePlume, Position + Vector2.right * (Size.x * 0.25f),
-                quantityToEnqueue: 2, playImmediately: false);
+                2, false);
             ServiceLocator<ParticleFXProvider>.GetService().EnqueueEffect(ParticleType.SmokePlume, Position - Vector2.right * (Size.x * 0.25f),
-                quantityToEnqueue: 2, playImmediately: false);
-            ServiceLocator<ParticleFXProvider>.GetService().EnqueueEffect(ParticleType.Boom2, Position, quantityToEnqueue: 1, playImmediately: false);
-            ServiceLocator<ParticleFXProvider>.GetService().EnqueueEffect(ParticleType.Boom, Position, quantityToEnqueue: 1, playImmediately: false);
+                2, false);
+            ServiceLocator<ParticleFXProvider>.GetService().EnqueueEffect(ParticleType.Boom2, Position, 1, false);
+            ServiceLocator<ParticleFXProvider>.GetService().EnqueueEffect(ParticleType.Boom, Position, 1, false);
         }
 
         private void PlaySound()

@@ -149,7 +149,7 @@ namespace Briralio
 			{
 				s += "\n" + obj;
 			}
-            Console.Log(s);
+            CUDLR.Console.Log(s);
 		}
 	}
 }

@@ -861,7 +861,7 @@ namespace Briralio
 			return GetHalfHeight () * 1.5f;
 		}
 
-		internal float GetAttackRange (Entity e, AttackDirection dir, float distMultiplier = 1)
+		internal float GetAttackRange (Entity e, AttackDirection dir = AttackDirection.None, float distMultiplier = 1)
 		{
 			return GetAttackRange (dir, distMultiplier) + e.GetHalfWidth ();
 		}

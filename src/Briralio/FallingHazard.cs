@@ -87,7 +87,7 @@ namespace Briralio {
 			// below.
 			if (m_CurrentGroundLevel >= 0) {
 				EmitSplashSmokeFX(Position);
-				ServiceLocator<ParticleFXProvider>.GetService().EnqueueEffect(Shockwave, Position, SHOCKWAVE_PARTICLE_COUNT);
+				ServiceLocator<ParticleFXProvider>.GetService().EnqueueEffect(ParticleType.Shockwave, Position, SHOCKWAVE_PARTICLE_COUNT);
 
 				Collider2D[] colliders = Physics2D.OverlapBoxAll(Position + Offset, Size, 0, Masks.Character);
 				for (int i = 0; i < colliders.Length; i++) {
@@ -103,7 +103,7 @@ namespace Briralio {
 						Prop prop = entity as Prop;
 						// Credit goes to the player who triggered the fall, so kills count as
 						// theirs; with no activator the rock itself is the attacker.
-						prop.Hit(new DamageInfo(activator == null ? this : activator, prop, AttackPower, isKnockdown: true));
+						prop.Hit(new DamageInfo(activator == null ? this : activator, prop, AttackPower, DamageType.Standard, isKnockdown: true));
 					}
 				}
 
@@ -172,7 +172,7 @@ namespace Briralio {
 		#endregion Collisions
 
 		private void PlayFallBeginSound() {
-			ServiceLocator<SFXProvider>.GetService().EnqueueSound(Crumbling, Position);
+			ServiceLocator<SFXProvider>.GetService().EnqueueSound(SoundType.Crumbling, Position);
 		}
 
 		private void PlayHitSound() {

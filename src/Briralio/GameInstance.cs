@@ -45,7 +45,7 @@ namespace Briralio
         /// </summary>
         internal void QueueFrameSkips(int i)
         {
-            InputManager.ClearInputState();
+            InControl.InputManager.ClearInputState();
             frameSkipQueue.Enqueue(i);
         }
 

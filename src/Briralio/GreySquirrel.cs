@@ -117,7 +117,7 @@ namespace Briralio
 
             // emit a "tail whip" FX
             ServiceLocator<ParticleFXProvider>.GetService().EnqueueEffect(ParticleType.PointyDefense, (attacker.GraphicPosition + (GraphicPosition + Vector2.up * GetHalfHeight())) * 0.5f, 
-                quantityToEnqueue: 3, playImmediately: false);
+                3, false);
 
             ServiceLocator<SFXProvider>.GetService().EnqueueSound(SoundType.Whip, Position, 1f, 1f);
         }

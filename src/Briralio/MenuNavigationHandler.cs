@@ -986,7 +986,7 @@ namespace Briralio
                 container += "\n" + selectables[i];
             }
 
-            Console.Log(container);
+            CUDLR.Console.Log(container);
         }
     }
 }

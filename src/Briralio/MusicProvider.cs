@@ -268,7 +268,7 @@ public class MusicProvider : Service {
 	{
 		if (args.Length < 1)
 		{
-			Console.Log("expected : object print <MusicType>");
+			CUDLR.Console.Log("expected : object print <MusicType>");
 		}
 		else
 		{

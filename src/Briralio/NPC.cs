@@ -1,6 +1,5 @@
 using CUDLR;
 using Briralio.AI;
-using Briralio.Tools;
 using System;
 using System.Collections.Generic;
 using UnityEngine;

@@ -1,5 +1,4 @@
 using Briralio.AI;
-using Briralio.Tools;
 using UnityEngine;
 
 namespace Briralio
@@ -107,7 +106,7 @@ namespace Briralio
         {
             if (particleTimer <= 0f)
             {
-                int amount = UnityEngine.Random.Range(particleAmount.x, particleAmount.z);
+                int amount = UnityEngine.Random.Range(particleAmount.x, particleAmount.y);
 
                 for (int i = 0; i < amount; i++)
                     ServiceLocator<ParticleFXProvider>.GetService().EnqueueEffect(particleType, GraphicPosition + particleOffset);

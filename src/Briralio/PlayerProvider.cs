@@ -44,8 +44,8 @@ namespace Briralio {
 
             // These subscriptions, and the listeners below, must be undone in Cleanup, or a
             // discarded provider keeps receiving events.
-            InputManager.OnDeviceDetached += OnDeviceDetached;
-            InputManager.OnDeviceAttached += OnDeviceAttached;
+            InControl.InputManager.OnDeviceDetached += OnDeviceDetached;
+            InControl.InputManager.OnDeviceAttached += OnDeviceAttached;
 
             EventManager.AddGlobalListener<StageCompleteEvent>(HandleOnLevelComplete);
             EventManager.AddGlobalListener<OnslaughtLoopCompleteEvent>(HandleOnOnslaughtComplete);
@@ -55,8 +55,8 @@ namespace Briralio {
         }
 
         public override void Cleanup() {
-            InputManager.OnDeviceDetached -= OnDeviceDetached;
-            InputManager.OnDeviceAttached -= OnDeviceAttached;
+            InControl.InputManager.OnDeviceDetached -= OnDeviceDetached;
+            InControl.InputManager.OnDeviceAttached -= OnDeviceAttached;
 
             EventManager.RemoveGlobalListener<StageCompleteEvent>(HandleOnLevelComplete);
             EventManager.RemoveGlobalListener<OnslaughtLoopCompleteEvent>(HandleOnOnslaughtComplete);
@@ -486,28 +486,28 @@ namespace Briralio {
                     $"\n   Kills = {ps.Players[i].stats.kills}, Deaths = {ps.Players[i].stats.deaths}, Stages Cleared = {ps.Players[i].stats.stagesCleared}";
             }
 
-            Console.Log(s);
+            CUDLR.Console.Log(s);
         }
 
         [Command("continue+", "adds a continue", true)]
         public static void Console_AddContinue() {
             PlayerProvider ps = ServiceLocator<PlayerProvider>.GetService();
             ps.AddContinue();
-            Console.Log("Continues now " + ps.Continues);
+            CUDLR.Console.Log("Continues now " + ps.Continues);
         }
 
         [Command("continue-", "removes a continue", true)]
         public static void Console_RemoveContinue() {
             PlayerProvider ps = ServiceLocator<PlayerProvider>.GetService();
             ps.RemoveContinue();
-            Console.Log("Continues now " + ps.Continues);
+            CUDLR.Console.Log("Continues now " + ps.Continues);
         }
 
         [Command("entity hp", "sets entity of id's hp", true)]
         public static void SetPropHealth(string[] args) {
             // Arguments are the entity id followed by the value.
             if (args.Length < 2) {
-                Console.Log("expected : object print <ID : int> <HP : int>");
+                CUDLR.Console.Log("expected : object print <ID : int> <HP : int>");
                 return;
             }
 
@@ -528,7 +528,7 @@ namespace Briralio {
                 Prop prop = entity as Prop;
                 if (prop) {
                     prop.SetHealth(hp);
-                    Console.Log($"Set {prop}'s hp to {hp}");
+                    CUDLR.Console.Log($"Set {prop}'s hp to {hp}");
                 } else {
                     Debug.LogError("Entity at ID " + id + " is not a Prop!");
                 }
@@ -540,7 +540,7 @@ namespace Briralio {
         [Command("entity lives", "sets entity of id's lives", true)]
         public static void SetPlayerLives(string[] args) {
             if (args.Length < 2) {
-                Console.Log("expected : object print <ID : int> <Lives : int>");
+                CUDLR.Console.Log("expected : object print <ID : int> <Lives : int>");
                 return;
             }
 
@@ -561,7 +561,7 @@ namespace Briralio {
                 Player player = entity as Player;
                 if (player) {
                     player.SetLives(lives);
-                    Console.Log($"Set {player}'s lives to {lives}");
+                    CUDLR.Console.Log($"Set {player}'s lives to {lives}");
                 } else {
                     Debug.LogError("Entity at ID " + id + " is not a Player!");
                 }

@@ -48,7 +48,7 @@ namespace Briralio
 
             // emit a "shield block" FX - displayed between the attacker and the defender
             ServiceLocator<ParticleFXProvider>.GetService().EnqueueEffect(ParticleType.PointyDefense, 
-                ((attackerPos + (GraphicPosition + Vector2.up * GetHalfHeight())) * 0.5f), quantityToEnqueue: 3, playImmediately: false);
+                ((attackerPos + (GraphicPosition + Vector2.up * GetHalfHeight())) * 0.5f), 3, false);
 
             ServiceLocator<SFXProvider>.GetService().EnqueueSound(SoundType.ShieldBonk, Position, 1f, 1f);
         }

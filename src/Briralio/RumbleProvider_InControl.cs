@@ -131,11 +131,11 @@ namespace Briralio
         magnitude = Mathf.Clamp01(magnitude * globalRumbleMultiplier);
 
         // Specific device rumble
-        for (int i = 0; i < InputManager.Devices.Count; ++i)
+        for (int i = 0; i < InControl.InputManager.Devices.Count; ++i)
         {
           if (i == inputId)
           {
-            AddDevice(InputManager.Devices[i], magnitude, duration);
+            AddDevice(InControl.InputManager.Devices[i], magnitude, duration);
             break;
           }
         }

@@ -19,13 +19,6 @@ namespace Briralio
   * @notes Base implementation does nothing
   **/
 
-  public enum SerializationMethod
-  {
-    Binary,
-    Xml,
-    JSON
-  }
-
   public class SerializationProvider : Service
   {
     #region Fields
@@ -156,7 +149,7 @@ namespace Briralio
       ICryptoTransform cTransform = rDel.CreateDecryptor();
       byte[] resultArray = cTransform.TransformFinalBlock(toEncryptArray, 0, toEncryptArray.Length);
 
-      return Encoding.UTF8.GetString(resultArray);
+      return Encoding.UTF8.GetString(resultArray).TrimEnd('\0');
     }
 
     private RijndaelManaged CreateRijndaelManaged()
@@ -172,6 +165,7 @@ namespace Briralio
 
       // Private Key
       rDel.Key = tempPrivateKeyBytes;
+      rDel.IV = new byte[byteLength];
 
       rDel.Mode = CipherMode.CBC;
       rDel.Padding = PaddingMode.Zeros;

@@ -102,13 +102,15 @@ namespace Briralio
       XmlSerializer serializer = new XmlSerializer(typeof(T));
       using (MemoryStream ms = new MemoryStream())
       {
-        XmlWriter writer = new XmlTextWriter(ms, Encoding.UTF8)
+        XmlWriter writer = XmlWriter.Create(ms, new XmlWriterSettings
         {
-          Formatting = Formatting.Indented,
-          Indentation = 4
-        };
-        writer.Settings.OmitXmlDeclaration = true;
+          Encoding = Encoding.UTF8,
+          Indent = true,
+          IndentChars = "    ",
+          OmitXmlDeclaration = true
+        });
         serializer.Serialize(writer, obj, XSN);
+        writer.Flush();
 
         ms.Flush();
         ms.Position = 0;

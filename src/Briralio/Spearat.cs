@@ -21,13 +21,12 @@ namespace Briralio {
 			FSM.AddState(ActionType.Lunge, new State_Lunge(this));
 			FSM.AddState(ActionType.Attacking, new State_NPCAttack(this));
 			FSM.AddState(ActionType.Laugh, new State_Laugh());
-			// The approach is handed the same minimum avoid time as the Avoid state, so both agree
-			// on the shortest retreat.
-			FSM.AddState(ActionType.Approach, new State_CautiousApproach(this, avoidChance01: AVOID_CHANCE_01, minAvoidTime: MIN_AVOID_TIME));
+			// The approach hesitates for the Avoid state's minimum avoid time before closing in.
+			FSM.AddState(ActionType.Approach, new State_CautiousApproach(this, AVOID_CHANCE_01, MIN_AVOID_TIME));
 			// Avoid lasts between 0.5 and 1 second.
 			FSM.AddState(ActionType.Avoid, new State_Avoid(MIN_AVOID_TIME, MAX_AVOID_TIME));
 			FSM.AddState(ActionType.KnockedDown, new State_NPCKnockedDown(this));
-			FSM.AddState(ActionType.Pursue, new State_Pursue(maxPursueDuration: MAX_PURSUE_DURATION));
+			FSM.AddState(ActionType.Pursue, new State_Pursue(MAX_PURSUE_DURATION));
 			FSM.AddState(ActionType.Queueing, new State_Queueing());
 			// Counter chance grows linearly with tier: tier 2 gives 2 * 0.25 = 0.5; from tier 4 it
 			// reaches 1 or more.

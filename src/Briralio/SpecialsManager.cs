@@ -90,7 +90,7 @@ namespace Briralio {
 			if(shakeEventTimer <= 0F) {
 				// The camera shakes every 0.4 to 0.6 s: 0.5 s plus or minus 0.1.
 				shakeEventTimer = SHAKE_INTERVALS + Random.Range(-0.1F, 0.1F);
-				EventManager.QueueGlobalEvent(new CameraShakeEvent(this, GameCamera.Position, 0.1F, 0.4F));
+				EventManager.QueueGlobalEvent(new CameraShakeEvent(this, GameCamera.Position, 0.1F, 0.4F, true));
 			} else {
 				shakeEventTimer -= deltaTime;
 			}

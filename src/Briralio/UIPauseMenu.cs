@@ -125,7 +125,7 @@ namespace Briralio
         {
             // Stage
             continuesText.text = string.Format("Continues x{0}", PlayerManager.Continues);
-            stageText.text = SceneManager.GetActiveScene().name;
+            stageText.text = UnityEngine.SceneManagement.SceneManager.GetActiveScene().name;
 
             // GameMode
             switch (m_GameMode)

@@ -83,13 +83,13 @@ namespace Briralio
 			Activate(false);
             // Subscribed in Awake rather than OnEnable so the inactive panel still hears these.
             // OnDestroy removes them.
-            InputManager.OnDeviceDetached += InputManager_OnDeviceDetached; ;
+            InControl.InputManager.OnDeviceDetached += InputManager_OnDeviceDetached; ;
 			EventManager.AddGlobalListener<PlayerInfoAddedEvent>(HandleOnPlayerInfoAdded);
 		}
 
 		private void OnDestroy()
 		{
-			InputManager.OnDeviceDetached -= InputManager_OnDeviceDetached;
+			InControl.InputManager.OnDeviceDetached -= InputManager_OnDeviceDetached;
 			EventManager.RemoveGlobalListener<PlayerInfoAddedEvent>(HandleOnPlayerInfoAdded);
 		}
 

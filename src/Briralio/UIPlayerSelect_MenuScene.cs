@@ -121,11 +121,11 @@ namespace Briralio
     {
       if (value)
       {
-        InputManager.OnDeviceDetached += OnDeviceDetached;
+        InControl.InputManager.OnDeviceDetached += OnDeviceDetached;
       }
       else
       {
-        InputManager.OnDeviceDetached -= OnDeviceDetached;
+        InControl.InputManager.OnDeviceDetached -= OnDeviceDetached;
       }
 
       for (int i = 0; i < playerSetups.Length; i++)
@@ -348,7 +348,7 @@ namespace Briralio
       }
 
 
-      var devices = InputManager.Devices;
+      var devices = InControl.InputManager.Devices;
 
       // Devices are checked from last to first. Each call to CreatePlayer fills the first empty
       // slot, so a slot is only ever taken by the device that pressed join.
@@ -370,7 +370,7 @@ namespace Briralio
     }
     bool JoinCheck_Switch()
     {
-      var devices = InputManager.Devices;
+      var devices = InControl.InputManager.Devices;
 
       for (int i = 0; i < devices.Count; i++)
       {
@@ -791,7 +791,7 @@ namespace Briralio
 
     bool ExitButtonWasPressedOnAnyDevice()
     {
-      var devices = InputManager.Devices;
+      var devices = InControl.InputManager.Devices;
 
       for (int i = devices.Count - 1; i >= 0; i--)
       {
@@ -828,7 +828,7 @@ namespace Briralio
     }
     bool JoinButtonWasPressedOnAnyDevice()
     {
-      var devices = InputManager.Devices;
+      var devices = InControl.InputManager.Devices;
 
       for (int i = devices.Count - 1; i >= 0; i--)
       {
@@ -869,7 +869,7 @@ namespace Briralio
       // not BackQuote.
       bool result = 
         (!Input.GetKeyDown(KeyCode.BackQuote) 
-        && InputManager.AnyKeyIsPressed && Input.anyKeyDown 
+        && InControl.InputManager.AnyKeyIsPressed && Input.anyKeyDown 
         || Input.GetMouseButtonDown(0));
 
       return result;

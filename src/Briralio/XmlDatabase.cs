@@ -16,7 +16,7 @@ namespace Briralio
 		}
 
 		[XmlElement("TextKey")]
-		public List<XmlTextKey> Keys { get; private set; }
+		public List<XmlTextKey> Keys { get; set; }
 
 		/// <summary>
 		/// The first key with a matching ID wins; an unknown ID returns a placeholder string rather
@@ -43,10 +43,10 @@ namespace Briralio
 		}
 
 		[XmlAttribute("ID")]
-		public string ID { get; private set; }
+		public string ID { get; set; }
 
 		[XmlElement("Localization")]
-		public List<XmlLocalization> m_Localizations { get; private set; }
+		public List<XmlLocalization> m_Localizations { get; set; }
 
 		/// <summary>
 		/// An unknown language returns a placeholder string; the first matching language wins.
@@ -72,8 +72,8 @@ namespace Briralio
 		}
 
 		[XmlAttribute("language")]
-		public string Language { get; private set; }
+		public string Language { get; set; }
 		[XmlText]
-		public string DisplayText { get; private set; }
+		public string DisplayText { get; set; }
 	}
 }

@@ -106,7 +106,7 @@ namespace Briralio.AI
 					// moves to Hesitate, which marks the owner vulnerable.
 					ServiceLocator<SFXProvider>.GetService().EnqueueSound(SoundType.Swing, owner.Position, 1f, 0.8f);
 					owner.FireOnHammernadoEvent(true);
-					owner.DamageSphere(owner.AttackPower, Entity.AttackDirection.None);
+					owner.DamageSphere(owner.AttackPower, Entity.AttackDirection.None, 1f);
 					fsm.ChangeState(KnockDownState.Hesitate);
 					return true;
 				}

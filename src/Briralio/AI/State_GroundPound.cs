@@ -1,4 +1,4 @@
-using Briralio.Common;
+using Common;
 using System.Collections.Generic;
 using UnityEngine;
 

@@ -1,4 +1,4 @@
-using Briralio.Common;
+using Common;
 using UnityEngine;
 
 namespace Briralio.AI

@@ -752,7 +752,7 @@ namespace Briralio.AI
         private bool shouldMoveToBG;
         private bool shouldLookAtTarget;
 
-        public State_WaitForBattleClear(bool shouldLookAtTarget, bool shouldMoveToBG = false) 
+        public State_WaitForBattleClear(bool shouldLookAtTarget = true, bool shouldMoveToBG = false) 
         {
             this.shouldLookAtTarget = shouldLookAtTarget;
             this.shouldMoveToBG = shouldMoveToBG;

@@ -9,7 +9,7 @@ public class State_NPCDodge : State_NPCJump {
     /// <summary>
     /// Behind gives the fallback direction opposite the facing when there is no target.
     /// </summary>
-    public State_NPCDodge(float counterChance01, float speedMultiplier = 1f) : base(1f, Entity.AttackDirection.Behind, speedMultiplier) {
+    public State_NPCDodge(float counterChance01, float dodgeSpeedMultiplier = 1f) : base(1f, Entity.AttackDirection.Behind, dodgeSpeedMultiplier) {
         this.counterChance01 = counterChance01;
     }
     public override void Enter(Actor owner) {

@@ -1,0 +1,11 @@
+namespace Briralio
+{
+	/// <summary>
+	/// The settings service registered by the platform controller. Nothing reads or changes toggle
+	/// settings yet, so it keeps the base members.
+	/// </summary>
+	public class SettingsProvider_Standard : SettingsProvider
+	{
+		public SettingsProvider_Standard() : base() { }
+	}
+}

@@ -1,0 +1,23 @@
+using System;
+
+namespace Databases
+{
+    /// <summary>
+    /// The id of a database entry, the same string its XML carries in the ID attribute.
+    /// </summary>
+    [Serializable]
+    public struct ID
+    {
+        private readonly string value;
+
+        public ID(string value)
+        {
+            this.value = value;
+        }
+
+        public override string ToString()
+        {
+            return value;
+        }
+    }
+}
