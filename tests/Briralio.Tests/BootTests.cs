@@ -1,0 +1,22 @@
+using System.IO;
+using Xunit;
+
+namespace Briralio.Tests
+{
+	public class BootTests
+	{
+		[Fact]
+		public void BootReachesTheFirstStateAndRunsACommand()
+		{
+			using (var game = new Game())
+			{
+				Assert.Contains("Successfully initialized Briralio.GamePlatformController_Desktop", game.Output);
+				Assert.Equal(GameStateType.MenuScene, GameManager.GameInstance.State);
+				Assert.DoesNotContain("Exception", game.Output);
+				Assert.True(File.Exists(game.SaveFile("Achievements.xml")));
+
+				Assert.Contains("Target Framerate now 120.", game.Run("target fps 500"));
+			}
+		}
+	}
+}
