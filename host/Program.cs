@@ -17,6 +17,10 @@ internal static class Program
 			: Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), ".briralio");
 		Directory.CreateDirectory(Application.persistentDataPath);
 		CUDLR.Console.OnChange += line => System.Console.WriteLine(line);
+		// The build settings: the game's scenes in build order, then the loading screen.
+		UnityEngine.SceneManagement.SceneManager.s_BuildScenes.Clear();
+		UnityEngine.SceneManagement.SceneManager.s_BuildScenes.AddRange(Resources.Load<Briralio.SceneDatabase>("Scenes").keys.ConvertAll(id => id.ToString()));
+		UnityEngine.SceneManagement.SceneManager.s_BuildScenes.Add("Loading Screen");
 
 		UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Scene Setup"));
 		Step(FRAMES_PER_LINE);
