@@ -9,6 +9,7 @@ internal static class Program
 {
 	private const float FRAME = 1f / 60f;
 	private const int FRAMES_PER_LINE = 10;
+	private const int MAX_LOADING_FRAMES = 600;
 
 	private static void Main(string[] args)
 	{
@@ -36,9 +37,10 @@ internal static class Program
 		EngineLoop.Quit();
 	}
 
+	/// <summary>Steps the frames, then on while a scene change is loading, so that each line sees its result.</summary>
 	private static void Step(int frames)
 	{
-		for (int i = 0; i < frames; i++)
+		for (int i = 0; i < frames || (Briralio.SceneManager.IsLoading && i < MAX_LOADING_FRAMES); i++)
 		{
 			EngineLoop.Step(FRAME);
 		}

@@ -805,10 +805,11 @@ namespace Briralio
             if (lastAttackData != null)
                 highestPriorityData = new AttackData(lastAttackData);
 
-            // After a non-standard attack the next attack is picked from that attack's own
-            // follow-ups, which chains combos. Otherwise it is picked from the whole set. The copy
-            // keeps lastAttackData untouched during the search.
-            if (highestPriorityData.AttackType != AttackType.Standard)
+            // After a standard attack the next attack is picked from that attack's own
+            // follow-ups, which chains combos. Otherwise (no attack yet, or after a reset or a
+            // non-standard attack) it is picked from the whole set. The copy keeps lastAttackData
+            // untouched during the search.
+            if (highestPriorityData.AttackType == AttackType.Standard)
                 highestPriorityData = GetValidAttack(highestPriorityData, attackInfo, e);
             else
                 highestPriorityData = GetValidAttack(attackInfo, e);

@@ -216,6 +216,16 @@ namespace Briralio
             Singleton<Console>.instance.enabled = !Singleton<Console>.instance.enabled;
         }
 
+        /// <summary>
+        /// The line Escape types. Closes the console; the game's Console state then sees it closed
+        /// and pops itself.
+        /// </summary>
+        [Command("exit", "close the console")]
+        public static void Exit()
+        {
+            if (IsOpen) ToggleConsole();
+        }
+
         private void HandleOnConsoleChange(object sender, EventArgs<string> e)
         {
             UpdateConsoleString(e.Value);

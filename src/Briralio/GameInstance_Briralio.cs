@@ -636,10 +636,10 @@ namespace Briralio
 		void Console_State( float deltaTime )
 		{
 			// Break out
-			if(HasConsoleInput())
+			if(HasConsoleInput() || !Console.IsOpen)
 			{
-				// The same key that opened the console closes it; popping runs Console_Exit, which
-				// toggles it off.
+				// The same key that opened the console closes it, as does the "exit" command;
+				// popping runs Console_Exit, which toggles it off if still open.
 				fsm.PopState(1);
 			}
 		}
@@ -647,7 +647,7 @@ namespace Briralio
 		// Exit console system
 		void Console_Exit()
 		{
-			Console.ToggleConsole();
+			if(Console.IsOpen) Console.ToggleConsole();
 		}
 		#endregion
 

@@ -177,8 +177,10 @@ namespace Briralio
 
         internal void EraseData()
         {
-            LeaderboardLookup.Clear();
-            SetupLeaderboards();
+            foreach (GameMode mode in LeaderboardLookup.Keys)
+            {
+                EraseData(mode);
+            }
         }
 
         internal void EraseData(GameMode gameMode)

@@ -68,7 +68,7 @@ namespace Briralio
             }
 
             // Add throws if this mode is already present, so SetupLeaderboards must run only on an
-            // empty lookup, as EraseData ensures by clearing first.
+            // empty lookup.
             LeaderboardLookup.Add(mode, leaderboard);
         }
 
@@ -121,6 +121,7 @@ namespace Briralio
         void EndSessionLogic()
         {
             UpdateHighscoreStatuses();
+            Save();
         }
 
         /// <summary>

@@ -28,6 +28,8 @@ namespace Briralio
 		protected override void AwakeSetup()
 		{
 			EventManager.AddGlobalListener<StageReadyEvent>(HandleStageReady);
+			EventManager.AddGlobalListener<AmbientAffectorBeginEvent>(HandleOnAmbientAffectorBegin);
+			EventManager.AddGlobalListener<AmbientAffectorEndEvent>(HandleOnAmbientAffectorEnd);
 		}
 
 		private void Start()
@@ -37,6 +39,8 @@ namespace Briralio
 		protected override void Destroy()
 		{
 			EventManager.RemoveGlobalListener<StageReadyEvent>(HandleStageReady);
+			EventManager.RemoveGlobalListener<AmbientAffectorBeginEvent>(HandleOnAmbientAffectorBegin);
+			EventManager.RemoveGlobalListener<AmbientAffectorEndEvent>(HandleOnAmbientAffectorEnd);
 		}
 
 		public static void m_Update(float deltaTime)

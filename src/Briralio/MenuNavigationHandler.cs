@@ -981,7 +981,7 @@ namespace Briralio
         public static void PrintSelectables()
         {
             string container = "Selectables:";
-            for (int i = 0; i < selectables.Count; ++i)
+            for (int i = 0; i < m_Selectables.Count; ++i)
             {
                 container += "\n" + selectables[i];
             }

@@ -54,7 +54,7 @@ namespace Briralio
                 Instantiate(info.ScenePrefabs[i], sceneInitGO.transform);
                 yield return null;
             }
-            if (shouldSpawnBattles && info.BattleLayoutPrefab)
+            if (ShouldSpawnBattles && info.BattleLayoutPrefab)
             {
                 Instantiate(info.BattleLayoutPrefab, sceneInitGO.transform);
             }

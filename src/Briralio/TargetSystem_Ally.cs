@@ -4,7 +4,7 @@ namespace Briralio {
     [DisallowMultipleComponent]
     public class TargetSystem_Ally : TargetSystem {
         public override Actor GetMostDesirableTarget() {
-            if (!regulator.IsReady()) {
+            if (!shouldUpdate || !regulator.IsReady()) {
                 // Between checks the previous target is returned, even if that actor has since
                 // died.
                 return LastChosenTarget;

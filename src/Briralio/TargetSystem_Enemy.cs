@@ -5,7 +5,7 @@ namespace Briralio {
     public class TargetSystem_Enemy : TargetSystem {
 
         public override Actor GetMostDesirableTarget() {
-            if (!regulator.IsReady()) {
+            if (!shouldUpdate || !regulator.IsReady()) {
                 return LastChosenTarget;
             }
 

@@ -38,6 +38,7 @@ namespace Briralio
 			SpriteType.Chuckles
 		};
 
+		[SerializeField]
 		private int playerId;
 
 		private int choice;

@@ -26,7 +26,9 @@ namespace UnityEngine.SceneManagement
 		internal sealed class SceneData
 		{
 			internal int Handle, BuildIndex;
-			internal string Name;
+			string name;
+			// The first scene is named from the build list when it is read, as the list may be set after start-up.
+			internal string Name { get => name ?? s_BuildScenes[BuildIndex]; set => name = value; }
 		}
 
 		sealed class SceneOperation : AsyncOperation
@@ -153,7 +155,7 @@ namespace UnityEngine.SceneManagement
 		{
 			s_Loaded.Clear();
 			s_Pending.Clear();
-			s_Active = new SceneData { Handle = ++s_NextHandle, Name = s_BuildScenes[0], BuildIndex = 0 };
+			s_Active = new SceneData { Handle = ++s_NextHandle, BuildIndex = 0 };
 			s_Loaded.Add(s_Active);
 		}
 	}

@@ -1,0 +1,200 @@
+using System;
+using System.Reflection;
+using Briralio.AI;
+using UnityEngine;
+using Xunit;
+
+namespace Briralio.Tests
+{
+	/// <summary>
+	/// The combat core in a gameplay scene: actors built as a scene would hold them (body, collider, a child sprite,
+	/// an avatar and the attack set from the database), stepped by the Game state through EntityManager.
+	/// </summary>
+	public class CombatTests
+	{
+		[Fact]
+		public void EnemyStateMachineRunsEntranceStunKnockdownAndDeath()
+		{
+			using (var game = StartStage())
+			{
+				Grunt grunt = Spawn<Grunt>("Grunt", new Vector3(2f, 0f, 0f), "Enemy", 3);
+				game.Step(3);
+				Assert.Equal(GameStateType.Game, GameManager.GameInstance.State);
+				Assert.True(grunt.IsInState(ActionType.EntranceQueue));
+
+				grunt.EnterStage(EnterStageType.Appear);
+				game.Step(2);
+				Assert.True(grunt.IsInState(ActionType.Idle));
+
+				grunt.Hit(new DamageInfo(null, grunt, 1, DamageType.Standard));
+				Assert.Equal(2, grunt.Health);
+				Assert.True(grunt.IsInState(ActionType.Stunned));
+				game.Step(60);
+				Assert.True(grunt.IsInState(ActionType.Idle));
+
+				grunt.Hit(new DamageInfo(null, grunt, 1, DamageType.Standard, true));
+				Assert.True(grunt.IsInState(ActionType.Slammed));
+				Assert.True(StepUntil(game, () => grunt.IsInState(ActionType.KnockedDown)));
+				Assert.True(StepUntil(game, () => grunt.IsInState(ActionType.Idle)));
+
+				var deaths = new System.Collections.Generic.List<Entity>();
+				EventManager.AddGlobalListener<DeathEvent>(e => deaths.Add(e.Victim));
+				grunt.Hit(new DamageInfo(null, grunt, 5, DamageType.Standard));
+				Assert.Equal(0, grunt.Health);
+				Assert.True(StepUntil(game, () => grunt.IsInState(ActionType.Dead)));
+				game.Step(2);
+				Assert.Equal(new Entity[] { grunt }, deaths);
+				Assert.False(grunt.IsAlive);
+				Assert.DoesNotContain("Exception", game.Output);
+			}
+		}
+
+		[Fact]
+		public void PlayerAttackKillsEnemyAndTheRecordsCountIt()
+		{
+			using (var game = StartStage())
+			{
+				Player player = SpawnPlayer(new Vector3(0f, 0f, 0f));
+				Grunt grunt = Spawn<Grunt>("Grunt", new Vector3(0.6f, 0f, 0f), "Enemy", 1, EntityType.ClubRat);
+				grunt.EnterStage(EnterStageType.Appear);
+				Assert.True(StepUntil(game, () => player.IsInState(ActionType.Idle) && grunt.IsInState(ActionType.Idle)));
+				RecordsProvider records = ServiceLocator<RecordsProvider>.GetService();
+				int kills = records.GetTally(RecordType.KILLS), clubRats = records.GetTally(RecordType.CLUB_RAT_KILLS);
+
+				// The first attack of a combo comes from the attack set's database entries.
+				player.Attack();
+				Assert.True(player.IsInState(ActionType.Attacking));
+				Assert.Equal("ATTACK_1_A", player.GetLastAttackData()._DatabaseIDSurrogate);
+				Assert.True(StepUntil(game, () => grunt.Health == 0));
+				game.Step(2);
+
+				Assert.Equal(kills + 1, records.GetTally(RecordType.KILLS));
+				Assert.Equal(clubRats + 1, records.GetTally(RecordType.CLUB_RAT_KILLS));
+				Assert.Equal(1, ServiceLocator<PlayerProvider>.GetService().GetPlayerInfoOfPlayer(player).stats.kills);
+				Assert.DoesNotContain("Exception", game.Output);
+			}
+		}
+
+		[Fact]
+		public void PickupsAndStatusEffectsApply()
+		{
+			using (var game = StartStage())
+			{
+				Player player = SpawnPlayer(new Vector3(0f, 0f, 0f));
+				Grunt grunt = Spawn<Grunt>("Grunt", new Vector3(3f, 0f, 0f), "Enemy", 3);
+				grunt.EnterStage(EnterStageType.Appear);
+				Assert.True(StepUntil(game, () => player.IsInState(ActionType.Idle) && grunt.IsInState(ActionType.Idle)));
+				player.DepleteHealth(player.Health - 1);
+
+				int points = player.SpecialPoints;
+				Spawn<SpecialPickup>("Special Fungi", new Vector3(5f, 0f, 0f), "Untagged", 1).PickupEffect(player);
+				Assert.Equal(points + 1, player.SpecialPoints);
+				Assert.Equal(player.GetMaxHealth(), player.Health);
+
+				ConfusionPickup fungi = Spawn<ConfusionPickup>("Confusion Fungi", new Vector3(5f, 0f, 0f), "Untagged", 1);
+				Set(fungi, typeof(StatusEffectPickup<Confusion>), "statusEffect", new Confusion(0.5f));
+				fungi.PickupEffect(grunt);
+				Assert.True(grunt.IsConfused());
+				Assert.True(grunt.IsInState(ActionType.Confused));
+				game.Step(60);
+				Assert.False(grunt.IsConfused());
+				Assert.DoesNotContain("Exception", game.Output);
+			}
+		}
+
+		[Fact]
+		public void SpecialPushesTheSpecialState()
+		{
+			using (var game = StartStage())
+			{
+				Player player = SpawnPlayer(new Vector3(0f, 0f, 0f));
+				InControl.InputDevice pad = player.GetComponent<InputHandler_InControl>().Device;
+				Assert.True(StepUntil(game, () => player.IsInState(ActionType.Idle)));
+				player.AddAbilityPoint(1);
+				GameStateType stateOnBegin = GameStateType.Game;
+				EventManager.AddGlobalListener<SpecialBeginEvent>(e => stateOnBegin = GameManager.GameInstance.State);
+				RecordsProvider records = ServiceLocator<RecordsProvider>.GetService();
+				int used = records.GetTally(RecordType.SPECIALS_USED);
+
+				pad.GetControl(InControl.InputControlType.Action4).SetValue(1f);
+				game.Step(1);
+				pad.GetControl(InControl.InputControlType.Action4).SetValue(0f);
+				Assert.True(player.IsInState(ActionType.Special));
+				Assert.True(StepUntil(game, () => !player.IsInState(ActionType.Special)));
+
+				Assert.Equal(GameStateType.Special, stateOnBegin);
+				Assert.Equal(0, player.SpecialPoints);
+				Assert.Equal(used + 1, records.GetTally(RecordType.SPECIALS_USED));
+				game.Step(2);
+				Assert.Equal(GameStateType.Game, GameManager.GameInstance.State);
+				Assert.DoesNotContain("Exception", game.Output);
+			}
+		}
+
+		/// <summary>Boots and changes to the first stage, as the program does (the Game state then runs), with its camera.</summary>
+		private static Game StartStage()
+		{
+			var game = new Game();
+			game.Run("scene ClassicStage1_1");
+			Assert.True(StepUntil(game, () => GameManager.GameInstance.State == GameStateType.Game), game.Output);
+			var camera = new GameObject("Main Camera") { tag = "MainCamera" };
+			camera.transform.position = new Vector3(0f, 0f, -10f);
+			camera.AddComponent<Camera>();
+			camera.AddComponent<GameCamera>();
+			return game;
+		}
+
+		private static bool StepUntil(Game game, Func<bool> condition, int frames = 600)
+		{
+			for (int i = 0; i < frames && !condition(); i++)
+			{
+				game.Step(1);
+			}
+			return condition();
+		}
+
+		private static Player SpawnPlayer(Vector3 position)
+		{
+			Player player = Spawn<Player>("Player", position, "Player", 10, EntityType.Grey, prefab =>
+			{
+				prefab.AddComponent<InputHandler_InControl>();
+				Set(prefab.AddComponent<ActorRecordsTallier>(), typeof(ActorRecordsTallier), "actor", prefab.GetComponent<Player>());
+			});
+			// As PlayerManager joins a player: its info with a pad, the pad on its input handler, then the player.
+			var pad = new InControl.InputDevice("pad");
+			InControl.InputManager.AttachDevice(pad);
+			PlayerProvider players = ServiceLocator<PlayerProvider>.GetService();
+			players.CreatePlayerInfo(0, pad);
+			player.GetComponent<InputHandler_InControl>().SetInputDevice(pad);
+			players.SetPlayer(0, player);
+			return player;
+		}
+
+		/// <summary>A prefab as a scene would hold it, then its live instance.</summary>
+		private static T Spawn<T>(string name, Vector3 position, string tag, int health, EntityType type = EntityType.None,
+			Action<GameObject> extra = null) where T : Actor
+		{
+			GameObject prefab = GameObject.CreateAsset(name);
+			prefab.tag = tag;
+			prefab.transform.position = position;
+			prefab.AddComponent<Rigidbody2D>();
+			prefab.AddComponent<BoxCollider2D>();
+			GameObject graphic = GameObject.CreateAsset("Graphic");
+			graphic.transform.SetParent(prefab.transform, false);
+			SpriteRenderer renderer = graphic.AddComponent<SpriteRenderer>();
+			renderer.sprite = Sprite.Create(new Texture2D(32, 32), new Rect(0f, 0f, 32f, 32f), new Vector2(0.5f, 0f), 32f);
+			graphic.AddComponent<Animator>();
+			T actor = prefab.AddComponent<T>();
+			if (actor is NPC) prefab.AddComponent<TargetSystem_Enemy>();
+			Set(actor, typeof(Entity), "entityType", type);
+			Set(actor, typeof(Prop), "health", health);
+			Set(actor, typeof(Actor), "attackSet", ScriptableObject.CreateInstance<AttackSet>());
+			Set(prefab.AddComponent<Avatar>(), typeof(Avatar), "spriteRenderer", renderer);
+			extra?.Invoke(prefab);
+			return UnityEngine.Object.Instantiate(actor);
+		}
+
+		private static void Set(object target, Type type, string field, object value)
+			=> type.GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).SetValue(target, value);
+	}
+}

@@ -1,0 +1,302 @@
+using System;
+using System.Collections.Generic;
+using System.Reflection;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Briralio.Tests
+{
+	/// <summary>
+	/// The game flow around battles and stages, in a booted game: the few objects a stage scene would hold (camera,
+	/// battle areas with their waves, end-of-session HUDs, the player manager) are built inside each test.
+	/// </summary>
+	public class FlowTests
+	{
+		[Fact]
+		public void BattleAreaSpawnsItsWavesOneAtATimeAndEnds()
+		{
+			using (var game = StartStage("ClassicStage1_1"))
+			{
+				var events = Record<BattleAreaBeginEvent, BattleAreaEndEvent, QueryGoEvent>();
+				Collider2D camera = SpawnCamera();
+				GameObject grunt = ActorPrefab<Grunt>("Grunt");
+				BattleArea area = SpawnArea<BattleArea>(Wave(grunt, new Vector2(1f, 0f)), Wave(grunt, new Vector2(2f, 0f)));
+
+				Lifecycle.Send(area, "OnTriggerEnter2D", camera);
+				Assert.Equal(BattleAreaState.Queueing, area.State);
+				Assert.True(StepUntil(game, () => area.State == BattleAreaState.Active));
+				Assert.Equal(1, BattleManager.BattleQueueCount);
+
+				// The second wave waits until the first is dead.
+				Assert.True(StepUntil(game, () => Live<Grunt>().Length == 1));
+				game.Step(120);
+				Assert.Equal(new[] { "BattleAreaBeginEvent" }, events);
+				Assert.Single(Live<Grunt>());
+				game.Run("kill all");
+				Assert.True(StepUntil(game, () => Array.Exists(Live<Grunt>(), g => g.IsAlive)));
+				Assert.Equal(2f, Array.Find(Live<Grunt>(), g => g.IsAlive).Position.x, 3);
+				Assert.Equal(BattleAreaState.Active, area.State);
+
+				game.Run("kill all");
+				Assert.True(StepUntil(game, () => Live<Grunt>().Length == 0));
+				Assert.Equal(BattleAreaState.Finished, area.State);
+				Assert.Equal(new[] { "BattleAreaBeginEvent", "QueryGoEvent", "BattleAreaEndEvent" }, events);
+				Assert.Equal(0, BattleManager.BattleQueueCount);
+			}
+		}
+
+		[Theory]
+		[InlineData("ClassicStage1_1", "ClassicStage1_2", false)]
+		[InlineData("ClassicStage4_2", "ScoreTally", true)]
+		public void StageClearPushesCalendarThenLoadsTheNextScene(string stage, string next, bool gameComplete)
+		{
+			using (var game = StartStage(stage))
+			{
+				var events = Record<StageCompleteEvent, GameCompleteEvent, SaveGameEvent>();
+				var ends = new List<int>();
+				EventManager.AddGlobalListener<SceneChangeEndEvent>(e => ends.Add(e.TargetSceneIndex));
+				Collider2D camera = SpawnCamera();
+				HUDCalendar calendar = SpawnCalendar(out Text seasonText);
+				Spawn<HUDStageClear>("HUD Stage Clear", h => Set(h, typeof(HUDEndGameSession), "uiGraphics", new Graphic[0]));
+				BattleArea_Final area = SpawnArea<BattleArea_Final>();
+
+				Lifecycle.Send(area, "OnTriggerEnter2D", camera);
+				Assert.True(StepUntil(game, () => GameManager.GameInstance.State == GameStateType.Calendar), area.State + " " + BattleManager.BattleQueueCount + " " + string.Join(",", events) + GameManager.GameInstance.State + game.Output);
+				Assert.True(StepUntil(game, () => calendar.enabled));
+				Assert.True(StepUntil(game, () => seasonText.text == (gameComplete ? "Victory!" : "Spring\n1-2")));
+
+				Assert.True(StepUntil(game, () => ends.Count > 0, 60 * 20));
+				Assert.Equal(new[] { SceneManager.GetStageIndex((SceneID)Enum.Parse(typeof(SceneID), next)) }, ends);
+				Assert.Equal(gameComplete
+					? new[] { "StageCompleteEvent", "GameCompleteEvent", "SaveGameEvent" }
+					: new[] { "StageCompleteEvent", "SaveGameEvent" }, events);
+				game.Step(2);
+				Assert.Equal(gameComplete ? GameStateType.MenuScene : GameStateType.Game, GameManager.GameInstance.State);
+			}
+		}
+
+		[Fact]
+		public void GameOverPushesGameOverThenChangesToTheScoreTally()
+		{
+			using (var game = StartStage("ClassicStage1_1"))
+			{
+				var ends = new List<int>();
+				EventManager.AddGlobalListener<SceneChangeEndEvent>(e => ends.Add(e.TargetSceneIndex));
+				Spawn<HUDGameOver>("HUD Game Over", h => Set(h, typeof(HUDEndGameSession), "uiGraphics", new Graphic[0]));
+
+				game.Run("game over");
+				Assert.Equal(GameStateType.GameOver, GameManager.GameInstance.State);
+				Assert.True(StepUntil(game, () => ends.Count > 0, 60 * 10));
+				Assert.Equal(new[] { SceneManager.GetStageIndex(SceneID.ScoreTally) }, ends);
+			}
+		}
+
+		[Fact]
+		public void PlayerManagerSpawnsAPlayerForEachPlayerInfo()
+		{
+			using (var game = StartStage("ClassicStage1_1"))
+			{
+				var added = new List<int>();
+				EventManager.AddGlobalListener<PlayerAddedEvent>(e => added.Add(e.m_ID));
+				PlayerProvider players = ServiceLocator<PlayerProvider>.GetService();
+				players.CreatePlayerInfo(0, InControl.InputDevice.Null);
+				players.CreatePlayerInfo(1, InControl.InputDevice.Null);
+				SpawnPlayerManager();
+				game.Step(5);
+
+				Assert.Equal(new[] { 0, 1 }, added);
+				Assert.Equal(2, Live<Player>().Length);
+				Assert.All(players.Players, info => Assert.True(info.m_Player));
+				Assert.NotEqual(players.Players[0].m_Player.Position, players.Players[1].m_Player.Position);
+			}
+		}
+
+		[Fact]
+		public void DuelWithOnePlayerIsOverAtOnceAndReturnsToTheTitle()
+		{
+			using (var game = StartStage("Duel"))
+			{
+				GameManager.SetGameMode(GameMode.Duel);
+				var ends = new List<int>();
+				EventManager.AddGlobalListener<SceneChangeEndEvent>(e => ends.Add(e.TargetSceneIndex));
+				Spawn<HUDGameOver>("HUD Game Over", h => Set(h, typeof(HUDEndGameSession), "uiGraphics", new Graphic[0]));
+				ServiceLocator<PlayerProvider>.GetService().CreatePlayerInfo(0, InControl.InputDevice.Null);
+				SpawnPlayerManager();
+
+				Assert.True(StepUntil(game, () => GameManager.GameInstance.State == GameStateType.GameOver, 10), GameManager.GameInstance.State + " " + PlayerManager.IsInited + game.Output.Substring(game.Output.Length - 2000));
+				Assert.True(StepUntil(game, () => ends.Count > 0, 60 * 10));
+				Assert.Equal(new[] { SceneManager.GetStageIndex(SceneID.Title) }, ends);
+			}
+		}
+
+		[Theory]
+		[InlineData(false)]
+		[InlineData(true)]
+		public void DemoReturnsToTheTitleAfterThirtySecondsOrOnAKeyPress(bool pressKey)
+		{
+			using (var game = new Game())
+			{
+				GameManager.SetGameMode(GameMode.Demo);
+				EnterScene(game, "ClassicStage1_1");
+				Assert.True(StepUntil(game, () => GameManager.GameInstance.State == GameStateType.Demo));
+				var queries = new List<SceneID>();
+				EventManager.AddGlobalListener<QuerySceneChangeEvent>(e => queries.Add(e.TargetSceneID));
+				var ends = new List<int>();
+				EventManager.AddGlobalListener<SceneChangeEndEvent>(e => ends.Add(e.TargetSceneIndex));
+
+				game.Step(60 * 20);
+				Assert.Empty(queries);
+				if (pressKey)
+				{
+					Input.SetKey(KeyCode.Space, true);
+					game.Step(1);
+					Input.SetKey(KeyCode.Space, false);
+				}
+				else
+				{
+					game.Step(60 * 11);
+				}
+				Assert.True(StepUntil(game, () => ends.Count > 0, 60 * 5));
+				Assert.Equal(SceneID.Title, queries[0]);
+				Assert.Equal(new[] { SceneManager.GetStageIndex(SceneID.Title) }, ends);
+				game.Step(2);
+				Assert.Equal(GameStateType.MenuScene, GameManager.GameInstance.State);
+			}
+		}
+
+		/// <summary>Boots and changes to a stage, as the program does; the Game state then runs.</summary>
+		private static Game StartStage(string stage)
+		{
+			var game = new Game();
+			EnterScene(game, stage);
+			Assert.True(StepUntil(game, () => GameManager.GameInstance.State == GameStateType.Game), game.Output);
+			return game;
+		}
+
+		/// <summary>Changes scene; the new scene holds its boot object, which sets up its managers.</summary>
+		private static void EnterScene(Game game, string scene)
+		{
+			game.Run("scene " + scene);
+			Assert.True(StepUntil(game, () => SceneManager.GetCurrentSceneID().ToString() == scene), SceneManager.GetCurrentSceneID() + " " + GameManager.GameInstance.State + " " + Time.timeScale + game.Output.Substring(game.Output.Length - 3000));
+			UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Scene Setup"));
+		}
+
+		private static bool StepUntil(Game game, Func<bool> condition, int frames = 600)
+		{
+			for (int i = 0; i < frames && !condition(); i++)
+			{
+				game.Step(1);
+			}
+			return condition();
+		}
+
+		private static T[] Live<T>() where T : UnityEngine.Object => UnityEngine.Object.FindObjectsOfType<T>();
+
+		/// <summary>The names of the events of these types, in the order they were dispatched.</summary>
+		private static List<string> Record<A, B, C>() where A : GameEvent where B : GameEvent where C : GameEvent
+		{
+			var names = new List<string>();
+			EventManager.AddGlobalListener<A>(e => names.Add(typeof(A).Name));
+			EventManager.AddGlobalListener<B>(e => names.Add(typeof(B).Name));
+			EventManager.AddGlobalListener<C>(e => names.Add(typeof(C).Name));
+			return names;
+		}
+
+		/// <summary>The scene's game camera, with the trigger collider that enters battle areas.</summary>
+		private static Collider2D SpawnCamera()
+		{
+			var go = new GameObject("Main Camera") { tag = "MainCamera" };
+			go.AddComponent<Camera>();
+			BoxCollider2D collider = go.AddComponent<BoxCollider2D>();
+			go.AddComponent<GameCamera>();
+			return collider;
+		}
+
+		private static BattleWaveData Wave(GameObject actor, Vector2 startPos)
+		{
+			BattleWaveData wave = ScriptableObject.CreateInstance<BattleWaveData>();
+			var spawn = new SpawnInfo { actor = actor.GetComponent<Actor>(), startPos = startPos, enterType = EnterStageType.Appear };
+			Set(wave, typeof(BattleWaveData), "spawns", new[] { spawn });
+			return wave;
+		}
+
+		private static T SpawnArea<T>(params BattleWaveData[] waves) where T : BattleArea
+		{
+			return Spawn<T>("Battle Area", area =>
+			{
+				BoxCollider2D collider = area.gameObject.AddComponent<BoxCollider2D>();
+				collider.size = new Vector2(8f, 4f);
+				collider.isTrigger = true;
+				Set(area, typeof(BattleArea), "battleWaves", waves);
+			}, typeof(BoxCollider2D));
+		}
+
+		private static HUDCalendar SpawnCalendar(out Text seasonText)
+		{
+			GameObject prefab = GameObject.CreateAsset("HUD Calendar");
+			Text season = Child<Text>(prefab, "Season"), stage = Child<Text>(prefab, "Stage");
+			Image image = Child<Image>(prefab, "Image");
+			HUDCalendar calendar = prefab.AddComponent<HUDCalendar>();
+			Set(calendar, typeof(HUDCalendar), "seasonText", season);
+			Set(calendar, typeof(HUDCalendar), "stageText", stage);
+			Set(calendar, typeof(HUDCalendar), "seasonImage", image);
+			HUDCalendar live = UnityEngine.Object.Instantiate(calendar);
+			seasonText = live.transform.Find("Season").GetComponent<Text>();
+			return live;
+		}
+
+		private static T Child<T>(GameObject parent, string name) where T : Component
+		{
+			GameObject child = GameObject.CreateAsset(name);
+			child.transform.SetParent(parent.transform, false);
+			return child.AddComponent<T>();
+		}
+
+		private static void SpawnPlayerManager()
+		{
+			Spawn<PlayerManager>("Player Manager", manager =>
+			{
+				GameObject grey = ActorPrefab<Player>("Grey"), cheeks = ActorPrefab<Player>("Cheeks");
+				foreach (GameObject player in new[] { grey, cheeks })
+				{
+					player.tag = "Player";
+					player.AddComponent<InputHandler_InControl>();
+				}
+				Set(manager, typeof(PlayerManager), "playerPrefab", new[] { grey.GetComponent<Player>(), cheeks.GetComponent<Player>() });
+			});
+		}
+
+		/// <summary>A prefab as a scene would hold it, set up before its live instance wakes.</summary>
+		private static T Spawn<T>(string name, Action<T> setup, params Type[] before) where T : Component
+		{
+			GameObject prefab = GameObject.CreateAsset(name);
+			foreach (Type type in before) { prefab.AddComponent(type); }
+			T component = prefab.AddComponent<T>();
+			setup(component);
+			return UnityEngine.Object.Instantiate(component);
+		}
+
+		/// <summary>An actor prefab: body, collider, a child sprite with its animator, an avatar and an attack set.</summary>
+		private static GameObject ActorPrefab<T>(string name) where T : Actor
+		{
+			GameObject prefab = GameObject.CreateAsset(name);
+			prefab.tag = "Enemy";
+			prefab.AddComponent<Rigidbody2D>();
+			prefab.AddComponent<BoxCollider2D>();
+			GameObject graphic = GameObject.CreateAsset("Graphic");
+			graphic.transform.SetParent(prefab.transform, false);
+			SpriteRenderer renderer = graphic.AddComponent<SpriteRenderer>();
+			renderer.sprite = Sprite.Create(new Texture2D(32, 32), new Rect(0f, 0f, 32f, 32f), new Vector2(0.5f, 0f), 32f);
+			graphic.AddComponent<Animator>();
+			T actor = prefab.AddComponent<T>();
+			Set(actor, typeof(Prop), "health", 3);
+			Set(actor, typeof(Actor), "attackSet", ScriptableObject.CreateInstance<AttackSet>());
+			Set(prefab.AddComponent<Avatar>(), typeof(Avatar), "spriteRenderer", renderer);
+			return prefab;
+		}
+
+		private static void Set(object target, Type type, string field, object value)
+			=> type.GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).SetValue(target, value);
+	}
+}

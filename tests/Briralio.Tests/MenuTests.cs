@@ -1,0 +1,258 @@
+using System.Collections.Generic;
+using System.Reflection;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Briralio.Tests
+{
+	/// <summary>
+	/// Menu screens that a scene would hold, built by hand inside a booted game: player select, the records board and
+	/// menu navigation.
+	/// </summary>
+	public class MenuTests
+	{
+		[Theory]
+		[InlineData(GameMode.Classic, 0, SceneID.ClassicStage1_1)]
+		[InlineData(GameMode.Revengeance, 0, SceneID.RevengeanceStage1)]
+		[InlineData(GameMode.Onslaught, 1, SceneID.Onslaught_Ship)]
+		public void PlayerSelectJoinAndReadyCountDownToTheModesFirstStage(GameMode mode, int stage, SceneID expected)
+		{
+			using (var game = new Game())
+			{
+				GameManager.SetGameMode(mode);
+				GameManager.DesiredStage = stage;
+				var scenes = new List<SceneID>();
+				EventManager.EventDelegate<QuerySceneChangeEvent> listen = e => scenes.Add(e.TargetSceneID);
+				EventManager.AddGlobalListener(listen);
+				try
+				{
+					UIPlayerSelect_MenuScene screen = BuildPlayerSelect();
+					game.Step(2);
+
+					Press(game, KeyCode.Return);
+					Assert.Equal(1, PlayerManager.LocalPlayerCount);
+					Assert.Equal("Desktop", PlayerManager.Players[0].inputDevice.Name);
+					Assert.Equal(5, PlayerManager.Continues);
+
+					game.Step(30);
+					Press(game, KeyCode.Return);
+					Assert.Single(screen.ReadyPlayers);
+					Assert.Empty(scenes);
+
+					game.Step(2 * 60);
+					Assert.Empty(scenes);
+					game.Step(60);
+					Assert.Equal(new[] { expected }, scenes);
+				}
+				finally
+				{
+					EventManager.RemoveGlobalListener(listen);
+					GameManager.DesiredStage = 0;
+					Settle(game);
+				}
+			}
+		}
+
+		[Fact]
+		public void PlayerSelectEscapeTwiceInAnEmptyRoomReturnsToTitle()
+		{
+			using (var game = new Game())
+			{
+				var scenes = new List<SceneID>();
+				EventManager.EventDelegate<QuerySceneChangeEvent> listen = e => scenes.Add(e.TargetSceneID);
+				EventManager.AddGlobalListener(listen);
+				try
+				{
+					BuildPlayerSelect();
+					game.Step(2);
+
+					Press(game, KeyCode.Escape);
+					game.Step(2);
+					Assert.Empty(scenes);
+					Press(game, KeyCode.Escape);
+					Assert.Equal(new[] { SceneID.Title }, scenes);
+					Assert.Equal(0, PlayerManager.LocalPlayerCount);
+				}
+				finally
+				{
+					EventManager.RemoveGlobalListener(listen);
+					Settle(game);
+				}
+			}
+		}
+
+		[Fact]
+		public void RecordsBoardPagesSkipTheClassicPlusPageUntilAClassicClear()
+		{
+			using (var game = new Game())
+			{
+				UIRecords board = BuildRecordsBoard(out Transform pages);
+				game.Step(2);
+				Text pageText = pages.GetComponentInChildren<Text>();
+				Assert.Equal("1 / 2", pageText.text);
+
+				// A page flip from menu navigation skips both locked leaderboards.
+				EventManager.QueueGlobalEvent(new MenuPageFlipEvent(null, null, Vector2.right));
+				game.Step(2);
+				Assert.Equal("2 / 2", pageText.text);
+				board.NextPanel();
+				Assert.Equal("1 / 2", pageText.text);
+				board.PreviousPanel();
+				Assert.Equal("2 / 2", pageText.text);
+
+				ServiceLocator<RecordsProvider>.GetService().TallyRecord(RecordType.CLASSIC_CLEARS_GREY);
+				board.PreviousPanel();
+				Assert.Equal("2 / 3", pageText.text);
+			}
+		}
+
+		/// <summary>The records board with its title, page display and row prefabs.</summary>
+		private static UIRecords BuildRecordsBoard(out Transform pageParent)
+		{
+			var tally = GameObject.CreateAsset("Record Tally");
+			var row = tally.AddComponent<UIRecordTally>();
+			foreach (string image in new[] { "icon", "background", "progressBar", "progressBarBG" })
+				SetField(row, image, Child(tally, image).AddComponent<Image>());
+			foreach (string text in new[] { "labelText", "descriptionText", "amountText" })
+				SetField(row, text, Child(tally, text).AddComponent<Text>());
+
+			var pages = GameObject.CreateAsset("Page Display");
+			var display = pages.AddComponent<HUDPageDisplay>();
+			SetField(display, "pageText", pages.AddComponent<Text>());
+
+			var root = new GameObject("Records");
+			root.SetActive(false);
+			var board = root.AddComponent<UIRecords>();
+			SetField(board, "titleText", Child(root, "Title").AddComponent<Text>());
+			SetField(board, "recordTallyParent", Child(root, "Rows").transform);
+			SetField(board, "recordTallyPrefab", row);
+			pageParent = Child(root, "Pages").transform;
+			SetField(board, "pageDisplayParent", pageParent);
+			SetField(board, "pageDisplayPrefab", display);
+			SetField(board, "leftArrowGO", Child(root, "Left"));
+			SetField(board, "rightArrowGO", Child(root, "Right"));
+			SetField(board, "spriteDatabase", Resources.Load<SpriteTypeDictionaryDatabase>("Sprites"));
+			root.SetActive(true);
+			return board;
+		}
+
+		[Fact]
+		public void MenuNavigationMovesTheSelectionDownAndConfirmClicksIt()
+		{
+			using (var game = new Game())
+			{
+				var canvas = new GameObject("Canvas");
+				canvas.SetActive(false);
+				canvas.AddComponent<GraphicRaycaster>();
+				canvas.AddComponent<InputHandler_InControl_AllDevices>();
+				var navigation = canvas.AddComponent<MenuNavigationHandler>();
+				int topClicks = 0, bottomClicks = 0;
+				Selectable top = Button(canvas, "Top", 100f, () => topClicks++);
+				Selectable bottom = Button(canvas, "Bottom", -100f, () => bottomClicks++);
+				canvas.SetActive(true);
+				game.Step(2);
+
+				Press(game, KeyCode.DownArrow);
+				Assert.Same(top, navigation.CurrentSelection);
+				Press(game, KeyCode.DownArrow);
+				Assert.Same(bottom, navigation.CurrentSelection);
+				Press(game, KeyCode.Return);
+				Assert.Equal((0, 1), (topClicks, bottomClicks));
+				Assert.Contains("Bottom", game.Run("print selectables"));
+			}
+		}
+
+		private static Selectable Button(GameObject canvas, string name, float y, System.Action onClick)
+		{
+			var go = Child(canvas, name);
+			go.AddComponent<RectTransform>();
+			go.AddComponent<Image>();
+			go.transform.localPosition = new Vector3(0f, y, 0f);
+			var selectable = go.AddComponent<Selectable>();
+			var click = new UnityEngine.Events.UnityEvent();
+			click.AddListener(onClick);
+			SetField(selectable, "OnClick", click);
+			return selectable;
+		}
+
+		/// <summary>Lets a queued scene change finish, so the next test boots on a settled engine.</summary>
+		private static void Settle(Game game)
+		{
+			for (int i = 0; i < 600 && SceneManager.IsLoading; i++)
+				game.Step(1);
+		}
+
+		private static void Press(Game game, KeyCode key)
+		{
+			Input.SetKey(key, true);
+			game.Step(1);
+			Input.SetKey(key, false);
+			game.Step(1);
+		}
+
+		/// <summary>The player select canvas: two slots, each with its texts, images and input handler, and three fighters.</summary>
+		private static UIPlayerSelect_MenuScene BuildPlayerSelect()
+		{
+			var root = new GameObject("Player Select");
+			root.SetActive(false);
+			var setups = new UIPlayerSelect_MenuScene.PlayerSetup[2];
+			for (int i = 0; i < setups.Length; i++)
+			{
+				var slot = Child(root, "Slot " + i);
+				setups[i] = new UIPlayerSelect_MenuScene.PlayerSetup
+				{
+					inputHandler = Child(slot, "Input").AddComponent<InputHandler_InControl>(),
+					_animator = Child(slot, "Animator").AddComponent<Animator>(),
+					playerChoiceDisplay = Child(slot, "Choice").AddComponent<Image>(),
+					maskImage = Child(slot, "Mask").AddComponent<Image>(),
+					playerChoiceNameText = Child(slot, "Name").AddComponent<Text>(),
+					playerChoiceInfoLabelsText = Child(slot, "Labels").AddComponent<Text>(),
+					playerChoiceInfoValuesText = Child(slot, "Values").AddComponent<Text>(),
+					playerChoiceQuoteText = Child(slot, "Quote").AddComponent<Text>(),
+					leftArrow = Child(slot, "Left").AddComponent<Text>(),
+					rightArrow = Child(slot, "Right").AddComponent<Text>(),
+				};
+				SetField(setups[i], "playerDeviceText", Child(slot, "Device").AddComponent<Text>());
+			}
+
+			var fighters = new Player[3];
+			for (int i = 0; i < fighters.Length; i++)
+			{
+				var asset = GameObject.CreateAsset("Fighter " + i);
+				asset.AddComponent<SpriteRenderer>();
+				fighters[i] = asset.AddComponent<Player>();
+			}
+
+			var screen = root.AddComponent<UIPlayerSelect_MenuScene>();
+			SetField(screen, "modeText", Child(root, "Mode").AddComponent<Text>());
+			SetField(screen, "exitText", Child(root, "Exit").AddComponent<Text>());
+			SetField(screen, "countdownText", Child(root, "Countdown").AddComponent<Text>());
+			SetField(screen, "playerSetups", setups);
+			SetField(screen, "playerPrefabs", fighters);
+			root.SetActive(true);
+			return screen;
+		}
+
+		private static GameObject Child(GameObject parent, string name)
+		{
+			var go = new GameObject(name);
+			go.transform.SetParent(parent.transform, false);
+			return go;
+		}
+
+		private static void SetField(object target, string name, object value)
+		{
+			for (var t = target.GetType(); t != null; t = t.BaseType)
+			{
+				FieldInfo f = t.GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
+				if (f != null)
+				{
+					f.SetValue(target, value);
+					return;
+				}
+			}
+			throw new System.MissingFieldException(target.GetType().Name, name);
+		}
+	}
+}

@@ -1,0 +1,74 @@
+using System.Reflection;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Briralio.Tests
+{
+	/// <summary>
+	/// The pause menu, built as a gameplay scene's canvas would hold it.
+	/// </summary>
+	public class PauseMenuTests
+	{
+		private static GameObject Child(GameObject parent, string name)
+		{
+			var go = new GameObject(name);
+			go.transform.SetParent(parent.transform, false);
+			return go;
+		}
+
+		private static void Set(UIPauseMenu menu, string field, object value)
+		{
+			typeof(UIPauseMenu).GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(menu, value);
+		}
+
+		private static UIPauseMenu BuildPauseMenu()
+		{
+			var root = new GameObject("Pause Menu");
+			UIPauseMenu menu = root.AddComponent<UIPauseMenu>();
+			GameObject panel = Child(root, "Panel");
+			panel.SetActive(false);
+			Set(menu, "activateGO", panel);
+			Set(menu, "normalMenuGO", Child(panel, "Normal"));
+			Set(menu, "quitConfirmGO", Child(panel, "Quit"));
+			Set(menu, "helpGO", Child(panel, "Help"));
+			Set(menu, "settingsGO", Child(panel, "Settings"));
+			Set(menu, "continuesText", Child(panel, "Continues").AddComponent<Text>());
+			Set(menu, "stageText", Child(panel, "Stage").AddComponent<Text>());
+			Set(menu, "gameModeText", Child(panel, "Game Mode").AddComponent<Text>());
+			Set(menu, "playerTexts", new[] { Child(panel, "P1").AddComponent<Text>(), Child(panel, "P2").AddComponent<Text>() });
+			return menu;
+		}
+
+		[Fact]
+		public void MenuTogglePausesTheGameAndResumeReturnsToIt()
+		{
+			using (var game = new Game())
+			{
+				game.Run("scene ClassicStage1_1");
+				game.Step(600); System.IO.File.WriteAllText("/tmp/p6/pm.txt", game.Output + "\nLOADING=" + SceneManager.IsLoading + " state=" + GameManager.GameInstance.State + " scene=" + SceneManager.GetCurrentSceneID());
+				Assert.Equal(GameStateType.Game, GameManager.GameInstance.State);
+				UIPauseMenu menu = BuildPauseMenu();
+				GameObject panel = menu.transform.GetChild(0).gameObject;
+
+				EventManager.QueueGlobalEvent(new MenuToggleEvent(this, 0f));
+				game.Step(3);
+				Assert.True(menu.enabled);
+				Assert.True(panel.activeSelf);
+				Assert.Equal(GameStateType.Pause, GameManager.GameInstance.State);
+				Assert.Equal(0f, Time.timeScale);
+				Assert.Equal("Continues x" + PlayerManager.Continues, panel.transform.Find("Continues").GetComponent<Text>().text);
+				Assert.Equal("<b>P1</b>\n", panel.transform.Find("P1").GetComponent<Text>().text);
+
+				menu.EnterHelp();
+				menu.Resume();
+				game.Step(3);
+				Assert.False(panel.activeSelf);
+				Assert.True(panel.transform.Find("Normal").gameObject.activeSelf);
+				Assert.False(panel.transform.Find("Help").gameObject.activeSelf);
+				Assert.Equal(GameStateType.Game, GameManager.GameInstance.State);
+				Assert.Equal(1f, Time.timeScale);
+			}
+		}
+	}
+}
