@@ -120,6 +120,8 @@ namespace Briralio
 
         void EndSessionLogic()
         {
+            // Duel and Demo have no board; their players may not have spawned when the game ends.
+            if (!IsInValidModeForSaving()) { return; }
             UpdateHighscoreStatuses();
             Save();
         }

@@ -6,8 +6,8 @@ using Xunit;
 namespace Briralio.Tests
 {
 	/// <summary>
-	/// The data the boot loads: the XML databases read back through the DataProvider, and the
-	/// scene database that maps scenes to build indices.
+	/// The data the boot loads: a boot that logs no warning or error, the XML databases read back
+	/// through the DataProvider, and the scene database that maps scenes to build indices.
 	/// </summary>
 	public class DataTests
 	{

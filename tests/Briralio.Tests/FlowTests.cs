@@ -38,6 +38,7 @@ namespace Briralio.Tests
 				Assert.Equal(2f, Array.Find(Live<Grunt>(), g => g.IsAlive).Position.x, 3);
 				Assert.Equal(BattleAreaState.Active, area.State);
 
+				game.Step(120);
 				game.Run("kill all");
 				Assert.True(StepUntil(game, () => Live<Grunt>().Length == 0));
 				Assert.Equal(BattleAreaState.Finished, area.State);
@@ -62,7 +63,7 @@ namespace Briralio.Tests
 				BattleArea_Final area = SpawnArea<BattleArea_Final>();
 
 				Lifecycle.Send(area, "OnTriggerEnter2D", camera);
-				Assert.True(StepUntil(game, () => GameManager.GameInstance.State == GameStateType.Calendar), area.State + " " + BattleManager.BattleQueueCount + " " + string.Join(",", events) + GameManager.GameInstance.State + game.Output);
+				Assert.True(StepUntil(game, () => GameManager.GameInstance.State == GameStateType.Calendar));
 				Assert.True(StepUntil(game, () => calendar.enabled));
 				Assert.True(StepUntil(game, () => seasonText.text == (gameComplete ? "Victory!" : "Spring\n1-2")));
 
@@ -124,7 +125,7 @@ namespace Briralio.Tests
 				ServiceLocator<PlayerProvider>.GetService().CreatePlayerInfo(0, InControl.InputDevice.Null);
 				SpawnPlayerManager();
 
-				Assert.True(StepUntil(game, () => GameManager.GameInstance.State == GameStateType.GameOver, 10), GameManager.GameInstance.State + " " + PlayerManager.IsInited + game.Output.Substring(game.Output.Length - 2000));
+				Assert.True(StepUntil(game, () => GameManager.GameInstance.State == GameStateType.GameOver, 10));
 				Assert.True(StepUntil(game, () => ends.Count > 0, 60 * 10));
 				Assert.Equal(new[] { SceneManager.GetStageIndex(SceneID.Title) }, ends);
 			}
@@ -170,7 +171,7 @@ namespace Briralio.Tests
 		{
 			var game = new Game();
 			EnterScene(game, stage);
-			Assert.True(StepUntil(game, () => GameManager.GameInstance.State == GameStateType.Game), game.Output);
+			Assert.True(StepUntil(game, () => GameManager.GameInstance.State == GameStateType.Game));
 			return game;
 		}
 
@@ -178,7 +179,7 @@ namespace Briralio.Tests
 		private static void EnterScene(Game game, string scene)
 		{
 			game.Run("scene " + scene);
-			Assert.True(StepUntil(game, () => SceneManager.GetCurrentSceneID().ToString() == scene), SceneManager.GetCurrentSceneID() + " " + GameManager.GameInstance.State + " " + Time.timeScale + game.Output.Substring(game.Output.Length - 3000));
+			Assert.True(StepUntil(game, () => SceneManager.GetCurrentSceneID().ToString() == scene));
 			UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Scene Setup"));
 		}
 

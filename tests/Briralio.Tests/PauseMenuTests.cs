@@ -41,12 +41,12 @@ namespace Briralio.Tests
 		}
 
 		[Fact]
-		public void MenuTogglePausesTheGameAndResumeReturnsToIt()
+		public void MenuTogglePausesTheGameResumeReturnsToItAndQuitGoesToTheTitle()
 		{
 			using (var game = new Game())
 			{
 				game.Run("scene ClassicStage1_1");
-				game.Step(600); System.IO.File.WriteAllText("/tmp/p6/pm.txt", game.Output + "\nLOADING=" + SceneManager.IsLoading + " state=" + GameManager.GameInstance.State + " scene=" + SceneManager.GetCurrentSceneID());
+				game.Step(600);
 				Assert.Equal(GameStateType.Game, GameManager.GameInstance.State);
 				UIPauseMenu menu = BuildPauseMenu();
 				GameObject panel = menu.transform.GetChild(0).gameObject;
@@ -67,6 +67,15 @@ namespace Briralio.Tests
 				Assert.True(panel.transform.Find("Normal").gameObject.activeSelf);
 				Assert.False(panel.transform.Find("Help").gameObject.activeSelf);
 				Assert.Equal(GameStateType.Game, GameManager.GameInstance.State);
+				Assert.Equal(1f, Time.timeScale);
+
+				// Quitting from the menu resumes and goes back to the title.
+				EventManager.QueueGlobalEvent(new MenuToggleEvent(this, 0f));
+				game.Step(3);
+				menu.ReturnToTitleScreen();
+				game.Step(600);
+				Assert.Equal(SceneID.Title, SceneManager.GetCurrentSceneID());
+				Assert.Equal(GameStateType.MenuScene, GameManager.GameInstance.State);
 				Assert.Equal(1f, Time.timeScale);
 			}
 		}

@@ -44,6 +44,8 @@ namespace Briralio.Tests
 			using (var game = new Game())
 			{
 				GameManager.SetGameMode(mode);
+				// Left from the pause state, as the pause menu's quit does: its exit must still run.
+				EventManager.QueueGlobalEvent(new PauseEvent(null));
 				EventManager.QueueGlobalEvent(new QuerySceneChangeEvent(null, scene));
 				game.Step(2);
 				Assert.Equal(GameStateType.SceneTransition, GameManager.GameInstance.State);
