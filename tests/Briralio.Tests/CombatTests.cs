@@ -34,14 +34,14 @@ namespace Briralio.Tests
 
 				grunt.Hit(new DamageInfo(null, grunt, 1, DamageType.Standard, true));
 				Assert.True(grunt.IsInState(ActionType.Slammed));
-				Assert.True(StepUntil(game, () => grunt.IsInState(ActionType.KnockedDown)));
-				Assert.True(StepUntil(game, () => grunt.IsInState(ActionType.Idle)));
+				Assert.True(game.StepUntil(() => grunt.IsInState(ActionType.KnockedDown)));
+				Assert.True(game.StepUntil(() => grunt.IsInState(ActionType.Idle)));
 
 				var deaths = new System.Collections.Generic.List<Entity>();
 				EventManager.AddGlobalListener<DeathEvent>(e => deaths.Add(e.Victim));
 				grunt.Hit(new DamageInfo(null, grunt, 5, DamageType.Standard));
 				Assert.Equal(0, grunt.Health);
-				Assert.True(StepUntil(game, () => grunt.IsInState(ActionType.Dead)));
+				Assert.True(game.StepUntil(() => grunt.IsInState(ActionType.Dead)));
 				game.Step(2);
 				Assert.Equal(new Entity[] { grunt }, deaths);
 				Assert.False(grunt.IsAlive);
@@ -57,7 +57,7 @@ namespace Briralio.Tests
 				Player player = SpawnPlayer(new Vector3(0f, 0f, 0f));
 				Grunt grunt = Spawn<Grunt>("Grunt", new Vector3(0.6f, 0f, 0f), "Enemy", 1, EntityType.ClubRat);
 				grunt.EnterStage(EnterStageType.Appear);
-				Assert.True(StepUntil(game, () => player.IsInState(ActionType.Idle) && grunt.IsInState(ActionType.Idle)));
+				Assert.True(game.StepUntil(() => player.IsInState(ActionType.Idle) && grunt.IsInState(ActionType.Idle)));
 				RecordsProvider records = ServiceLocator<RecordsProvider>.GetService();
 				int kills = records.GetTally(RecordType.KILLS), clubRats = records.GetTally(RecordType.CLUB_RAT_KILLS);
 
@@ -65,7 +65,7 @@ namespace Briralio.Tests
 				player.Attack();
 				Assert.True(player.IsInState(ActionType.Attacking));
 				Assert.Equal("ATTACK_1_A", player.GetLastAttackData()._DatabaseIDSurrogate);
-				Assert.True(StepUntil(game, () => grunt.Health == 0));
+				Assert.True(game.StepUntil(() => grunt.Health == 0));
 				game.Step(2);
 
 				Assert.Equal(kills + 1, records.GetTally(RecordType.KILLS));
@@ -83,7 +83,7 @@ namespace Briralio.Tests
 				Player player = SpawnPlayer(new Vector3(0f, 0f, 0f));
 				Grunt grunt = Spawn<Grunt>("Grunt", new Vector3(3f, 0f, 0f), "Enemy", 3);
 				grunt.EnterStage(EnterStageType.Appear);
-				Assert.True(StepUntil(game, () => player.IsInState(ActionType.Idle) && grunt.IsInState(ActionType.Idle)));
+				Assert.True(game.StepUntil(() => player.IsInState(ActionType.Idle) && grunt.IsInState(ActionType.Idle)));
 				player.DepleteHealth(player.Health - 1);
 
 				int points = player.SpecialPoints;
@@ -92,7 +92,7 @@ namespace Briralio.Tests
 				Assert.Equal(player.GetMaxHealth(), player.Health);
 
 				ConfusionPickup fungi = Spawn<ConfusionPickup>("Confusion Fungi", new Vector3(5f, 0f, 0f), "Untagged", 1);
-				Set(fungi, typeof(StatusEffectPickup<Confusion>), "statusEffect", new Confusion(0.5f));
+				Game.Set(fungi, "statusEffect", new Confusion(0.5f));
 				fungi.PickupEffect(grunt);
 				Assert.True(grunt.IsConfused());
 				Assert.True(grunt.IsInState(ActionType.Confused));
@@ -109,7 +109,7 @@ namespace Briralio.Tests
 			{
 				Player player = SpawnPlayer(new Vector3(0f, 0f, 0f));
 				InControl.InputDevice pad = player.GetComponent<InputHandler_InControl>().Device;
-				Assert.True(StepUntil(game, () => player.IsInState(ActionType.Idle)));
+				Assert.True(game.StepUntil(() => player.IsInState(ActionType.Idle)));
 				player.AddAbilityPoint(1);
 				GameStateType stateOnBegin = GameStateType.Game;
 				EventManager.AddGlobalListener<SpecialBeginEvent>(e => stateOnBegin = GameManager.GameInstance.State);
@@ -120,7 +120,7 @@ namespace Briralio.Tests
 				game.Step(1);
 				pad.GetControl(InControl.InputControlType.Action4).SetValue(0f);
 				Assert.True(player.IsInState(ActionType.Special));
-				Assert.True(StepUntil(game, () => !player.IsInState(ActionType.Special)));
+				Assert.True(game.StepUntil(() => !player.IsInState(ActionType.Special)));
 
 				Assert.Equal(GameStateType.Special, stateOnBegin);
 				Assert.Equal(0, player.SpecialPoints);
@@ -136,7 +136,7 @@ namespace Briralio.Tests
 		{
 			var game = new Game();
 			game.Run("scene ClassicStage1_1");
-			Assert.True(StepUntil(game, () => GameManager.GameInstance.State == GameStateType.Game), game.Output);
+			Assert.True(game.StepUntil(() => GameManager.GameInstance.State == GameStateType.Game), game.Output);
 			var camera = new GameObject("Main Camera") { tag = "MainCamera" };
 			camera.transform.position = new Vector3(0f, 0f, -10f);
 			camera.AddComponent<Camera>();
@@ -144,21 +144,13 @@ namespace Briralio.Tests
 			return game;
 		}
 
-		private static bool StepUntil(Game game, Func<bool> condition, int frames = 600)
-		{
-			for (int i = 0; i < frames && !condition(); i++)
-			{
-				game.Step(1);
-			}
-			return condition();
-		}
 
 		private static Player SpawnPlayer(Vector3 position)
 		{
 			Player player = Spawn<Player>("Player", position, "Player", 10, EntityType.Grey, prefab =>
 			{
 				prefab.AddComponent<InputHandler_InControl>();
-				Set(prefab.AddComponent<ActorRecordsTallier>(), typeof(ActorRecordsTallier), "actor", prefab.GetComponent<Player>());
+				Game.Set(prefab.AddComponent<ActorRecordsTallier>(), "actor", prefab.GetComponent<Player>());
 			});
 			// As PlayerManager joins a player: its info with a pad, the pad on its input handler, then the player.
 			var pad = new InControl.InputDevice("pad");
@@ -186,15 +178,13 @@ namespace Briralio.Tests
 			graphic.AddComponent<Animator>();
 			T actor = prefab.AddComponent<T>();
 			if (actor is NPC) prefab.AddComponent<TargetSystem_Enemy>();
-			Set(actor, typeof(Entity), "entityType", type);
-			Set(actor, typeof(Prop), "health", health);
-			Set(actor, typeof(Actor), "attackSet", ScriptableObject.CreateInstance<AttackSet>());
-			Set(prefab.AddComponent<Avatar>(), typeof(Avatar), "spriteRenderer", renderer);
+			Game.Set(actor, "entityType", type);
+			Game.Set(actor, "health", health);
+			Game.Set(actor, "attackSet", ScriptableObject.CreateInstance<AttackSet>());
+			Game.Set(prefab.AddComponent<Avatar>(), "spriteRenderer", renderer);
 			extra?.Invoke(prefab);
 			return UnityEngine.Object.Instantiate(actor);
 		}
 
-		private static void Set(object target, Type type, string field, object value)
-			=> type.GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).SetValue(target, value);
 	}
 }

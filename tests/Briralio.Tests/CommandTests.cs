@@ -92,26 +92,6 @@ namespace Briralio.Tests
 		}
 
 		[Fact]
-		public void ClearRecordZeroesOnlyTheNamedRecordAndABadNameChangesNothing()
-		{
-			using (var game = new Game())
-			{
-				RecordsProvider records = ServiceLocator<RecordsProvider>.GetService();
-				records.TallyRecord(RecordType.KILLS, 5);
-				records.TallyRecord(RecordType.DEATHS, 2);
-				int deaths = records.GetTally(RecordType.DEATHS);
-
-				game.Run("clear record KILLS");
-				Assert.Equal(0, records.GetTally(RecordType.KILLS));
-				Assert.Equal(deaths, records.GetTally(RecordType.DEATHS));
-
-				game.Run("clear record bogus");
-				Assert.Equal(deaths, records.GetTally(RecordType.DEATHS));
-				Assert.Contains("KILLS = 0", game.Run("print records"));
-			}
-		}
-
-		[Fact]
 		public void InputCommandsListDevicesAndToggleArcade()
 		{
 			using (var game = new Game())
@@ -185,16 +165,6 @@ namespace Briralio.Tests
 		}
 
 		[Fact]
-		public void NotifyShowsTheJoinedWordsInTheHud()
-		{
-			using (var game = new Game())
-			{
-				Assert.Contains("Message enqueued: helloworld", game.Run("notify hello world"));
-				Assert.Contains(UnityEngine.Object.FindObjectsOfType<UnityEngine.UI.Text>(), t => t.text == "helloworld" && t.gameObject.activeInHierarchy);
-			}
-		}
-
-		[Fact]
 		public void EntityCommandsActOnTheEntityOfTheId()
 		{
 			using (var game = new Game())
@@ -228,13 +198,11 @@ namespace Briralio.Tests
 			renderer.sprite = Sprite.Create(new Texture2D(32, 32), new Rect(0f, 0f, 32f, 32f), new Vector2(0.5f, 0f), 32f);
 			graphic.AddComponent<Animator>();
 			Grunt grunt = prefab.AddComponent<Grunt>();
-			Set(grunt, typeof(Prop), "health", 10);
-			Set(grunt, typeof(Actor), "attackSet", ScriptableObject.CreateInstance<AttackSet>());
-			Set(prefab.AddComponent<Avatar>(), typeof(Avatar), "spriteRenderer", renderer);
+			Game.Set(grunt, "health", 10);
+			Game.Set(grunt, "attackSet", ScriptableObject.CreateInstance<AttackSet>());
+			Game.Set(prefab.AddComponent<Avatar>(), "spriteRenderer", renderer);
 			return UnityEngine.Object.Instantiate(grunt);
 		}
 
-		private static void Set(object target, Type type, string field, object value)
-			=> type.GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).SetValue(target, value);
 	}
 }

@@ -25,22 +25,22 @@ namespace Briralio.Tests
 
 				Lifecycle.Send(area, "OnTriggerEnter2D", camera);
 				Assert.Equal(BattleAreaState.Queueing, area.State);
-				Assert.True(StepUntil(game, () => area.State == BattleAreaState.Active));
+				Assert.True(game.StepUntil(() => area.State == BattleAreaState.Active));
 				Assert.Equal(1, BattleManager.BattleQueueCount);
 
 				// The second wave waits until the first is dead.
-				Assert.True(StepUntil(game, () => Live<Grunt>().Length == 1));
+				Assert.True(game.StepUntil(() => Live<Grunt>().Length == 1));
 				game.Step(120);
 				Assert.Equal(new[] { "BattleAreaBeginEvent" }, events);
 				Assert.Single(Live<Grunt>());
 				game.Run("kill all");
-				Assert.True(StepUntil(game, () => Array.Exists(Live<Grunt>(), g => g.IsAlive)));
+				Assert.True(game.StepUntil(() => Array.Exists(Live<Grunt>(), g => g.IsAlive)));
 				Assert.Equal(2f, Array.Find(Live<Grunt>(), g => g.IsAlive).Position.x, 3);
 				Assert.Equal(BattleAreaState.Active, area.State);
 
 				game.Step(120);
 				game.Run("kill all");
-				Assert.True(StepUntil(game, () => Live<Grunt>().Length == 0));
+				Assert.True(game.StepUntil(() => Live<Grunt>().Length == 0));
 				Assert.Equal(BattleAreaState.Finished, area.State);
 				Assert.Equal(new[] { "BattleAreaBeginEvent", "QueryGoEvent", "BattleAreaEndEvent" }, events);
 				Assert.Equal(0, BattleManager.BattleQueueCount);
@@ -59,15 +59,15 @@ namespace Briralio.Tests
 				EventManager.AddGlobalListener<SceneChangeEndEvent>(e => ends.Add(e.TargetSceneIndex));
 				Collider2D camera = SpawnCamera();
 				HUDCalendar calendar = SpawnCalendar(out Text seasonText);
-				Spawn<HUDStageClear>("HUD Stage Clear", h => Set(h, typeof(HUDEndGameSession), "uiGraphics", new Graphic[0]));
+				Spawn<HUDStageClear>("HUD Stage Clear", h => Game.Set(h, "uiGraphics", new Graphic[0]));
 				BattleArea_Final area = SpawnArea<BattleArea_Final>();
 
 				Lifecycle.Send(area, "OnTriggerEnter2D", camera);
-				Assert.True(StepUntil(game, () => GameManager.GameInstance.State == GameStateType.Calendar));
-				Assert.True(StepUntil(game, () => calendar.enabled));
-				Assert.True(StepUntil(game, () => seasonText.text == (gameComplete ? "Victory!" : "Spring\n1-2")));
+				Assert.True(game.StepUntil(() => GameManager.GameInstance.State == GameStateType.Calendar));
+				Assert.True(game.StepUntil(() => calendar.enabled));
+				Assert.True(game.StepUntil(() => seasonText.text == (gameComplete ? "Victory!" : "Spring\n1-2")));
 
-				Assert.True(StepUntil(game, () => ends.Count > 0, 60 * 20));
+				Assert.True(game.StepUntil(() => ends.Count > 0, 60 * 20));
 				Assert.Equal(new[] { SceneManager.GetStageIndex((SceneID)Enum.Parse(typeof(SceneID), next)) }, ends);
 				Assert.Equal(gameComplete
 					? new[] { "StageCompleteEvent", "GameCompleteEvent", "SaveGameEvent" }
@@ -84,11 +84,11 @@ namespace Briralio.Tests
 			{
 				var ends = new List<int>();
 				EventManager.AddGlobalListener<SceneChangeEndEvent>(e => ends.Add(e.TargetSceneIndex));
-				Spawn<HUDGameOver>("HUD Game Over", h => Set(h, typeof(HUDEndGameSession), "uiGraphics", new Graphic[0]));
+				Spawn<HUDGameOver>("HUD Game Over", h => Game.Set(h, "uiGraphics", new Graphic[0]));
 
 				game.Run("game over");
 				Assert.Equal(GameStateType.GameOver, GameManager.GameInstance.State);
-				Assert.True(StepUntil(game, () => ends.Count > 0, 60 * 10));
+				Assert.True(game.StepUntil(() => ends.Count > 0, 60 * 10));
 				Assert.Equal(new[] { SceneManager.GetStageIndex(SceneID.ScoreTally) }, ends);
 			}
 		}
@@ -121,12 +121,12 @@ namespace Briralio.Tests
 				GameManager.SetGameMode(GameMode.Duel);
 				var ends = new List<int>();
 				EventManager.AddGlobalListener<SceneChangeEndEvent>(e => ends.Add(e.TargetSceneIndex));
-				Spawn<HUDGameOver>("HUD Game Over", h => Set(h, typeof(HUDEndGameSession), "uiGraphics", new Graphic[0]));
+				Spawn<HUDGameOver>("HUD Game Over", h => Game.Set(h, "uiGraphics", new Graphic[0]));
 				ServiceLocator<PlayerProvider>.GetService().CreatePlayerInfo(0, InControl.InputDevice.Null);
 				SpawnPlayerManager();
 
-				Assert.True(StepUntil(game, () => GameManager.GameInstance.State == GameStateType.GameOver, 10));
-				Assert.True(StepUntil(game, () => ends.Count > 0, 60 * 10));
+				Assert.True(game.StepUntil(() => GameManager.GameInstance.State == GameStateType.GameOver, 10));
+				Assert.True(game.StepUntil(() => ends.Count > 0, 60 * 10));
 				Assert.Equal(new[] { SceneManager.GetStageIndex(SceneID.Title) }, ends);
 			}
 		}
@@ -140,7 +140,7 @@ namespace Briralio.Tests
 			{
 				GameManager.SetGameMode(GameMode.Demo);
 				EnterScene(game, "ClassicStage1_1");
-				Assert.True(StepUntil(game, () => GameManager.GameInstance.State == GameStateType.Demo));
+				Assert.True(game.StepUntil(() => GameManager.GameInstance.State == GameStateType.Demo));
 				var queries = new List<SceneID>();
 				EventManager.AddGlobalListener<QuerySceneChangeEvent>(e => queries.Add(e.TargetSceneID));
 				var ends = new List<int>();
@@ -158,7 +158,7 @@ namespace Briralio.Tests
 				{
 					game.Step(60 * 11);
 				}
-				Assert.True(StepUntil(game, () => ends.Count > 0, 60 * 5));
+				Assert.True(game.StepUntil(() => ends.Count > 0, 60 * 5));
 				Assert.Equal(SceneID.Title, queries[0]);
 				Assert.Equal(new[] { SceneManager.GetStageIndex(SceneID.Title) }, ends);
 				game.Step(2);
@@ -171,7 +171,7 @@ namespace Briralio.Tests
 		{
 			var game = new Game();
 			EnterScene(game, stage);
-			Assert.True(StepUntil(game, () => GameManager.GameInstance.State == GameStateType.Game));
+			Assert.True(game.StepUntil(() => GameManager.GameInstance.State == GameStateType.Game));
 			return game;
 		}
 
@@ -179,18 +179,10 @@ namespace Briralio.Tests
 		private static void EnterScene(Game game, string scene)
 		{
 			game.Run("scene " + scene);
-			Assert.True(StepUntil(game, () => SceneManager.GetCurrentSceneID().ToString() == scene));
+			Assert.True(game.StepUntil(() => SceneManager.GetCurrentSceneID().ToString() == scene));
 			UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Scene Setup"));
 		}
 
-		private static bool StepUntil(Game game, Func<bool> condition, int frames = 600)
-		{
-			for (int i = 0; i < frames && !condition(); i++)
-			{
-				game.Step(1);
-			}
-			return condition();
-		}
 
 		private static T[] Live<T>() where T : UnityEngine.Object => UnityEngine.Object.FindObjectsOfType<T>();
 
@@ -218,7 +210,7 @@ namespace Briralio.Tests
 		{
 			BattleWaveData wave = ScriptableObject.CreateInstance<BattleWaveData>();
 			var spawn = new SpawnInfo { actor = actor.GetComponent<Actor>(), startPos = startPos, enterType = EnterStageType.Appear };
-			Set(wave, typeof(BattleWaveData), "spawns", new[] { spawn });
+			Game.Set(wave, "spawns", new[] { spawn });
 			return wave;
 		}
 
@@ -229,7 +221,7 @@ namespace Briralio.Tests
 				BoxCollider2D collider = area.gameObject.AddComponent<BoxCollider2D>();
 				collider.size = new Vector2(8f, 4f);
 				collider.isTrigger = true;
-				Set(area, typeof(BattleArea), "battleWaves", waves);
+				Game.Set(area, "battleWaves", waves);
 			}, typeof(BoxCollider2D));
 		}
 
@@ -239,9 +231,9 @@ namespace Briralio.Tests
 			Text season = Child<Text>(prefab, "Season"), stage = Child<Text>(prefab, "Stage");
 			Image image = Child<Image>(prefab, "Image");
 			HUDCalendar calendar = prefab.AddComponent<HUDCalendar>();
-			Set(calendar, typeof(HUDCalendar), "seasonText", season);
-			Set(calendar, typeof(HUDCalendar), "stageText", stage);
-			Set(calendar, typeof(HUDCalendar), "seasonImage", image);
+			Game.Set(calendar, "seasonText", season);
+			Game.Set(calendar, "stageText", stage);
+			Game.Set(calendar, "seasonImage", image);
 			HUDCalendar live = UnityEngine.Object.Instantiate(calendar);
 			seasonText = live.transform.Find("Season").GetComponent<Text>();
 			return live;
@@ -264,7 +256,7 @@ namespace Briralio.Tests
 					player.tag = "Player";
 					player.AddComponent<InputHandler_InControl>();
 				}
-				Set(manager, typeof(PlayerManager), "playerPrefab", new[] { grey.GetComponent<Player>(), cheeks.GetComponent<Player>() });
+				Game.Set(manager, "playerPrefab", new[] { grey.GetComponent<Player>(), cheeks.GetComponent<Player>() });
 			});
 		}
 
@@ -291,13 +283,11 @@ namespace Briralio.Tests
 			renderer.sprite = Sprite.Create(new Texture2D(32, 32), new Rect(0f, 0f, 32f, 32f), new Vector2(0.5f, 0f), 32f);
 			graphic.AddComponent<Animator>();
 			T actor = prefab.AddComponent<T>();
-			Set(actor, typeof(Prop), "health", 3);
-			Set(actor, typeof(Actor), "attackSet", ScriptableObject.CreateInstance<AttackSet>());
-			Set(prefab.AddComponent<Avatar>(), typeof(Avatar), "spriteRenderer", renderer);
+			Game.Set(actor, "health", 3);
+			Game.Set(actor, "attackSet", ScriptableObject.CreateInstance<AttackSet>());
+			Game.Set(prefab.AddComponent<Avatar>(), "spriteRenderer", renderer);
 			return prefab;
 		}
 
-		private static void Set(object target, Type type, string field, object value)
-			=> type.GetField(field, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).SetValue(target, value);
 	}
 }

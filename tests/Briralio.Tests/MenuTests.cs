@@ -113,26 +113,26 @@ namespace Briralio.Tests
 			var tally = GameObject.CreateAsset("Record Tally");
 			var row = tally.AddComponent<UIRecordTally>();
 			foreach (string image in new[] { "icon", "background", "progressBar", "progressBarBG" })
-				SetField(row, image, Child(tally, image).AddComponent<Image>());
+				Game.Set(row, image, Child(tally, image).AddComponent<Image>());
 			foreach (string text in new[] { "labelText", "descriptionText", "amountText" })
-				SetField(row, text, Child(tally, text).AddComponent<Text>());
+				Game.Set(row, text, Child(tally, text).AddComponent<Text>());
 
 			var pages = GameObject.CreateAsset("Page Display");
 			var display = pages.AddComponent<HUDPageDisplay>();
-			SetField(display, "pageText", pages.AddComponent<Text>());
+			Game.Set(display, "pageText", pages.AddComponent<Text>());
 
 			var root = new GameObject("Records");
 			root.SetActive(false);
 			var board = root.AddComponent<UIRecords>();
-			SetField(board, "titleText", Child(root, "Title").AddComponent<Text>());
-			SetField(board, "recordTallyParent", Child(root, "Rows").transform);
-			SetField(board, "recordTallyPrefab", row);
+			Game.Set(board, "titleText", Child(root, "Title").AddComponent<Text>());
+			Game.Set(board, "recordTallyParent", Child(root, "Rows").transform);
+			Game.Set(board, "recordTallyPrefab", row);
 			pageParent = Child(root, "Pages").transform;
-			SetField(board, "pageDisplayParent", pageParent);
-			SetField(board, "pageDisplayPrefab", display);
-			SetField(board, "leftArrowGO", Child(root, "Left"));
-			SetField(board, "rightArrowGO", Child(root, "Right"));
-			SetField(board, "spriteDatabase", Resources.Load<SpriteTypeDictionaryDatabase>("Sprites"));
+			Game.Set(board, "pageDisplayParent", pageParent);
+			Game.Set(board, "pageDisplayPrefab", display);
+			Game.Set(board, "leftArrowGO", Child(root, "Left"));
+			Game.Set(board, "rightArrowGO", Child(root, "Right"));
+			Game.Set(board, "spriteDatabase", Resources.Load<SpriteTypeDictionaryDatabase>("Sprites"));
 			root.SetActive(true);
 			return board;
 		}
@@ -172,7 +172,7 @@ namespace Briralio.Tests
 			var selectable = go.AddComponent<Selectable>();
 			var click = new UnityEngine.Events.UnityEvent();
 			click.AddListener(onClick);
-			SetField(selectable, "OnClick", click);
+			Game.Set(selectable, "OnClick", click);
 			return selectable;
 		}
 
@@ -213,7 +213,7 @@ namespace Briralio.Tests
 					leftArrow = Child(slot, "Left").AddComponent<Text>(),
 					rightArrow = Child(slot, "Right").AddComponent<Text>(),
 				};
-				SetField(setups[i], "playerDeviceText", Child(slot, "Device").AddComponent<Text>());
+				Game.Set(setups[i], "playerDeviceText", Child(slot, "Device").AddComponent<Text>());
 			}
 
 			var fighters = new Player[3];
@@ -225,11 +225,11 @@ namespace Briralio.Tests
 			}
 
 			var screen = root.AddComponent<UIPlayerSelect_MenuScene>();
-			SetField(screen, "modeText", Child(root, "Mode").AddComponent<Text>());
-			SetField(screen, "exitText", Child(root, "Exit").AddComponent<Text>());
-			SetField(screen, "countdownText", Child(root, "Countdown").AddComponent<Text>());
-			SetField(screen, "playerSetups", setups);
-			SetField(screen, "playerPrefabs", fighters);
+			Game.Set(screen, "modeText", Child(root, "Mode").AddComponent<Text>());
+			Game.Set(screen, "exitText", Child(root, "Exit").AddComponent<Text>());
+			Game.Set(screen, "countdownText", Child(root, "Countdown").AddComponent<Text>());
+			Game.Set(screen, "playerSetups", setups);
+			Game.Set(screen, "playerPrefabs", fighters);
 			root.SetActive(true);
 			return screen;
 		}
@@ -241,18 +241,5 @@ namespace Briralio.Tests
 			return go;
 		}
 
-		private static void SetField(object target, string name, object value)
-		{
-			for (var t = target.GetType(); t != null; t = t.BaseType)
-			{
-				FieldInfo f = t.GetField(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-				if (f != null)
-				{
-					f.SetValue(target, value);
-					return;
-				}
-			}
-			throw new System.MissingFieldException(target.GetType().Name, name);
-		}
 	}
 }

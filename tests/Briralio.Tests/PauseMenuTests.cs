@@ -17,10 +17,6 @@ namespace Briralio.Tests
 			return go;
 		}
 
-		private static void Set(UIPauseMenu menu, string field, object value)
-		{
-			typeof(UIPauseMenu).GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(menu, value);
-		}
 
 		private static UIPauseMenu BuildPauseMenu()
 		{
@@ -28,15 +24,15 @@ namespace Briralio.Tests
 			UIPauseMenu menu = root.AddComponent<UIPauseMenu>();
 			GameObject panel = Child(root, "Panel");
 			panel.SetActive(false);
-			Set(menu, "activateGO", panel);
-			Set(menu, "normalMenuGO", Child(panel, "Normal"));
-			Set(menu, "quitConfirmGO", Child(panel, "Quit"));
-			Set(menu, "helpGO", Child(panel, "Help"));
-			Set(menu, "settingsGO", Child(panel, "Settings"));
-			Set(menu, "continuesText", Child(panel, "Continues").AddComponent<Text>());
-			Set(menu, "stageText", Child(panel, "Stage").AddComponent<Text>());
-			Set(menu, "gameModeText", Child(panel, "Game Mode").AddComponent<Text>());
-			Set(menu, "playerTexts", new[] { Child(panel, "P1").AddComponent<Text>(), Child(panel, "P2").AddComponent<Text>() });
+			Game.Set(menu, "activateGO", panel);
+			Game.Set(menu, "normalMenuGO", Child(panel, "Normal"));
+			Game.Set(menu, "quitConfirmGO", Child(panel, "Quit"));
+			Game.Set(menu, "helpGO", Child(panel, "Help"));
+			Game.Set(menu, "settingsGO", Child(panel, "Settings"));
+			Game.Set(menu, "continuesText", Child(panel, "Continues").AddComponent<Text>());
+			Game.Set(menu, "stageText", Child(panel, "Stage").AddComponent<Text>());
+			Game.Set(menu, "gameModeText", Child(panel, "Game Mode").AddComponent<Text>());
+			Game.Set(menu, "playerTexts", new[] { Child(panel, "P1").AddComponent<Text>(), Child(panel, "P2").AddComponent<Text>() });
 			return menu;
 		}
 
