@@ -144,7 +144,6 @@ namespace Briralio.Tests
 			return game;
 		}
 
-
 		private static Player SpawnPlayer(Vector3 position)
 		{
 			Player player = Spawn<Player>("Player", position, "Player", 10, EntityType.Grey, prefab =>
@@ -166,22 +165,11 @@ namespace Briralio.Tests
 		private static T Spawn<T>(string name, Vector3 position, string tag, int health, EntityType type = EntityType.None,
 			Action<GameObject> extra = null) where T : Actor
 		{
-			GameObject prefab = GameObject.CreateAsset(name);
-			prefab.tag = tag;
+			T actor = Game.ActorPrefab<T>(name, tag, health);
+			GameObject prefab = actor.gameObject;
 			prefab.transform.position = position;
-			prefab.AddComponent<Rigidbody2D>();
-			prefab.AddComponent<BoxCollider2D>();
-			GameObject graphic = GameObject.CreateAsset("Graphic");
-			graphic.transform.SetParent(prefab.transform, false);
-			SpriteRenderer renderer = graphic.AddComponent<SpriteRenderer>();
-			renderer.sprite = Sprite.Create(new Texture2D(32, 32), new Rect(0f, 0f, 32f, 32f), new Vector2(0.5f, 0f), 32f);
-			graphic.AddComponent<Animator>();
-			T actor = prefab.AddComponent<T>();
 			if (actor is NPC) prefab.AddComponent<TargetSystem_Enemy>();
 			Game.Set(actor, "entityType", type);
-			Game.Set(actor, "health", health);
-			Game.Set(actor, "attackSet", ScriptableObject.CreateInstance<AttackSet>());
-			Game.Set(prefab.AddComponent<Avatar>(), "spriteRenderer", renderer);
 			extra?.Invoke(prefab);
 			return UnityEngine.Object.Instantiate(actor);
 		}

@@ -171,7 +171,7 @@ namespace Briralio.Tests
 			{
 				game.Run("scene ClassicStage1_1");
 				game.Step(120);
-				Grunt grunt = SpawnGrunt();
+				Grunt grunt = UnityEngine.Object.Instantiate(Game.ActorPrefab<Grunt>("Grunt", "Enemy", 10));
 				game.Step(3);
 
 				Assert.Contains($"{grunt.m_ID}: <i>{grunt.name}</i>", game.Run("print entities"));
@@ -183,25 +183,6 @@ namespace Briralio.Tests
 				game.Run("kill all");
 				Assert.False(grunt.IsAlive);
 			}
-		}
-
-		/// <summary>An enemy as a stage would hold it: a prefab with its graphic, then its live instance.</summary>
-		private static Grunt SpawnGrunt()
-		{
-			GameObject prefab = GameObject.CreateAsset("Grunt");
-			prefab.tag = "Enemy";
-			prefab.AddComponent<Rigidbody2D>();
-			prefab.AddComponent<BoxCollider2D>();
-			GameObject graphic = GameObject.CreateAsset("Graphic");
-			graphic.transform.SetParent(prefab.transform, false);
-			SpriteRenderer renderer = graphic.AddComponent<SpriteRenderer>();
-			renderer.sprite = Sprite.Create(new Texture2D(32, 32), new Rect(0f, 0f, 32f, 32f), new Vector2(0.5f, 0f), 32f);
-			graphic.AddComponent<Animator>();
-			Grunt grunt = prefab.AddComponent<Grunt>();
-			Game.Set(grunt, "health", 10);
-			Game.Set(grunt, "attackSet", ScriptableObject.CreateInstance<AttackSet>());
-			Game.Set(prefab.AddComponent<Avatar>(), "spriteRenderer", renderer);
-			return UnityEngine.Object.Instantiate(grunt);
 		}
 
 	}

@@ -20,7 +20,7 @@ namespace Briralio.Tests
 			{
 				var events = Record<BattleAreaBeginEvent, BattleAreaEndEvent, QueryGoEvent>();
 				Collider2D camera = SpawnCamera();
-				GameObject grunt = ActorPrefab<Grunt>("Grunt");
+				GameObject grunt = Game.ActorPrefab<Grunt>("Grunt", "Enemy", 3).gameObject;
 				BattleArea area = SpawnArea<BattleArea>(Wave(grunt, new Vector2(1f, 0f)), Wave(grunt, new Vector2(2f, 0f)));
 
 				Lifecycle.Send(area, "OnTriggerEnter2D", camera);
@@ -183,7 +183,6 @@ namespace Briralio.Tests
 			UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Scene Setup"));
 		}
 
-
 		private static T[] Live<T>() where T : UnityEngine.Object => UnityEngine.Object.FindObjectsOfType<T>();
 
 		/// <summary>The names of the events of these types, in the order they were dispatched.</summary>
@@ -250,7 +249,7 @@ namespace Briralio.Tests
 		{
 			Spawn<PlayerManager>("Player Manager", manager =>
 			{
-				GameObject grey = ActorPrefab<Player>("Grey"), cheeks = ActorPrefab<Player>("Cheeks");
+				GameObject grey = Game.ActorPrefab<Player>("Grey", "Enemy", 3).gameObject, cheeks = Game.ActorPrefab<Player>("Cheeks", "Enemy", 3).gameObject;
 				foreach (GameObject player in new[] { grey, cheeks })
 				{
 					player.tag = "Player";
@@ -268,25 +267,6 @@ namespace Briralio.Tests
 			T component = prefab.AddComponent<T>();
 			setup(component);
 			return UnityEngine.Object.Instantiate(component);
-		}
-
-		/// <summary>An actor prefab: body, collider, a child sprite with its animator, an avatar and an attack set.</summary>
-		private static GameObject ActorPrefab<T>(string name) where T : Actor
-		{
-			GameObject prefab = GameObject.CreateAsset(name);
-			prefab.tag = "Enemy";
-			prefab.AddComponent<Rigidbody2D>();
-			prefab.AddComponent<BoxCollider2D>();
-			GameObject graphic = GameObject.CreateAsset("Graphic");
-			graphic.transform.SetParent(prefab.transform, false);
-			SpriteRenderer renderer = graphic.AddComponent<SpriteRenderer>();
-			renderer.sprite = Sprite.Create(new Texture2D(32, 32), new Rect(0f, 0f, 32f, 32f), new Vector2(0.5f, 0f), 32f);
-			graphic.AddComponent<Animator>();
-			T actor = prefab.AddComponent<T>();
-			Game.Set(actor, "health", 3);
-			Game.Set(actor, "attackSet", ScriptableObject.CreateInstance<AttackSet>());
-			Game.Set(prefab.AddComponent<Avatar>(), "spriteRenderer", renderer);
-			return prefab;
 		}
 
 	}

@@ -17,7 +17,6 @@ namespace Briralio.Tests
 			return go;
 		}
 
-
 		private static UIPauseMenu BuildPauseMenu()
 		{
 			var root = new GameObject("Pause Menu");
