@@ -211,8 +211,7 @@ namespace Briralio
 
         public static void ToggleConsole()
         {
-            // Only flips enabled; Enable and Disable do the opening and closing. Needs an existing
-            // instance.
+            // Only flips enabled; Enable and Disable do the opening and closing.
             Singleton<Console>.instance.enabled = !Singleton<Console>.instance.enabled;
         }
 

@@ -74,7 +74,7 @@ namespace Briralio
 		}
 
 		/// <summary>
-		/// Static entry point; instance must already exist, or this throws.
+		/// Static entry point; the instance is created on first use if absent.
 		/// </summary>
 		public static void m_Update(float deltaTime)
 		{
