@@ -6,37 +6,37 @@ using System.Collections.Generic;
 /// </summary>
 public class FSM<T>
 {
-	private readonly Stack<FSMState<T>> states = new Stack<FSMState<T>>();
+    private readonly Stack<FSMState<T>> states = new Stack<FSMState<T>>();
 
-	public int StateCount { get { return states.Count; } }
+    public int StateCount { get { return states.Count; } }
 
-	/// <summary>
-	/// Returns null when the stack is empty.
-	/// </summary>
-	public FSMState<T> Peek()
-	{
-		return states.Count > 0 ? states.Peek() : null;
-	}
+    /// <summary>
+    /// Returns null when the stack is empty.
+    /// </summary>
+    public FSMState<T> Peek()
+    {
+        return states.Count > 0 ? states.Peek() : null;
+    }
 
-	public void PushState(FSMState<T> state)
-	{
-		states.Push(state);
-		state.Enter();
-	}
+    public void PushState(FSMState<T> state)
+    {
+        states.Push(state);
+        state.Enter();
+    }
 
-	/// <summary>
-	/// Pops up to count states, top first; popping an empty stack does nothing.
-	/// </summary>
-	public void PopState(int count = 1)
-	{
-		for (; count > 0 && states.Count > 0; count--)
-		{
-			states.Pop().Exit();
-		}
-	}
+    /// <summary>
+    /// Pops up to count states, top first; popping an empty stack does nothing.
+    /// </summary>
+    public void PopState(int count = 1)
+    {
+        for (; count > 0 && states.Count > 0; count--)
+        {
+            states.Pop().Exit();
+        }
+    }
 
-	public void m_Update(T arg0)
-	{
-		if (states.Count > 0) { states.Peek().m_Update(arg0); }
-	}
+    public void m_Update(T arg0)
+    {
+        if (states.Count > 0) { states.Peek().m_Update(arg0); }
+    }
 }

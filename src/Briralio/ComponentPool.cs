@@ -36,7 +36,7 @@ namespace Briralio
             }
         }
 
-        protected virtual void Awake()
+        private void Awake()
         {
             for (int i = 0; i < poolSize; ++i)
             {

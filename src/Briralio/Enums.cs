@@ -821,15 +821,10 @@ namespace Briralio
     }
 
     /// <summary>
-    /// On/off settings: the flags of the settings file.
+    /// On/off settings of the SettingsProvider; the code names none yet.
     /// </summary>
     public enum ToggleSettingType
     {
-        FriendlyFire,
-        Popups,
-        AchievementPerks,
-        ArcadeInput,
-        EnforceAspectRatio
     }
 
     /// <summary>

@@ -13,7 +13,8 @@ namespace Briralio
     {
         [SerializeField] private Graphic fadeGraphic = null;
         [SerializeField] private AudioListener audioListener = null;
-        [SerializeField] private float fadeDuration = 0.25f;
+
+        private const float FADE_DURATION = 0.25f;
 
         private void Awake()
         {
@@ -49,7 +50,7 @@ namespace Briralio
             while (alpha != targetAlpha)
             {
                 // Starts from the current alpha, so a fade cut short resumes where it stopped.
-                alpha = Mathf.MoveTowards(alpha, targetAlpha, Time.unscaledDeltaTime / fadeDuration);
+                alpha = Mathf.MoveTowards(alpha, targetAlpha, Time.unscaledDeltaTime / FADE_DURATION);
                 SetAlpha(alpha);
                 yield return null;
             }

@@ -58,6 +58,8 @@ namespace Briralio
             FSM.AddState(ActionType.Creep, new State_UndergroundPursue());
             FSM.AddState(ActionType.ThrowPickup, new State_ThrowPickup(thrownPickupPrefab));
             FSM.AddState(ActionType.BurrowIn, new State_BurrowIn());
+
+            FSM.SetGlobalState(new GlobalState_Mole());
         }
 
         protected override void SubscribeLifetimeEvents(bool shouldSubscribe)

@@ -12,7 +12,7 @@ namespace Briralio
 		/// <summary>
 		/// Volume steps run from 0 to VOL_LEVELS; SetVolume01 rounds up, so 0.35 is level 4.
 		/// </summary>
-		protected const int VOL_LEVELS = 10;
+		private const int VOL_LEVELS = 10;
 
 		/// <summary>
 		/// How far a sound at the screen edge pans, from 0 (always centred) to 1 (fully to one side).
@@ -25,7 +25,7 @@ namespace Briralio
 		public static event Action OnVolumeChange;
 
 		protected float globalVolume = 1f;
-		protected int volumeLevel = VOL_LEVELS;
+		private int volumeLevel = VOL_LEVELS;
 
 		public SFXProvider() : base() { }
 

@@ -11,8 +11,9 @@ namespace Briralio
     public class UIDamagePopupAnim : MonoBehaviour
     {
         [SerializeField] private Text text = null;
-        [SerializeField] private float duration = 0.75f;
-        [SerializeField] private float riseDistance = 0.75f;
+
+        private const float DURATION = 0.75f;
+        private const float RISE_DISTANCE = 0.75f;
 
         public void SetText(string value, Color c)
         {
@@ -46,10 +47,10 @@ namespace Briralio
             Color c = text.color;
             float startAlpha = c.a;
             // Scaled time, so popups freeze while the game is paused.
-            for (float t = 0f; t < duration; t += Time.deltaTime)
+            for (float t = 0f; t < DURATION; t += Time.deltaTime)
             {
-                float t01 = t / duration;
-                transform.position = startPosition + Vector3.up * (riseDistance * t01);
+                float t01 = t / DURATION;
+                transform.position = startPosition + Vector3.up * (RISE_DISTANCE * t01);
                 c.a = startAlpha * (1f - t01 * t01);
                 text.color = c;
                 yield return null;

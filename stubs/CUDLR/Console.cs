@@ -15,12 +15,10 @@ namespace CUDLR
 		{
 			Command = command;
 			Help = help;
-			IsCheat = isCheat;
 		}
 
 		public string Command { get; }
 		public string Help { get; }
-		public bool IsCheat { get; }
 	}
 
 	public delegate void ConsoleChangeHandler(string line);

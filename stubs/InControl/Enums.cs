@@ -28,7 +28,7 @@ namespace InControl
 		Button0, Button1, Button2, Button3, Button4, Button5, Button6, Button7,
 	}
 
-	public enum InputDeviceClass { Unknown, Controller }
+	public enum InputDeviceClass { Unknown }
 
 	public enum InputDeviceStyle { Unknown }
 

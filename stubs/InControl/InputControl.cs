@@ -28,7 +28,6 @@ namespace InControl
 		public float Value { get { Update(); return value; } }
 		public bool IsPressed { get { Update(); return thisState; } }
 		public bool WasPressed { get { Update(); return thisState && !lastState; } }
-		public bool WasReleased { get { Update(); return !thisState && lastState; } }
 		public bool WasRepeated { get { Update(); return repeated; } }
 
 		/// <summary>The frame on which the value last changed.</summary>

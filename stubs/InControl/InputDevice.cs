@@ -64,16 +64,14 @@ namespace InControl
 		/// <summary>Any control but the stick directions was pressed this frame.</summary>
 		public bool AnyButtonWasPressed => controls.Any(c => !IsStick(c.Target) && c.WasPressed);
 
-		/// <summary>The last motor speeds asked for (left, right).</summary>
+		/// <summary>The last left motor speed asked for.</summary>
 		internal float LeftMotor { get; private set; }
-		internal float RightMotor { get; private set; }
 
 		public void Vibrate(float intensity) => Vibrate(intensity, intensity);
 
 		public void Vibrate(float leftMotor, float rightMotor)
 		{
 			LeftMotor = leftMotor;
-			RightMotor = rightMotor;
 		}
 
 		/// <summary>The value a binding to <paramref name="type"/> reads: the stick directions after the stick's dead zones.</summary>

@@ -8,7 +8,7 @@ namespace UnityEngine
 	{
 	}
 
-	/// <summary>Keeps its parameters by name hash, and the name of the last state asked for.</summary>
+	/// <summary>Keeps its parameters by name hash; no state plays.</summary>
 	public class Animator : Behaviour
 	{
 		[SerializeField] RuntimeAnimatorController m_Controller;
@@ -17,12 +17,6 @@ namespace UnityEngine
 		public RuntimeAnimatorController runtimeAnimatorController { get => m_Controller; set => m_Controller = value; }
 
 		Dictionary<int, object> Parameters => m_Parameters ??= new Dictionary<int, object>();
-
-		/// <summary>The state last passed to CrossFade.</summary>
-		internal string currentState { get; private set; }
-
-		/// <summary>A parameter's value (bool, float or int; a set trigger reads true), or null when never set.</summary>
-		internal object GetParameter(string name) => Parameters.TryGetValue(StringToHash(name), out object value) ? value : null;
 
 		/// <summary>A stable hash of the name (FNV-1a over its UTF-16 units).</summary>
 		public static int StringToHash(string name)
@@ -57,6 +51,6 @@ namespace UnityEngine
 			Parameters[id] = dampTime > 0f ? current + (value - current) * Mathf.Clamp01(deltaTime / dampTime) : value;
 		}
 
-		public void CrossFade(string stateName, float normalizedTransitionDuration) => currentState = stateName;
+		public void CrossFade(string stateName, float normalizedTransitionDuration) { }
 	}
 }

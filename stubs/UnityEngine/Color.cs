@@ -48,7 +48,6 @@ namespace UnityEngine
 		public static bool operator !=(Color a, Color b) => !(a == b);
 
 		public static implicit operator Vector4(Color c) => new Vector4(c.r, c.g, c.b, c.a);
-		public static implicit operator Color(Vector4 v) => new Color(v.x, v.y, v.z, v.w);
 
 		public bool Equals(Color other) => r == other.r && g == other.g && b == other.b && a == other.a;
 		public override bool Equals(object obj) => obj is Color c && Equals(c);

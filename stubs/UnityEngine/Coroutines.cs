@@ -1,6 +1,5 @@
 // Stand-in for UnityEngine (the engine, absent here): what a coroutine may yield (the waits, a Coroutine, an
 // AsyncOperation, a CustomYieldInstruction); Lifecycle resumes coroutines according to them.
-using System;
 using System.Collections;
 
 namespace UnityEngine
@@ -71,27 +70,9 @@ namespace UnityEngine
 	public class AsyncOperation : YieldInstruction
 	{
 		internal bool m_Done;
-		internal float m_Progress;
-		Action<AsyncOperation> m_Completed;
 
 		public bool isDone => m_Done;
-		public float progress => m_Done ? 1f : m_Progress;
-		public bool allowSceneActivation { get; set; } = true;
 
-		/// <summary>Raised when done; a handler added afterwards is called at once.</summary>
-		public event Action<AsyncOperation> completed
-		{
-			add { if (m_Done) value?.Invoke(this); else m_Completed += value; }
-			remove { m_Completed -= value; }
-		}
-
-		internal void Complete()
-		{
-			m_Done = true;
-			Action<AsyncOperation> handlers = m_Completed;
-			m_Completed = null;
-			try { handlers?.Invoke(this); }
-			catch (Exception e) { Debug.LogException(e); }
-		}
+		internal void Complete() => m_Done = true;
 	}
 }

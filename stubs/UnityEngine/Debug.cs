@@ -7,7 +7,6 @@ namespace UnityEngine
 	public enum LogType
 	{
 		Error,
-		Assert,
 		Warning,
 		Log,
 		Exception,
@@ -118,12 +117,10 @@ namespace UnityEngine
 		public static bool isDebugBuild => false;
 
 		public static void Log(object message) => s_Logger.Log(message);
-		public static void Log(object message, Object context) => s_Logger.Log(LogType.Log, message, context);
 		public static void LogWarning(object message) => s_Logger.Log(LogType.Warning, message);
 		public static void LogError(object message) => s_Logger.Log(LogType.Error, message);
 		public static void LogError(object message, Object context) => s_Logger.Log(LogType.Error, message, context);
 		public static void LogException(Exception exception) => s_Logger.LogException(exception, null);
-		public static void LogException(Exception exception, Object context) => s_Logger.LogException(exception, context);
 
 		/// <summary>Scene-view lines are not drawn here.</summary>
 		public static void DrawLine(Vector3 start, Vector3 end, Color color) { }

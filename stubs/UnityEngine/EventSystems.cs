@@ -1,7 +1,7 @@
 // Stand-in for UnityEngine.EventSystems (the engine's UI events, absent here): EventSystem, PointerEventData and the pointer handler interfaces.
 namespace UnityEngine.EventSystems
 {
-	/// <summary>The enabled event system; keeps the selected object. No pointer is simulated.</summary>
+	/// <summary>The enabled event system. No pointer is simulated.</summary>
 	public class EventSystem : MonoBehaviour
 	{
 		static EventSystem s_Current;
@@ -12,9 +12,8 @@ namespace UnityEngine.EventSystems
 			set => s_Current = value;
 		}
 
-		internal GameObject currentSelectedGameObject { get; private set; }
-
-		public void SetSelectedGameObject(GameObject selected) => currentSelectedGameObject = selected;
+		/// <summary>No pointer or navigation reads the selection here, so it is not kept.</summary>
+		public void SetSelectedGameObject(GameObject selected) { }
 
 		void OnEnable()
 		{

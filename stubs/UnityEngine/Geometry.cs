@@ -18,15 +18,8 @@ namespace UnityEngine
 		public float y { get => m_YMin; set => m_YMin = value; }
 		public float width { get => m_Width; set => m_Width = value; }
 		public float height { get => m_Height; set => m_Height = value; }
-		public float xMin => m_XMin;
-		public float yMin => m_YMin;
-		public float xMax => m_XMin + m_Width;
-		public float yMax => m_YMin + m_Height;
-		public Vector2 position => new Vector2(m_XMin, m_YMin);
 		public Vector2 size => new Vector2(m_Width, m_Height);
 		public Vector2 center => new Vector2(m_XMin + m_Width / 2f, m_YMin + m_Height / 2f);
-
-		public bool Contains(Vector2 point) => point.x >= xMin && point.x < xMax && point.y >= yMin && point.y < yMax;
 
 		public override string ToString() => string.Format(CultureInfo.InvariantCulture, "(x:{0:F2}, y:{1:F2}, width:{2:F2}, height:{3:F2})", x, y, width, height);
 	}
@@ -51,12 +44,6 @@ namespace UnityEngine
 			return aMin.x <= bMax.x && aMax.x >= bMin.x && aMin.y <= bMax.y && aMax.y >= bMin.y && aMin.z <= bMax.z && aMax.z >= bMin.z;
 		}
 
-		public bool Contains(Vector3 point)
-		{
-			Vector3 lo = min, hi = max;
-			return point.x >= lo.x && point.x <= hi.x && point.y >= lo.y && point.y <= hi.y && point.z >= lo.z && point.z <= hi.z;
-		}
-
 		/// <summary>The point of the box nearest to point (point itself when inside).</summary>
 		public Vector3 ClosestPoint(Vector3 point)
 		{
@@ -78,16 +65,12 @@ namespace UnityEngine
 
 		[SerializeField] int m_Mask;
 
-		public int value { get => m_Mask; set => m_Mask = value; }
-
 		/// <summary>The layer's index, or -1 for a name that is not in the table.</summary>
 		public static int NameToLayer(string layerName)
 		{
 			if (layerName == null) return -1;
 			return Array.IndexOf(s_Layers, layerName);
 		}
-
-		internal static string LayerToName(int layer) => layer >= 0 && layer < s_Layers.Length ? s_Layers[layer] ?? "" : "";
 
 		/// <summary>A bit mask with one bit for each known layer name.</summary>
 		public static int GetMask(params string[] layerNames)
@@ -110,8 +93,6 @@ namespace UnityEngine
 	{
 		public float time;
 		public float value;
-
-		public Keyframe(float time, float value) { this.time = time; this.value = value; }
 	}
 
 	/// <summary>A curve through keys, evaluated by straight lines between them.</summary>
@@ -121,18 +102,9 @@ namespace UnityEngine
 		[SerializeField] Keyframe[] m_Keys;
 
 		public AnimationCurve() { m_Keys = new Keyframe[0]; }
-		public AnimationCurve(params Keyframe[] keys) { this.keys = keys; }
 
 		/// <summary>A copy of the keys, sorted by time.</summary>
-		public Keyframe[] keys
-		{
-			get { return Sorted(); }
-			set
-			{
-				m_Keys = value == null ? new Keyframe[0] : (Keyframe[])value.Clone();
-				Array.Sort(m_Keys, (a, b) => a.time.CompareTo(b.time));
-			}
-		}
+		public Keyframe[] keys => Sorted();
 
 		Keyframe[] Sorted()
 		{

@@ -4,16 +4,14 @@ using System.Collections.Generic;
 namespace UnityEngine
 {
 	/// <summary>
-	/// Keys and mouse buttons held now, with the edges of the current frame. The host sets the
+	/// Keys and mouse buttons held now, with the presses of the current frame. The host sets the
 	/// state with SetKey/SetMouseButton; EngineLoop.Step calls EndFrame after each frame, so a key
-	/// reads "down" in the first frame it is held and "up" in the frame it is released.
+	/// reads "down" in the first frame it is held.
 	/// </summary>
 	public static class Input
 	{
 		static readonly HashSet<KeyCode> s_Held = new HashSet<KeyCode>();
 		static readonly HashSet<KeyCode> s_Down = new HashSet<KeyCode>();
-		static readonly HashSet<KeyCode> s_Up = new HashSet<KeyCode>();
-		static readonly Dictionary<string, float> s_Axes = new Dictionary<string, float>();
 		static bool s_Reset;
 
 		internal static void SetKey(KeyCode key, bool down)
@@ -22,28 +20,23 @@ namespace UnityEngine
 			{
 				if (s_Held.Add(key)) s_Down.Add(key);
 			}
-			else if (s_Held.Remove(key))
+			else
 			{
-				s_Up.Add(key);
+				s_Held.Remove(key);
 			}
 		}
 
 		internal static void SetMouseButton(int button, bool down) => SetKey(KeyCode.Mouse0 + button, down);
 
-		/// <summary>Sets an axis (e.g. "Mouse X") until set again.</summary>
-		internal static void SetAxis(string axisName, float value) => s_Axes[axisName] = value;
-
-		/// <summary>Turns this frame's presses into held keys and forgets this frame's releases.</summary>
+		/// <summary>Turns this frame's presses into held keys.</summary>
 		internal static void EndFrame()
 		{
 			s_Down.Clear();
-			s_Up.Clear();
 			s_Reset = false;
 		}
 
 		public static bool GetKey(KeyCode key) => !s_Reset && s_Held.Contains(key);
 		public static bool GetKeyDown(KeyCode key) => !s_Reset && s_Down.Contains(key);
-		public static bool GetKeyUp(KeyCode key) => !s_Reset && s_Up.Contains(key);
 
 		public static bool GetMouseButton(int button) => GetKey(KeyCode.Mouse0 + button);
 		public static bool GetMouseButtonDown(int button) => GetKeyDown(KeyCode.Mouse0 + button);
@@ -51,15 +44,15 @@ namespace UnityEngine
 		public static bool anyKey => !s_Reset && s_Held.Count > 0;
 		public static bool anyKeyDown => !s_Reset && s_Down.Count > 0;
 
-		public static float GetAxis(string axisName) => !s_Reset && s_Axes.TryGetValue(axisName, out float value) ? value : 0f;
+		/// <summary>No axis is simulated: every axis reads 0.</summary>
+		public static float GetAxis(string axisName) => 0f;
 
-		public static Vector2 mouseScrollDelta { get; internal set; }
+		public static Vector2 mouseScrollDelta => Vector2.zero;
 
-		/// <summary>Keys, buttons and axes read as released for the rest of this frame.</summary>
+		/// <summary>Keys and buttons read as released for the rest of this frame.</summary>
 		public static void ResetInputAxes()
 		{
 			s_Reset = true;
-			s_Axes.Clear();
 		}
 	}
 

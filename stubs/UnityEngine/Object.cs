@@ -26,7 +26,6 @@ namespace UnityEngine
 			}
 		}
 
-		public int GetInstanceID() => m_InstanceID;
 		public override int GetHashCode() => m_InstanceID;
 		public override bool Equals(object other) => other is Object o ? this == o : other is null && IsNull(this);
 		public override string ToString() => m_Destroyed ? "null" : name + " (" + GetType().FullName + ")";

@@ -16,57 +16,27 @@ namespace UnityEngine
 		TwoConstants,
 	}
 
-	/// <summary>
-	/// Keeps whether it plays and how many particles it has emitted since it was last cleared.
-	/// Play and Stop with withChildren reach the systems on child objects too.
-	/// </summary>
+	/// <summary>Keeps its main settings; no particle is simulated, so Play, Stop and Emit change nothing.</summary>
 	public class ParticleSystem : Component
 	{
 		[SerializeField] bool loop = true;
 		[SerializeField] bool playOnAwake = true;
-		[SerializeField] float duration = 5f;
 		[SerializeField] MinMaxCurve startSpeed = 5f;
-		bool m_Playing;
-
-		public bool isPlaying => m_Playing;
-
-		/// <summary>Particles emitted since the last clear.</summary>
-		internal int particleCount { get; private set; }
-
-		/// <summary>The emission position of the last Emit with parameters.</summary>
-		internal Vector3 lastEmitPosition { get; private set; }
-
 		public MainModule main => new MainModule(this);
 
 		public void Play() => Play(true);
 
-		public void Play(bool withChildren)
-		{
-			foreach (ParticleSystem ps in Systems(withChildren)) ps.m_Playing = true;
-		}
+		public void Play(bool withChildren) { }
 
 		public void Stop() => Stop(true);
 
 		public void Stop(bool withChildren) => Stop(withChildren, ParticleSystemStopBehavior.StopEmitting);
 
-		public void Stop(bool withChildren, ParticleSystemStopBehavior stopBehavior)
-		{
-			foreach (ParticleSystem ps in Systems(withChildren))
-			{
-				ps.m_Playing = false;
-				if (stopBehavior == ParticleSystemStopBehavior.StopEmittingAndClear) ps.particleCount = 0;
-			}
-		}
+		public void Stop(bool withChildren, ParticleSystemStopBehavior stopBehavior) { }
 
-		public void Emit(int count) => particleCount += Math.Max(0, count);
+		public void Emit(int count) { }
 
-		public void Emit(EmitParams emitParams, int count)
-		{
-			lastEmitPosition = emitParams.position;
-			Emit(count);
-		}
-
-		ParticleSystem[] Systems(bool withChildren) => withChildren ? GetComponentsInChildren<ParticleSystem>() : new[] { this };
+		public void Emit(EmitParams emitParams, int count) { }
 
 		/// <summary>The main settings; a copy that writes through to its system.</summary>
 		public struct MainModule
@@ -77,7 +47,6 @@ namespace UnityEngine
 
 			public bool loop { get => m_System.loop; set => m_System.loop = value; }
 			public bool playOnAwake { get => m_System.playOnAwake; set => m_System.playOnAwake = value; }
-			public float duration => m_System.duration;
 			public MinMaxCurve startSpeed { get => m_System.startSpeed; set => m_System.startSpeed = value; }
 		}
 
@@ -92,7 +61,6 @@ namespace UnityEngine
 		{
 			public ParticleSystemCurveMode mode;
 			public float constant;
-			public float constantMin;
 			public float constantMax;
 			public AnimationCurve curve;
 			public float curveMultiplier;

@@ -60,11 +60,8 @@ namespace UnityEngine
 		public Collider2D collider { get; internal set; }
 		public Vector2 point { get; internal set; }
 		public Vector2 normal { get; internal set; }
-		public float distance { get; internal set; }
 
 		public Transform transform { get { return collider != null ? collider.transform : null; } }
-
-		public static implicit operator bool(RaycastHit2D hit) { return hit.collider != null; }
 	}
 
 	/// <summary>Queries of the 2D physics world. No world is simulated, so they hit nothing.</summary>

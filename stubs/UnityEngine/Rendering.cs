@@ -230,14 +230,11 @@ namespace UnityEngine
 
 		public void SetVector(string name, Vector4 value) { m_Vectors[name] = value; }
 
-		public Vector4 GetVector(string name) { return m_Vectors.TryGetValue(name, out Vector4 v) ? v : new Vector4(0f, 0f, 0f, 0f); }
 	}
 
 	public class Shader : Object
 	{
 		static readonly Dictionary<string, Shader> s_Shaders = new Dictionary<string, Shader>();
-		static readonly Dictionary<string, Vector4> s_GlobalVectors = new Dictionary<string, Vector4>();
-		static readonly Dictionary<string, float> s_GlobalFloats = new Dictionary<string, float>();
 
 		Shader() { }
 
@@ -249,10 +246,9 @@ namespace UnityEngine
 			return shader;
 		}
 
-		public static void SetGlobalVector(string name, Vector4 value) { s_GlobalVectors[name] = value; }
-		public static void SetGlobalFloat(string name, float value) { s_GlobalFloats[name] = value; }
-		public static Vector4 GetGlobalVector(string name) { return s_GlobalVectors.TryGetValue(name, out Vector4 v) ? v : new Vector4(0f, 0f, 0f, 0f); }
-		public static float GetGlobalFloat(string name) { return s_GlobalFloats.TryGetValue(name, out float v) ? v : 0f; }
+		/// <summary>Shader globals are not read here: nothing renders.</summary>
+		public static void SetGlobalVector(string name, Vector4 value) { }
+		public static void SetGlobalFloat(string name, float value) { }
 	}
 
 	/// <summary>
@@ -275,7 +271,6 @@ namespace UnityEngine
 		public bool allowMSAA { get; set; } = true;
 		public RenderTexture targetTexture { get; set; }
 		public float nearClipPlane { get; set; } = 0.3f;
-		public float farClipPlane { get; set; } = 1000f;
 
 		/// <summary>The first enabled camera on an active GameObject tagged "MainCamera".</summary>
 		public static Camera main
@@ -376,7 +371,6 @@ namespace UnityEngine
 			catch (Exception e) when (e is IOException || e is UnauthorizedAccessException || e is ArgumentException) { error = e.Message; }
 		}
 
-		public bool isDone { get { return true; } }
 		public string error { get; }
 
 		/// <summary>A texture the size of the downloaded image (an 8x8 placeholder when it is not a PNG).</summary>

@@ -17,8 +17,6 @@ namespace UnityEngine.SceneManagement
 		public string name => Data?.Name;
 		public int buildIndex => Data?.BuildIndex ?? -1;
 		public string path => Data is null ? "" : "Assets/Scenes/" + Data.Name + ".unity";
-		public bool isLoaded => Data is not null;
-		public bool IsValid() => Data is not null;
 	}
 
 	public static class SceneManager
@@ -51,7 +49,6 @@ namespace UnityEngine.SceneManagement
 		static SceneManager() { Reset(); }
 
 		public static event Action<Scene, LoadSceneMode> sceneLoaded;
-		public static int sceneCount => s_Loaded.Count;
 		internal static int ActiveHandle => s_Active.Handle;
 
 		public static Scene GetActiveScene() => new Scene(s_Active.Handle);
@@ -86,8 +83,6 @@ namespace UnityEngine.SceneManagement
 			=> Queue(new SceneOperation { Load = new SceneData { Name = sceneName, BuildIndex = s_BuildScenes.IndexOf(sceneName) }, Mode = mode });
 
 		public static AsyncOperation UnloadSceneAsync(string sceneName) => Unload(s_Loaded.Find(d => d.Name == sceneName));
-		public static AsyncOperation UnloadSceneAsync(int sceneBuildIndex) => Unload(s_Loaded.Find(d => d.BuildIndex == sceneBuildIndex));
-		public static AsyncOperation UnloadSceneAsync(Scene scene) => Unload(Find(scene.handle));
 
 		static AsyncOperation Unload(SceneData d)
 		{
@@ -114,11 +109,6 @@ namespace UnityEngine.SceneManagement
 			foreach (SceneOperation op in s_Pending.ToArray())
 			{
 				if (op.Frame >= Time.frameCount) continue;
-				if (op.Load is not null && !op.allowSceneActivation)
-				{
-					op.m_Progress = 0.9f;
-					continue;
-				}
 				s_Pending.Remove(op);
 				if (op.Load is not null) LoadNow(op.Load, op.Mode);
 				else if (s_Loaded.Count > 1) UnloadNow(op.Unload);

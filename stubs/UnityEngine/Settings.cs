@@ -33,19 +33,14 @@ namespace UnityEngine
 	public enum CursorMode
 	{
 		Auto,
-		ForceSoftware,
 	}
 
 	public static class Cursor
 	{
 		public static CursorLockMode lockState { get; set; }
 		public static bool visible { get; set; } = true;
-		internal static Texture2D texture { get; private set; }
-
-		public static void SetCursor(Texture2D texture, Vector2 hotspot, CursorMode cursorMode)
-		{
-			Cursor.texture = texture;
-		}
+		/// <summary>No cursor is drawn here.</summary>
+		public static void SetCursor(Texture2D texture, Vector2 hotspot, CursorMode cursorMode) { }
 	}
 
 	public static class QualitySettings
@@ -61,7 +56,6 @@ namespace UnityEngine
 	public enum Space
 	{
 		World,
-		Self,
 	}
 
 	public enum TextAnchor

@@ -16,19 +16,7 @@ namespace UnityEngine
 
 		#region Hierarchy
 		public Transform parent { get => m_Parent; set => SetParent(value, true); }
-		public int childCount => m_Children.Count;
 		public Transform GetChild(int index) => m_Children[index];
-		public int GetSiblingIndex() => m_Parent is null ? 0 : m_Parent.m_Children.IndexOf(this);
-
-		public Transform root
-		{
-			get
-			{
-				Transform t = this;
-				while (t.m_Parent is not null) t = t.m_Parent;
-				return t;
-			}
-		}
 
 		/// <summary>True when this is <paramref name="parent"/> or lies under it.</summary>
 		public bool IsChildOf(Transform parent)
@@ -93,22 +81,13 @@ namespace UnityEngine
 			m_Parent.m_Children.Add(this);
 		}
 
-		public void SetAsFirstSibling()
-		{
-			if (m_Parent is null) return;
-			m_Parent.m_Children.Remove(this);
-			m_Parent.m_Children.Insert(0, this);
-		}
 		#endregion
 
 		#region Position and scale
 		public Vector3 localPosition { get => m_LocalPosition; set => m_LocalPosition = value; }
 		public Vector3 localScale { get => m_LocalScale; set => m_LocalScale = value; }
 		public Vector3 localEulerAngles { get => m_LocalEulerAngles; set => m_LocalEulerAngles = value; }
-		public Quaternion rotation => Quaternion.identity;
 		public Vector3 forward => Vector3.forward;
-		public Vector3 right => Vector3.right;
-		public Vector3 up => Vector3.up;
 
 		public Vector3 lossyScale => m_Parent is null ? m_LocalScale : Mul(m_Parent.lossyScale, m_LocalScale);
 
@@ -152,12 +131,6 @@ namespace UnityEngine
 		public Vector2 anchorMax { get; set; } = new Vector2(0.5f, 0.5f);
 		public Vector2 pivot { get; set; } = new Vector2(0.5f, 0.5f);
 		public Vector2 sizeDelta { get; set; } = new Vector2(100f, 100f);
-
-		public Vector2 anchoredPosition
-		{
-			get => new Vector2(m_LocalPosition.x, m_LocalPosition.y);
-			set => m_LocalPosition = new Vector3(value.x, value.y, m_LocalPosition.z);
-		}
 
 		/// <summary>The rectangle in local space, around the pivot; stretched anchors add a share of the parent's size.</summary>
 		public Rect rect

@@ -26,9 +26,13 @@ namespace Briralio.Tests
 				game.Step(2);
 				Assert.True(grunt.IsInState(ActionType.Idle));
 
+				game.Run("popups");
 				grunt.Hit(new DamageInfo(null, grunt, 1, DamageType.Standard));
 				Assert.Equal(2, grunt.Health);
 				Assert.True(grunt.IsInState(ActionType.Stunned));
+				game.Step();
+				// The hit shows its damage number.
+				Assert.Contains(UnityEngine.Object.FindObjectsOfType<UIDamagePopupAnim>(), popup => popup.GetComponent<UnityEngine.UI.Text>().text == "1");
 				game.Step(60);
 				Assert.True(grunt.IsInState(ActionType.Idle));
 
@@ -45,6 +49,46 @@ namespace Briralio.Tests
 				game.Step(2);
 				Assert.Equal(new Entity[] { grunt }, deaths);
 				Assert.False(grunt.IsAlive);
+				Assert.DoesNotContain("Exception", game.Output);
+			}
+		}
+
+		[Fact]
+		public void BossGlobalStateRollsItsSpinAtLowHealth()
+		{
+			using (var game = StartStage())
+			{
+				GreySquirrel boss = Spawn<GreySquirrel>("Grey Squirrel", new Vector3(2f, 0f, 0f), "Enemy", 4, extra: prefab =>
+				{
+					Game.Set(prefab.GetComponent<GreySquirrel>(), "fallingDebris", new Actor[0]);
+					Game.Set(prefab.GetComponent<GreySquirrel>(), "shockwaveTrails", new Actor[0]);
+				});
+				boss.EnterStage(EnterStageType.Appear);
+				Assert.True(game.StepUntil(() => boss.IsInState(ActionType.Idle)));
+				boss.DepleteHealth(3);
+
+				// Each time its slam timer runs out (about every 16 s) the global state rolls a registered move: at low
+				// health a spin (3 in 5) or a slam. Up to five minutes leaves no real chance of never spinning.
+				for (int i = 0; i < 6000 && !boss.IsInState(ActionType.Hammernado); i++) game.Step(1, 0.05f);
+				Assert.True(boss.IsInState(ActionType.Hammernado));
+				Assert.DoesNotContain("Exception", game.Output);
+			}
+		}
+
+		[Fact]
+		public void MoleGlobalStateThrowsAPickupOnItsTimer()
+		{
+			using (var game = StartStage())
+			{
+				Pickup fungi = Game.ActorPrefab<ConfusionPickup>("Confusion Fungi", "Untagged", 1);
+				Mole mole = Spawn<Mole>("Mole", new Vector3(2f, 0f, 0f), "Enemy", 3,
+					extra: prefab => Game.Set(prefab.GetComponent<Mole>(), "thrownPickupPrefab", fungi));
+				mole.EnterStage(EnterStageType.Appear);
+				Assert.True(game.StepUntil(() => mole.IsInState(ActionType.Idle)));
+
+				Assert.True(game.StepUntil(() => mole.IsInState(ActionType.ThrowPickup), 60 * 8));
+				Assert.True(game.StepUntil(() => !mole.IsInState(ActionType.ThrowPickup)));
+				Assert.Single(mole.pickupInstances);
 				Assert.DoesNotContain("Exception", game.Output);
 			}
 		}
@@ -137,6 +181,8 @@ namespace Briralio.Tests
 			var game = new Game();
 			game.Run("scene ClassicStage1_1");
 			Assert.True(game.StepUntil(() => GameManager.GameInstance.State == GameStateType.Game), game.Output);
+			// The stage holds its own boot object, which brings its managers.
+			UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Scene Setup"));
 			var camera = new GameObject("Main Camera") { tag = "MainCamera" };
 			camera.transform.position = new Vector3(0f, 0f, -10f);
 			camera.AddComponent<Camera>();

@@ -7,8 +7,8 @@ using Xunit;
 namespace Briralio.Tests
 {
 	/// <summary>
-	/// Menu screens that a scene would hold, built by hand inside a booted game: player select, the records board and
-	/// menu navigation.
+	/// Menu screens that a scene would hold, built by hand inside a booted game: player select, the records board,
+	/// menu navigation and the in-game join picker.
 	/// </summary>
 	public class MenuTests
 	{
@@ -174,6 +174,80 @@ namespace Briralio.Tests
 			click.AddListener(onClick);
 			Game.Set(selectable, "OnClick", click);
 			return selectable;
+		}
+
+		[Fact]
+		public void InGameJoinSpendsAContinueThePickerCancelsOrSpawnsAndALostPadIsReclaimedByAnyPress()
+		{
+			using (var game = new Game())
+			{
+				game.Run("scene ClassicStage1_1");
+				Assert.True(game.StepUntil(() => SceneManager.GetCurrentSceneID() == SceneID.ClassicStage1_1));
+				UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Scene Setup"));
+				Assert.True(game.StepUntil(() => GameManager.GameInstance.State == GameStateType.Game));
+				var added = new List<int>();
+				EventManager.AddGlobalListener<PlayerAddedEvent>(e => added.Add(e.m_ID));
+				var manager = GameObject.CreateAsset("Player Manager").AddComponent<PlayerManager>();
+				var fighters = new List<Player>();
+				foreach (string name in new[] { "Grey", "Cheeks", "Red" })
+				{
+					fighters.Add(Game.ActorPrefab<Player>(name, "Player", 3));
+					fighters[fighters.Count - 1].gameObject.AddComponent<InputHandler_InControl>();
+				}
+				Game.Set(manager, "playerPrefab", fighters.ToArray());
+				UnityEngine.Object.Instantiate(manager);
+				GameObject picker = BuildJoinPicker(0);
+				var pad = new InControl.InputDevice("pad");
+				InControl.InputManager.AttachDevice(pad);
+				// The join delay runs out.
+				game.Step(10);
+
+				// A press joins: a continue is spent and the picker opens; cancel refunds it.
+				Press(game, pad, InControl.InputControlType.Action1);
+				Assert.Equal((1, 5, true), (PlayerManager.LocalPlayerCount, PlayerManager.Continues, picker.activeSelf));
+				Press(game, pad, InControl.InputControlType.Action2);
+				Assert.Equal((0, 6, false), (PlayerManager.LocalPlayerCount, PlayerManager.Continues, picker.activeSelf));
+
+				// Joining again and confirming spawns the fighter and closes the picker.
+				game.Step(5);
+				Press(game, pad, InControl.InputControlType.Action1);
+				Press(game, pad, InControl.InputControlType.Action1);
+				game.Step(2);
+				Assert.Equal(new[] { 0 }, added);
+				Assert.True(PlayerManager.Players[0].m_Player);
+				Assert.False(picker.activeSelf);
+
+				// The pad is lost; any desktop press takes the empty slot back.
+				InControl.InputManager.DetachDevice(pad);
+				game.Step(5);
+				Assert.Same(InControl.InputDevice.Null, PlayerManager.Players[0].inputDevice);
+				Press(game, KeyCode.Space);
+				Assert.Same(PlayerManager.DesktopInputDevice, ((InputHandler_InControl)PlayerManager.Players[0].m_Player.m_InputHandler).Device);
+			}
+		}
+
+		/// <summary>The in-game picker for one player slot, hidden until that slot's PlayerInfo is added.</summary>
+		private static GameObject BuildJoinPicker(int playerId)
+		{
+			var root = new GameObject("Join Picker " + playerId);
+			root.SetActive(false);
+			var picker = root.AddComponent<UIPlayerSelect_GameScene>();
+			Game.Set(picker, "graphics", new Graphic[] { Child(root, "Frame").AddComponent<Image>() });
+			Game.Set(picker, "activateGO", Child(root, "Active"));
+			Game.Set(picker, "portraitImage", Child(root, "Portrait").AddComponent<Image>());
+			Game.Set(picker, "portraitBGImage", Child(root, "Portrait BG").AddComponent<Image>());
+			Game.Set(picker, "shineGraphics", new Graphic[0]);
+			Game.Set(picker, "playerId", playerId);
+			root.SetActive(true);
+			return root;
+		}
+
+		private static void Press(Game game, InControl.InputDevice pad, InControl.InputControlType control)
+		{
+			pad.GetControl(control).SetValue(1f);
+			game.Step(1);
+			pad.GetControl(control).SetValue(0f);
+			game.Step(1);
 		}
 
 		/// <summary>Lets a queued scene change finish, so the next test boots on a settled engine.</summary>

@@ -76,7 +76,7 @@ namespace Briralio.AI
 
             // If low hp, prefer to just spin
             if (owner.Health01 <= LOW_HP_01)
-                return UnityEngine.Random.value > .4f ? ActionType.GroundSlamRecover : ActionType.GroundSlam;
+                return UnityEngine.Random.value > .4f ? ActionType.Hammernado : ActionType.GroundSlam;
 
             // Copied from ActionRoller
             NPC npcToTarget = owner as NPC;
@@ -86,9 +86,9 @@ namespace Briralio.AI
             {
                 float distToTarget = (npcToTarget.Target.Position - owner.Position).sqrMagnitude;
                 // Squared distances are compared against 2 squared, which is 4, so a target 2 or
-                // more units away gives 60% GroundSlamA.
+                // more units away gives 60% GroundSlam_Trail.
                 if (distToTarget >= FAR_ENEMY_SQR_DIST)
-                    return UnityEngine.Random.value > .4f ? ActionType.GroundSlamA : ActionType.GroundSlam;
+                    return UnityEngine.Random.value > .4f ? ActionType.GroundSlam_Trail : ActionType.GroundSlam;
             }
 
             //otherwise, GroundSlam w/ more chance
