@@ -1,2 +1,2 @@
-// Stand-in for Steamworks (the Steam API bindings, absent here): the code imports the namespace and uses nothing from it.
+// Stand-in for Steamworks (an outside library, absent here): the code imports the namespace and uses nothing from it.
 namespace Steamworks { }

@@ -143,32 +143,11 @@ namespace UnityEngine
 			return default;
 		}
 
-		public Component GetComponentInChildren(Type type, bool includeInactive = false)
-		{
-			foreach (GameObject go in Tree(includeInactive))
-			{
-				Component found = go.GetComponent(type);
-				if (found is not null) return found;
-			}
-			return null;
-		}
-
 		public T[] GetComponentsInChildren<T>(bool includeInactive = false)
 		{
 			var list = new List<T>();
 			foreach (GameObject go in Tree(includeInactive)) list.AddRange(go.GetComponents<T>());
 			return list.ToArray();
-		}
-
-		public T GetComponentInParent<T>()
-		{
-			for (Transform t = m_Transform; t is not null; t = t.m_Parent)
-			{
-				if (!t.m_GameObject.activeInHierarchy) continue;
-				T found = t.m_GameObject.GetComponent<T>();
-				if (found is not null) return found;
-			}
-			return default;
 		}
 
 		/// <summary>This object and its descendants, depth first; without includeInactive only active ones.</summary>

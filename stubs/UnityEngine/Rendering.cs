@@ -246,9 +246,12 @@ namespace UnityEngine
 			return shader;
 		}
 
-		/// <summary>Shader globals are not read here: nothing renders.</summary>
-		public static void SetGlobalVector(string name, Vector4 value) { }
-		public static void SetGlobalFloat(string name, float value) { }
+		// Shader globals keep their values; nothing renders them.
+		static readonly Dictionary<string, Vector4> s_Vectors = new Dictionary<string, Vector4>();
+		static readonly Dictionary<string, float> s_Floats = new Dictionary<string, float>();
+
+		public static void SetGlobalVector(string name, Vector4 value) => s_Vectors[name] = value;
+		public static void SetGlobalFloat(string name, float value) => s_Floats[name] = value;
 	}
 
 	/// <summary>
