@@ -1,4 +1,5 @@
 using System.IO;
+using UnityEngine;
 using Xunit;
 
 namespace Briralio.Tests
@@ -17,6 +18,18 @@ namespace Briralio.Tests
 
 				Assert.Contains("Target Framerate now 120.", game.Run("target fps 500"));
 			}
+		}
+
+		[Fact]
+		public void QuitEndsTheSessionAndGivesTimeBack()
+		{
+			var game = new Game();
+			ServiceLocator<TimescaleProvider>.GetService().Pause(game);
+			game.Step();
+			Assert.Equal(0f, Time.timeScale);
+
+			game.Dispose();
+			Assert.Equal(1f, Time.timeScale);
 		}
 	}
 }

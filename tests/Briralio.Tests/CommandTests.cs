@@ -72,6 +72,7 @@ namespace Briralio.Tests
 				string output = game.Run("game over");
 				Assert.Equal(GameStateType.GameOver, GameManager.GameInstance.State);
 				Assert.Contains("Saving (List`1)<i>Records.xml</i>", output);
+				Assert.Contains("🌰GAME OVER\nStage Duration = ", output.Replace("\r", ""));
 			}
 		}
 

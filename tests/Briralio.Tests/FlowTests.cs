@@ -47,6 +47,45 @@ namespace Briralio.Tests
 			}
 		}
 
+		[Fact]
+		public void OnslaughtAreaCountsALoopForTheLivingRestartsItsWavesAndEndsWhenAllPlayersDie()
+		{
+			using (var game = StartStage("Onslaught"))
+			{
+				GameManager.SetGameMode(GameMode.Onslaught);
+				var events = Record<OnslaughtLoopCompleteEvent, BattleAreaEndEvent, GameOverEvent>();
+				PlayerProvider players = ServiceLocator<PlayerProvider>.GetService();
+				players.CreatePlayerInfo(0, InControl.InputDevice.Null);
+				players.CreatePlayerInfo(1, InControl.InputDevice.Null);
+				SpawnPlayerManager();
+				Collider2D camera = SpawnCamera();
+				GameObject grunt = Game.ActorPrefab<Grunt>("Grunt", "Enemy", 3).gameObject;
+				BattleArea_Onslaught area = SpawnArea<BattleArea_Onslaught>(Wave(grunt, new Vector2(1f, 0f)));
+				Assert.True(game.StepUntil(() => Live<Player>().Length == 2));
+				game.Step(2);
+				Player first = players.Players[0].m_Player, second = players.Players[1].m_Player;
+				second.Hit(new DamageInfo(null, second, int.MaxValue, DamageType.Cheat));
+
+				Lifecycle.Send(area, "OnTriggerEnter2D", camera);
+				Assert.True(game.StepUntil(() => Live<Grunt>().Length == 1));
+				Grunt spawned = Live<Grunt>()[0];
+				game.Step(120);
+				game.Run("kill all");
+				Assert.True(game.StepUntil(() => events.Count > 0));
+				Assert.Equal(new[] { "OnslaughtLoopCompleteEvent" }, events);
+				Assert.Equal(new[] { 1, 0 }, players.Players.ConvertAll(info => info.stats.stagesCleared));
+
+				// The same grunt comes back for the next loop; the area never finishes.
+				Assert.True(game.StepUntil(() => spawned.IsAlive));
+				Assert.Single(Live<Grunt>());
+				Assert.Equal(BattleAreaState.Active, area.State);
+
+				first.Hit(new DamageInfo(null, first, int.MaxValue, DamageType.Cheat));
+				Assert.True(game.StepUntil(() => events.Count > 1));
+				Assert.Equal(new[] { "OnslaughtLoopCompleteEvent", "GameOverEvent" }, events);
+			}
+		}
+
 		[Theory]
 		[InlineData("ClassicStage1_1", "ClassicStage1_2", false)]
 		[InlineData("ClassicStage4_2", "ScoreTally", true)]
