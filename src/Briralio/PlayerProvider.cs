@@ -93,7 +93,7 @@ namespace Briralio {
             for (int i = 0; i < players.Count; i++) {
                 // Unlike a normal stage clear, a player who is dead at the end of the loop does
                 // not get credit here.
-                if (players[i].HasRetired)
+                if (players[i].HasRetired || !players[i].m_Player.IsAlive)
                     continue;
                 players[i].stats.stagesCleared++;
             }

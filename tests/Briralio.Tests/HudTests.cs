@@ -34,17 +34,13 @@ namespace Briralio.Tests
 
 					Assert.True(game.StepUntil(() => SceneManager.GetCurrentSceneID() == SceneID.Title && !SceneManager.IsLoading));
 					scenes.Clear();
-					text = BuildSplash(out image);
+					text = BuildSplash(out _);
 					game.Step(2);
 					// A key during the initial delay skips it and lays the whole name down at once.
-					Input.SetKey(KeyCode.Space, true);
-					game.Step(1);
-					Input.SetKey(KeyCode.Space, false);
+					Tap(game);
 					Assert.Equal(name, text.text);
 					game.Step(1);
-					Input.SetKey(KeyCode.Space, true);
-					game.Step(1);
-					Input.SetKey(KeyCode.Space, false);
+					Tap(game);
 					// A key during the fade ends it and the audio delay: only the dispatch delay is left.
 					Assert.True(game.StepUntil(() => scenes.Count > 0, 100));
 					Assert.Equal(new[] { SceneID.Title }, scenes);
@@ -54,6 +50,14 @@ namespace Briralio.Tests
 					EventManager.RemoveGlobalListener(listen);
 				}
 			}
+		}
+
+		/// <summary>Holds a key for one frame.</summary>
+		private static void Tap(Game game)
+		{
+			Input.SetKey(KeyCode.Space, true);
+			game.Step(1);
+			Input.SetKey(KeyCode.Space, false);
 		}
 
 		/// <summary>The splash canvas: the studio animator, the fading image and the typed text.</summary>
@@ -104,6 +108,8 @@ namespace Briralio.Tests
 				Assert.Equal("02:05", timerText.text);
 				Assert.Contains("<color=green>Level timer HUD now OFF</color>", game.Run("timer"));
 				Assert.False(timer.enabled || timerText.enabled);
+				Assert.Contains("now ON", game.Run("timer"));
+				Assert.True(timerText.enabled);
 			}
 		}
 	}
