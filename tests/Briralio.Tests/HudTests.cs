@@ -91,6 +91,7 @@ namespace Briralio.Tests
 				Game.Set(timer, "text", timerText);
 				root.SetActive(true);
 				game.Step(2);
+				// Both start off outside the editor and debug builds.
 				Assert.False(fps.enabled);
 				Assert.False(timer.enabled);
 
