@@ -179,10 +179,8 @@ namespace Briralio.Tests
 		private static Game StartStage()
 		{
 			var game = new Game();
-			game.Run("scene ClassicStage1_1");
+			game.EnterScene("ClassicStage1_1");
 			Assert.True(game.StepUntil(() => GameManager.GameInstance.State == GameStateType.Game), game.Output);
-			// The stage holds its own boot object, which brings its managers.
-			UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Scene Setup"));
 			var camera = new GameObject("Main Camera") { tag = "MainCamera" };
 			camera.transform.position = new Vector3(0f, 0f, -10f);
 			camera.AddComponent<Camera>();

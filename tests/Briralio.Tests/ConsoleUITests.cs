@@ -10,13 +10,6 @@ namespace Briralio.Tests
 	/// </summary>
 	public class ConsoleUITests
 	{
-		private static void Press(Game game, KeyCode key)
-		{
-			Input.SetKey(key, true);
-			game.Step();
-			Input.SetKey(key, false);
-			game.Step();
-		}
 
 		private static string[] ShownLines(Console console)
 		{
@@ -37,7 +30,7 @@ namespace Briralio.Tests
 					InputField field = console.GetComponentInChildren<InputField>(true);
 					Assert.False(Console.IsOpen);
 
-					Press(game, KeyCode.BackQuote);
+					game.Press(KeyCode.BackQuote);
 					Assert.Equal(GameStateType.Console, GameManager.GameInstance.State);
 					Assert.True(Console.IsOpen);
 					Assert.True(console.ActivateGO.activeSelf);
@@ -57,11 +50,11 @@ namespace Briralio.Tests
 
 					// Backslash brings back the last command; Escape clears a typed line, then types "exit".
 					field.text = string.Empty;
-					Press(game, KeyCode.Backslash);
+					game.Press(KeyCode.Backslash);
 					Assert.Equal("continue+", field.text);
-					Press(game, KeyCode.Escape);
+					game.Press(KeyCode.Escape);
 					Assert.Equal(string.Empty, field.text);
-					Press(game, KeyCode.Escape);
+					game.Press(KeyCode.Escape);
 					Assert.Equal("exit", field.text);
 
 					// Submitting "exit" closes the console and leaves its state; time runs again.
@@ -73,9 +66,9 @@ namespace Briralio.Tests
 					Assert.Equal(1f, Time.timeScale);
 
 					// BackQuote opens it again, and BackQuote closes it.
-					Press(game, KeyCode.BackQuote);
+					game.Press(KeyCode.BackQuote);
 					Assert.True(Console.IsOpen);
-					Press(game, KeyCode.BackQuote);
+					game.Press(KeyCode.BackQuote);
 					Assert.False(Console.IsOpen);
 					Assert.Equal(GameStateType.MenuScene, GameManager.GameInstance.State);
 				}

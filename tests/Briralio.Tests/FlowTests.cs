@@ -178,7 +178,7 @@ namespace Briralio.Tests
 			using (var game = new Game())
 			{
 				GameManager.SetGameMode(GameMode.Demo);
-				EnterScene(game, "ClassicStage1_1");
+				game.EnterScene("ClassicStage1_1");
 				Assert.True(game.StepUntil(() => GameManager.GameInstance.State == GameStateType.Demo));
 				var queries = new List<SceneID>();
 				EventManager.AddGlobalListener<QuerySceneChangeEvent>(e => queries.Add(e.TargetSceneID));
@@ -209,17 +209,9 @@ namespace Briralio.Tests
 		private static Game StartStage(string stage)
 		{
 			var game = new Game();
-			EnterScene(game, stage);
+			game.EnterScene(stage);
 			Assert.True(game.StepUntil(() => GameManager.GameInstance.State == GameStateType.Game));
 			return game;
-		}
-
-		/// <summary>Changes scene; the new scene holds its boot object, which sets up its managers.</summary>
-		private static void EnterScene(Game game, string scene)
-		{
-			game.Run("scene " + scene);
-			Assert.True(game.StepUntil(() => SceneManager.GetCurrentSceneID().ToString() == scene));
-			UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Scene Setup"));
 		}
 
 		private static T[] Live<T>() where T : UnityEngine.Object => UnityEngine.Object.FindObjectsOfType<T>();

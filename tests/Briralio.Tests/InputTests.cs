@@ -51,7 +51,7 @@ namespace Briralio.Tests
 				foreach (var (keys, actions) in expected)
 				{
 					fired.Clear();
-					Press(game, keys);
+					game.Press(keys);
 					Assert.Equal(keys[0] + ": " + actions, keys[0] + ": " + string.Join(" ", fired));
 				}
 			}
@@ -64,13 +64,13 @@ namespace Briralio.Tests
 			using (var game = new Game())
 			{
 				AddDesktopHandler(game);
-				Press(game, KeyCode.BackQuote);
+				game.Press(KeyCode.BackQuote);
 				Assert.Equal(GameStateType.MenuScene, GameManager.GameInstance.State);
 
-				Press(game, KeyCode.LeftControl, KeyCode.LeftShift, KeyCode.F10);
+				game.Press(KeyCode.LeftControl, KeyCode.LeftShift, KeyCode.F10);
 				Assert.True(GameManager.GameInstance.IsConsoleAvailable);
 
-				Press(game, KeyCode.BackQuote);
+				game.Press(KeyCode.BackQuote);
 				Assert.Equal(GameStateType.Console, GameManager.GameInstance.State);
 				Assert.True(Console.IsOpen);
 			}
@@ -106,12 +106,5 @@ namespace Briralio.Tests
 			return handler;
 		}
 
-		private static void Press(Game game, params KeyCode[] keys)
-		{
-			foreach (KeyCode key in keys) { Input.SetKey(key, true); }
-			game.Step();
-			foreach (KeyCode key in keys) { Input.SetKey(key, false); }
-			game.Step();
-		}
 	}
 }

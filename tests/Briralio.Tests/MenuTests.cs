@@ -30,13 +30,13 @@ namespace Briralio.Tests
 					UIPlayerSelect_MenuScene screen = BuildPlayerSelect();
 					game.Step(2);
 
-					Press(game, KeyCode.Return);
+					game.Press(KeyCode.Return);
 					Assert.Equal(1, PlayerManager.LocalPlayerCount);
 					Assert.Equal("Desktop", PlayerManager.Players[0].inputDevice.Name);
 					Assert.Equal(5, PlayerManager.Continues);
 
 					game.Step(30);
-					Press(game, KeyCode.Return);
+					game.Press(KeyCode.Return);
 					Assert.Single(screen.ReadyPlayers);
 					Assert.Empty(scenes);
 
@@ -49,7 +49,6 @@ namespace Briralio.Tests
 				{
 					EventManager.RemoveGlobalListener(listen);
 					GameManager.DesiredStage = 0;
-					Settle(game);
 				}
 			}
 		}
@@ -67,17 +66,16 @@ namespace Briralio.Tests
 					BuildPlayerSelect();
 					game.Step(2);
 
-					Press(game, KeyCode.Escape);
+					game.Press(KeyCode.Escape);
 					game.Step(2);
 					Assert.Empty(scenes);
-					Press(game, KeyCode.Escape);
+					game.Press(KeyCode.Escape);
 					Assert.Equal(new[] { SceneID.Title }, scenes);
 					Assert.Equal(0, PlayerManager.LocalPlayerCount);
 				}
 				finally
 				{
 					EventManager.RemoveGlobalListener(listen);
-					Settle(game);
 				}
 			}
 		}
@@ -113,9 +111,9 @@ namespace Briralio.Tests
 			var tally = GameObject.CreateAsset("Record Tally");
 			var row = tally.AddComponent<UIRecordTally>();
 			foreach (string image in new[] { "icon", "background", "progressBar", "progressBarBG" })
-				Game.Set(row, image, Child(tally, image).AddComponent<Image>());
+				Game.Set(row, image, Game.Child(tally, image).AddComponent<Image>());
 			foreach (string text in new[] { "labelText", "descriptionText", "amountText" })
-				Game.Set(row, text, Child(tally, text).AddComponent<Text>());
+				Game.Set(row, text, Game.Child(tally, text).AddComponent<Text>());
 
 			var pages = GameObject.CreateAsset("Page Display");
 			var display = pages.AddComponent<HUDPageDisplay>();
@@ -124,14 +122,14 @@ namespace Briralio.Tests
 			var root = new GameObject("Records");
 			root.SetActive(false);
 			var board = root.AddComponent<UIRecords>();
-			Game.Set(board, "titleText", Child(root, "Title").AddComponent<Text>());
-			Game.Set(board, "recordTallyParent", Child(root, "Rows").transform);
+			Game.Set(board, "titleText", Game.Child(root, "Title").AddComponent<Text>());
+			Game.Set(board, "recordTallyParent", Game.Child(root, "Rows").transform);
 			Game.Set(board, "recordTallyPrefab", row);
-			pageParent = Child(root, "Pages").transform;
+			pageParent = Game.Child(root, "Pages").transform;
 			Game.Set(board, "pageDisplayParent", pageParent);
 			Game.Set(board, "pageDisplayPrefab", display);
-			Game.Set(board, "leftArrowGO", Child(root, "Left"));
-			Game.Set(board, "rightArrowGO", Child(root, "Right"));
+			Game.Set(board, "leftArrowGO", Game.Child(root, "Left"));
+			Game.Set(board, "rightArrowGO", Game.Child(root, "Right"));
 			Game.Set(board, "spriteDatabase", Resources.Load<SpriteTypeDictionaryDatabase>("Sprites"));
 			root.SetActive(true);
 			return board;
@@ -153,11 +151,11 @@ namespace Briralio.Tests
 				canvas.SetActive(true);
 				game.Step(2);
 
-				Press(game, KeyCode.DownArrow);
+				game.Press(KeyCode.DownArrow);
 				Assert.Same(top, navigation.CurrentSelection);
-				Press(game, KeyCode.DownArrow);
+				game.Press(KeyCode.DownArrow);
 				Assert.Same(bottom, navigation.CurrentSelection);
-				Press(game, KeyCode.Return);
+				game.Press(KeyCode.Return);
 				Assert.Equal((0, 1), (topClicks, bottomClicks));
 				Assert.Contains("Bottom", game.Run("print selectables"));
 			}
@@ -165,7 +163,7 @@ namespace Briralio.Tests
 
 		private static Selectable Button(GameObject canvas, string name, float y, System.Action onClick)
 		{
-			var go = Child(canvas, name);
+			var go = Game.Child(canvas, name);
 			go.AddComponent<RectTransform>();
 			go.AddComponent<Image>();
 			go.transform.localPosition = new Vector3(0f, y, 0f);
@@ -181,9 +179,7 @@ namespace Briralio.Tests
 		{
 			using (var game = new Game())
 			{
-				game.Run("scene ClassicStage1_1");
-				Assert.True(game.StepUntil(() => SceneManager.GetCurrentSceneID() == SceneID.ClassicStage1_1));
-				UnityEngine.Object.Instantiate(Resources.Load<GameObject>("Scene Setup"));
+				game.EnterScene("ClassicStage1_1");
 				Assert.True(game.StepUntil(() => GameManager.GameInstance.State == GameStateType.Game));
 				var added = new List<int>();
 				EventManager.AddGlobalListener<PlayerAddedEvent>(e => added.Add(e.m_ID));
@@ -221,7 +217,7 @@ namespace Briralio.Tests
 				InControl.InputManager.DetachDevice(pad);
 				game.Step(5);
 				Assert.Same(InControl.InputDevice.Null, PlayerManager.Players[0].inputDevice);
-				Press(game, KeyCode.Space);
+				game.Press(KeyCode.Space);
 				Assert.Same(PlayerManager.DesktopInputDevice, ((InputHandler_InControl)PlayerManager.Players[0].m_Player.m_InputHandler).Device);
 			}
 		}
@@ -232,10 +228,10 @@ namespace Briralio.Tests
 			var root = new GameObject("Join Picker " + playerId);
 			root.SetActive(false);
 			var picker = root.AddComponent<UIPlayerSelect_GameScene>();
-			Game.Set(picker, "graphics", new Graphic[] { Child(root, "Frame").AddComponent<Image>() });
-			Game.Set(picker, "activateGO", Child(root, "Active"));
-			Game.Set(picker, "portraitImage", Child(root, "Portrait").AddComponent<Image>());
-			Game.Set(picker, "portraitBGImage", Child(root, "Portrait BG").AddComponent<Image>());
+			Game.Set(picker, "graphics", new Graphic[] { Game.Child(root, "Frame").AddComponent<Image>() });
+			Game.Set(picker, "activateGO", Game.Child(root, "Active"));
+			Game.Set(picker, "portraitImage", Game.Child(root, "Portrait").AddComponent<Image>());
+			Game.Set(picker, "portraitBGImage", Game.Child(root, "Portrait BG").AddComponent<Image>());
 			Game.Set(picker, "shineGraphics", new Graphic[0]);
 			Game.Set(picker, "playerId", playerId);
 			root.SetActive(true);
@@ -250,21 +246,6 @@ namespace Briralio.Tests
 			game.Step(1);
 		}
 
-		/// <summary>Lets a queued scene change finish, so the next test boots on a settled engine.</summary>
-		private static void Settle(Game game)
-		{
-			for (int i = 0; i < 600 && SceneManager.IsLoading; i++)
-				game.Step(1);
-		}
-
-		private static void Press(Game game, KeyCode key)
-		{
-			Input.SetKey(key, true);
-			game.Step(1);
-			Input.SetKey(key, false);
-			game.Step(1);
-		}
-
 		/// <summary>The player select canvas: two slots, each with its texts, images and input handler, and three fighters.</summary>
 		private static UIPlayerSelect_MenuScene BuildPlayerSelect()
 		{
@@ -273,21 +254,21 @@ namespace Briralio.Tests
 			var setups = new UIPlayerSelect_MenuScene.PlayerSetup[2];
 			for (int i = 0; i < setups.Length; i++)
 			{
-				var slot = Child(root, "Slot " + i);
+				var slot = Game.Child(root, "Slot " + i);
 				setups[i] = new UIPlayerSelect_MenuScene.PlayerSetup
 				{
-					inputHandler = Child(slot, "Input").AddComponent<InputHandler_InControl>(),
-					_animator = Child(slot, "Animator").AddComponent<Animator>(),
-					playerChoiceDisplay = Child(slot, "Choice").AddComponent<Image>(),
-					maskImage = Child(slot, "Mask").AddComponent<Image>(),
-					playerChoiceNameText = Child(slot, "Name").AddComponent<Text>(),
-					playerChoiceInfoLabelsText = Child(slot, "Labels").AddComponent<Text>(),
-					playerChoiceInfoValuesText = Child(slot, "Values").AddComponent<Text>(),
-					playerChoiceQuoteText = Child(slot, "Quote").AddComponent<Text>(),
-					leftArrow = Child(slot, "Left").AddComponent<Text>(),
-					rightArrow = Child(slot, "Right").AddComponent<Text>(),
+					inputHandler = Game.Child(slot, "Input").AddComponent<InputHandler_InControl>(),
+					_animator = Game.Child(slot, "Animator").AddComponent<Animator>(),
+					playerChoiceDisplay = Game.Child(slot, "Choice").AddComponent<Image>(),
+					maskImage = Game.Child(slot, "Mask").AddComponent<Image>(),
+					playerChoiceNameText = Game.Child(slot, "Name").AddComponent<Text>(),
+					playerChoiceInfoLabelsText = Game.Child(slot, "Labels").AddComponent<Text>(),
+					playerChoiceInfoValuesText = Game.Child(slot, "Values").AddComponent<Text>(),
+					playerChoiceQuoteText = Game.Child(slot, "Quote").AddComponent<Text>(),
+					leftArrow = Game.Child(slot, "Left").AddComponent<Text>(),
+					rightArrow = Game.Child(slot, "Right").AddComponent<Text>(),
 				};
-				Game.Set(setups[i], "playerDeviceText", Child(slot, "Device").AddComponent<Text>());
+				Game.Set(setups[i], "playerDeviceText", Game.Child(slot, "Device").AddComponent<Text>());
 			}
 
 			var fighters = new Player[3];
@@ -299,20 +280,13 @@ namespace Briralio.Tests
 			}
 
 			var screen = root.AddComponent<UIPlayerSelect_MenuScene>();
-			Game.Set(screen, "modeText", Child(root, "Mode").AddComponent<Text>());
-			Game.Set(screen, "exitText", Child(root, "Exit").AddComponent<Text>());
-			Game.Set(screen, "countdownText", Child(root, "Countdown").AddComponent<Text>());
+			Game.Set(screen, "modeText", Game.Child(root, "Mode").AddComponent<Text>());
+			Game.Set(screen, "exitText", Game.Child(root, "Exit").AddComponent<Text>());
+			Game.Set(screen, "countdownText", Game.Child(root, "Countdown").AddComponent<Text>());
 			Game.Set(screen, "playerSetups", setups);
 			Game.Set(screen, "playerPrefabs", fighters);
 			root.SetActive(true);
 			return screen;
-		}
-
-		private static GameObject Child(GameObject parent, string name)
-		{
-			var go = new GameObject(name);
-			go.transform.SetParent(parent.transform, false);
-			return go;
 		}
 
 	}

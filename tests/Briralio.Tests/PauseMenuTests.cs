@@ -10,28 +10,22 @@ namespace Briralio.Tests
 	/// </summary>
 	public class PauseMenuTests
 	{
-		private static GameObject Child(GameObject parent, string name)
-		{
-			var go = new GameObject(name);
-			go.transform.SetParent(parent.transform, false);
-			return go;
-		}
 
 		private static UIPauseMenu BuildPauseMenu()
 		{
 			var root = new GameObject("Pause Menu");
 			UIPauseMenu menu = root.AddComponent<UIPauseMenu>();
-			GameObject panel = Child(root, "Panel");
+			GameObject panel = Game.Child(root, "Panel");
 			panel.SetActive(false);
 			Game.Set(menu, "activateGO", panel);
-			Game.Set(menu, "normalMenuGO", Child(panel, "Normal"));
-			Game.Set(menu, "quitConfirmGO", Child(panel, "Quit"));
-			Game.Set(menu, "helpGO", Child(panel, "Help"));
-			Game.Set(menu, "settingsGO", Child(panel, "Settings"));
-			Game.Set(menu, "continuesText", Child(panel, "Continues").AddComponent<Text>());
-			Game.Set(menu, "stageText", Child(panel, "Stage").AddComponent<Text>());
-			Game.Set(menu, "gameModeText", Child(panel, "Game Mode").AddComponent<Text>());
-			Game.Set(menu, "playerTexts", new[] { Child(panel, "P1").AddComponent<Text>(), Child(panel, "P2").AddComponent<Text>() });
+			Game.Set(menu, "normalMenuGO", Game.Child(panel, "Normal"));
+			Game.Set(menu, "quitConfirmGO", Game.Child(panel, "Quit"));
+			Game.Set(menu, "helpGO", Game.Child(panel, "Help"));
+			Game.Set(menu, "settingsGO", Game.Child(panel, "Settings"));
+			Game.Set(menu, "continuesText", Game.Child(panel, "Continues").AddComponent<Text>());
+			Game.Set(menu, "stageText", Game.Child(panel, "Stage").AddComponent<Text>());
+			Game.Set(menu, "gameModeText", Game.Child(panel, "Game Mode").AddComponent<Text>());
+			Game.Set(menu, "playerTexts", new[] { Game.Child(panel, "P1").AddComponent<Text>(), Game.Child(panel, "P2").AddComponent<Text>() });
 			return menu;
 		}
 

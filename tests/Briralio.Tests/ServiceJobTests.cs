@@ -16,14 +16,14 @@ namespace Briralio.Tests
 			{
 				using (var game = new Game())
 				{
-					Press(game, KeyCode.F12);
+					game.Press(KeyCode.F12);
 					Assert.Single(Directory.GetFiles("Screenshots", "Briralio v* *.png"));
 
-					Press(game, KeyCode.F8);
+					game.Press(KeyCode.F8);
 					Assert.Equal(1f, Time.timeScale);
 
 					GameInstance_Briralio.isConsoleAvailable = true;
-					Press(game, KeyCode.F8);
+					game.Press(KeyCode.F8);
 					Assert.Equal(0f, Time.timeScale);
 					// F9 runs one frame, then pauses again.
 					Input.SetKey(KeyCode.F9, true);
@@ -32,7 +32,7 @@ namespace Briralio.Tests
 					Input.SetKey(KeyCode.F9, false);
 					game.Step();
 					Assert.Equal(0f, Time.timeScale);
-					Press(game, KeyCode.F8);
+					game.Press(KeyCode.F8);
 					Assert.Equal(1f, Time.timeScale);
 				}
 			}
@@ -59,12 +59,5 @@ namespace Briralio.Tests
 			}
 		}
 
-		private static void Press(Game game, KeyCode key)
-		{
-			Input.SetKey(key, true);
-			game.Step();
-			Input.SetKey(key, false);
-			game.Step();
-		}
 	}
 }
