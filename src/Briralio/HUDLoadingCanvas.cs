@@ -58,9 +58,7 @@ namespace Briralio
 
         private void SetAlpha(float alpha)
         {
-            Color c = fadeGraphic.color;
-            c.a = alpha;
-            fadeGraphic.color = c;
+            fadeGraphic.SetAlpha(alpha);
             // A clear cover is switched off so it does not block the screen underneath.
             fadeGraphic.enabled = alpha > 0f;
         }

@@ -44,15 +44,13 @@ namespace Briralio
         private IEnumerator AnimateRoutine()
         {
             Vector3 startPosition = transform.position;
-            Color c = text.color;
-            float startAlpha = c.a;
+            float startAlpha = text.color.a;
             // Scaled time, so popups freeze while the game is paused.
             for (float t = 0f; t < DURATION; t += Time.deltaTime)
             {
                 float t01 = t / DURATION;
                 transform.position = startPosition + Vector3.up * (RISE_DISTANCE * t01);
-                c.a = startAlpha * (1f - t01 * t01);
-                text.color = c;
+                text.SetAlpha(startAlpha * (1f - t01 * t01));
                 yield return null;
             }
             gameObject.SetActive(false);
