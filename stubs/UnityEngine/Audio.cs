@@ -1,4 +1,5 @@
-// Stand-in for UnityEngine (the engine, absent here): AudioSource, AudioClip and AudioListener; nothing is heard, the values set are kept.
+// Stand-in for UnityEngine (the engine, absent here): AudioSource, AudioClip and AudioListener; nothing is heard, the values
+// set are kept, and a playing source's time runs until its clip ends.
 namespace UnityEngine
 {
 	/// <summary>A sound asset. A placeholder clip lasts one second at 44100 Hz.</summary>
@@ -13,7 +14,7 @@ namespace UnityEngine
 		public int frequency => m_Frequency;
 	}
 
-	/// <summary>Plays a clip: isPlaying is true from Play until Stop or Pause, and only with a clip.</summary>
+	/// <summary>Plays a clip: isPlaying is true from Play until Stop, Pause or the clip's end, and only with a clip.</summary>
 	public class AudioSource : Behaviour
 	{
 		[SerializeField] AudioClip m_Clip;
@@ -53,6 +54,22 @@ namespace UnityEngine
 
 		public void Pause() => m_Playing = false;
 		public void UnPause() => m_Playing = true;
+
+		/// <summary>Each frame, every source playing a clip on an active object moves on by the real time at its pitch; at
+		/// the clip's end it wraps when it loops, or stops.</summary>
+		internal static void AdvanceClocks()
+		{
+			foreach (Object o in Lifecycle.FindObjects(typeof(AudioSource), false))
+			{
+				var source = (AudioSource)o;
+				if (!source.enabled || !source.isPlaying) continue;
+				source.m_Time += Time.unscaledDeltaTime * source.m_Pitch;
+				float length = source.m_Clip.length;
+				if (source.m_Time < length) continue;
+				if (source.m_Loop && length > 0f) source.m_Time %= length;
+				else source.Stop();
+			}
+		}
 	}
 
 	public class AudioListener : Behaviour

@@ -5,10 +5,12 @@ namespace UnityEngine
 	internal static class EngineLoop
 	{
 		/// <summary>Runs one frame that took <paramref name="unscaledDeltaTime"/> seconds of real time, in Unity's order:
-		/// scene loads, Start, FixedUpdate steps, Update, coroutines, LateUpdate, end of frame, destruction.</summary>
+		/// audio clocks, scene loads, Start, FixedUpdate and physics steps, Update, coroutines, LateUpdate, visibility, end
+		/// of frame, destruction.</summary>
 		internal static void Step(float unscaledDeltaTime)
 		{
 			Time.BeginFrame(unscaledDeltaTime);
+			AudioSource.AdvanceClocks();
 			SceneManagement.SceneManager.ProcessOperations();
 			Lifecycle.RunStarts();
 			while (Time.NextFixedStep())
@@ -17,6 +19,7 @@ namespace UnityEngine
 				try
 				{
 					Lifecycle.RunMessage("FixedUpdate");
+					Physics2D.Simulate();
 					Lifecycle.ResumeWaiting<WaitForFixedUpdate>();
 				}
 				finally { Time.s_InFixedStep = false; }
@@ -25,6 +28,7 @@ namespace UnityEngine
 			Lifecycle.RunMessage("Update");
 			Lifecycle.ResumeCoroutines();
 			Lifecycle.RunMessage("LateUpdate");
+			Renderer.SendVisibility();
 			Lifecycle.ResumeWaiting<WaitForEndOfFrame>();
 			Lifecycle.ProcessDestroys();
 			Input.EndFrame();

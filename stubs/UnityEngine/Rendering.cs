@@ -1,6 +1,6 @@
 // Stand-in for UnityEngine (the engine, absent here): renderers, sprites, textures, materials, shaders, cameras and the
-// immediate-mode drawing calls. Nothing is drawn: these keep the values set on them, and Camera does the real
-// viewport/world/screen maths of its projection.
+// immediate-mode drawing calls. Nothing is drawn: these keep the values set on them, Camera does the real
+// viewport/world/screen maths of its projection, and renderers send the visibility messages.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -15,7 +15,7 @@ namespace UnityEngine
 
 	public enum TextureFormat { RGBA32 = 4 }
 
-	/// <summary>Draws the sprites and meshes of its GameObject; here it only keeps its settings.</summary>
+	/// <summary>Draws the sprites and meshes of its GameObject; here it keeps its settings and tells when it is seen.</summary>
 	public class Renderer : Component
 	{
 		// Sorting layers by id; a name gets the next id the first time it is used ("Default" is 0, as in Unity).
@@ -26,6 +26,7 @@ namespace UnityEngine
 		Material m_OwnMaterial;
 		// Replaced by SetPropertyBlock, never changed in place, so a cloned renderer shares nothing writable.
 		Dictionary<string, object> m_Block = new Dictionary<string, object>();
+		bool m_WasVisible;  // isVisible when the last OnBecameVisible/OnBecameInvisible was sent
 
 		public bool enabled { get; set; } = true;
 		public int sortingOrder { get; set; }
@@ -87,6 +88,21 @@ namespace UnityEngine
 					if (hi.x >= 0f && lo.x <= 1f && hi.y >= 0f && lo.y <= 1f) return true;
 				}
 				return false;
+			}
+		}
+
+		/// <summary>After LateUpdate: OnBecameVisible or OnBecameInvisible to the scripts (enabled or not) on the object of
+		/// each renderer on an active object whose isVisible changed.</summary>
+		internal static void SendVisibility()
+		{
+			foreach (Object o in Lifecycle.FindObjects(typeof(Renderer), false))
+			{
+				var renderer = (Renderer)o;
+				bool visible = renderer.isVisible;
+				if (visible == renderer.m_WasVisible) continue;
+				renderer.m_WasVisible = visible;
+				foreach (Component c in renderer.gameObject.m_Components.ToArray())
+					if (c is MonoBehaviour mb && !mb.m_Destroyed) Lifecycle.Send(mb, visible ? "OnBecameVisible" : "OnBecameInvisible");
 			}
 		}
 

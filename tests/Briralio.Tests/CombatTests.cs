@@ -98,10 +98,12 @@ namespace Briralio.Tests
 		{
 			using (var game = StartStage())
 			{
+				// The grunt comes once the player has landed, so that it can't strike first.
 				Player player = SpawnPlayer(new Vector3(0f, 0f, 0f));
+				Assert.True(game.StepUntil(() => player.IsInState(ActionType.Idle)));
 				Grunt grunt = Spawn<Grunt>("Grunt", new Vector3(0.6f, 0f, 0f), "Enemy", 1, EntityType.ClubRat);
 				grunt.EnterStage(EnterStageType.Appear);
-				Assert.True(game.StepUntil(() => player.IsInState(ActionType.Idle) && grunt.IsInState(ActionType.Idle)));
+				Assert.True(game.StepUntil(() => grunt.IsInState(ActionType.Idle)));
 				RecordsProvider records = ServiceLocator<RecordsProvider>.GetService();
 				int kills = records.GetTally(RecordType.KILLS), clubRats = records.GetTally(RecordType.CLUB_RAT_KILLS);
 
@@ -120,28 +122,49 @@ namespace Briralio.Tests
 		}
 
 		[Fact]
-		public void PickupsAndStatusEffectsApply()
+		public void PickupsAreCollectedByTheActorsThatReachThem()
 		{
 			using (var game = StartStage())
 			{
 				Player player = SpawnPlayer(new Vector3(0f, 0f, 0f));
-				Grunt grunt = Spawn<Grunt>("Grunt", new Vector3(3f, 0f, 0f), "Enemy", 3);
-				grunt.EnterStage(EnterStageType.Appear);
-				Assert.True(game.StepUntil(() => player.IsInState(ActionType.Idle) && grunt.IsInState(ActionType.Idle)));
+				InControl.InputDevice pad = player.GetComponent<InputHandler_InControl>().Device;
+				Assert.True(game.StepUntil(() => player.IsInState(ActionType.Idle)));
 				player.DepleteHealth(player.Health - 1);
-
 				int points = player.SpecialPoints;
-				Spawn<SpecialPickup>("Special Fungi", new Vector3(5f, 0f, 0f), "Untagged", 1).PickupEffect(player);
+				SpecialPickup special = SpawnPickup<SpecialPickup>("Special Fungi", new Vector3(1.5f, 0f, 0f));
+				ConfusionPickup fungi = SpawnPickup<ConfusionPickup>("Confusion Fungi", new Vector3(5f, 0f, 0f));
+				Game.Set(fungi, "statusEffect", new Confusion(0.5f));
+
+				// The player walks right onto the special fungus.
+				pad.GetControl(InControl.InputControlType.DPadRight).SetValue(1f);
+				Assert.True(game.StepUntil(() => !special.gameObject.activeSelf, 120));
+				pad.GetControl(InControl.InputControlType.DPadRight).SetValue(0f);
+				Assert.True(player.Position.x > 0.5f);
 				Assert.Equal(points + 1, player.SpecialPoints);
 				Assert.Equal(player.GetMaxHealth(), player.Health);
 
-				ConfusionPickup fungi = Spawn<ConfusionPickup>("Confusion Fungi", new Vector3(5f, 0f, 0f), "Untagged", 1);
-				Game.Set(fungi, "statusEffect", new Confusion(0.5f));
-				fungi.PickupEffect(grunt);
-				Assert.True(grunt.IsConfused());
-				Assert.True(grunt.IsInState(ActionType.Confused));
-				game.Step(60);
-				Assert.False(grunt.IsConfused());
+				// A grunt that appears on the other is confused for a while.
+				Grunt grunt = Spawn<Grunt>("Grunt", fungi.transform.position, "Enemy", 3);
+				grunt.EnterStage(EnterStageType.Appear);
+				Assert.True(game.StepUntil(() => grunt.IsConfused()));
+				Assert.False(fungi.gameObject.activeSelf);
+				Assert.True(game.StepUntil(() => !grunt.IsConfused(), 60));
+				Assert.DoesNotContain("Exception", game.Output);
+			}
+		}
+
+		[Fact]
+		public void AShockwaveHurtsTheGroundedPlayerItRunsInto()
+		{
+			using (var game = StartStage())
+			{
+				Player player = SpawnPlayer(new Vector3(0f, 0f, 0f));
+				Assert.True(game.StepUntil(() => player.IsInState(ActionType.Idle)));
+				int health = player.Health;
+
+				Spawn<Shockwave>("Shockwave", new Vector3(3f, 0f, 0f), "Enemy", 1);
+				Assert.True(game.StepUntil(() => player.Health < health, 300));
+				Assert.Equal(health - 1, player.Health);
 				Assert.DoesNotContain("Exception", game.Output);
 			}
 		}
@@ -203,6 +226,14 @@ namespace Briralio.Tests
 			player.GetComponent<InputHandler_InControl>().SetInputDevice(pad);
 			players.SetPlayer(0, player);
 			return player;
+		}
+
+		/// <summary>A pickup that the characters' layers collect, appearing on the ground.</summary>
+		private static T SpawnPickup<T>(string name, Vector3 position) where T : Pickup
+		{
+			T pickup = Spawn<T>(name, position, "Untagged", 1, extra: prefab => Game.Set(prefab.GetComponent<T>(), "collectMask", (LayerMask)Masks.Character));
+			pickup.EnterStage(EnterStageType.Appear);
+			return pickup;
 		}
 
 		/// <summary>A prefab as a scene would hold it, then its live instance.</summary>

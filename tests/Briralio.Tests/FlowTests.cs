@@ -19,12 +19,11 @@ namespace Briralio.Tests
 			using (var game = StartStage("ClassicStage1_1"))
 			{
 				var events = Record<BattleAreaBeginEvent, BattleAreaEndEvent, QueryGoEvent>();
-				Collider2D camera = SpawnCamera();
+				SpawnCamera();
 				GameObject grunt = Game.ActorPrefab<Grunt>("Grunt", "Enemy", 3).gameObject;
 				BattleArea area = SpawnArea<BattleArea>(Wave(grunt, new Vector2(1f, 0f)), Wave(grunt, new Vector2(2f, 0f)));
 
-				Lifecycle.Send(area, "OnTriggerEnter2D", camera);
-				Assert.Equal(BattleAreaState.Queueing, area.State);
+				// The camera is inside the area: the area queues, then begins.
 				Assert.True(game.StepUntil(() => area.State == BattleAreaState.Active));
 				Assert.Equal(1, BattleManager.BattleQueueCount);
 
@@ -58,15 +57,14 @@ namespace Briralio.Tests
 				players.CreatePlayerInfo(0, InControl.InputDevice.Null);
 				players.CreatePlayerInfo(1, InControl.InputDevice.Null);
 				SpawnPlayerManager();
-				Collider2D camera = SpawnCamera();
+				SpawnCamera();
 				GameObject grunt = Game.ActorPrefab<Grunt>("Grunt", "Enemy", 3).gameObject;
-				BattleArea_Onslaught area = SpawnArea<BattleArea_Onslaught>(Wave(grunt, new Vector2(1f, 0f)));
 				Assert.True(game.StepUntil(() => Live<Player>().Length == 2));
 				game.Step(2);
 				Player first = players.Players[0].m_Player, second = players.Players[1].m_Player;
 				second.Hit(new DamageInfo(null, second, int.MaxValue, DamageType.Cheat));
 
-				Lifecycle.Send(area, "OnTriggerEnter2D", camera);
+				BattleArea_Onslaught area = SpawnArea<BattleArea_Onslaught>(Wave(grunt, new Vector2(1f, 0f)));
 				Assert.True(game.StepUntil(() => Live<Grunt>().Length == 1));
 				Grunt spawned = Live<Grunt>()[0];
 				game.Step(120);
@@ -96,12 +94,11 @@ namespace Briralio.Tests
 				var events = Record<StageCompleteEvent, GameCompleteEvent, SaveGameEvent>();
 				var ends = new List<int>();
 				EventManager.AddGlobalListener<SceneChangeEndEvent>(e => ends.Add(e.TargetSceneIndex));
-				Collider2D camera = SpawnCamera();
+				SpawnCamera();
 				HUDCalendar calendar = SpawnCalendar(out Text seasonText);
 				Spawn<HUDStageClear>("HUD Stage Clear", h => Game.Set(h, "uiGraphics", new Graphic[0]));
-				BattleArea_Final area = SpawnArea<BattleArea_Final>();
+				SpawnArea<BattleArea_Final>();
 
-				Lifecycle.Send(area, "OnTriggerEnter2D", camera);
 				Assert.True(game.StepUntil(() => GameManager.GameInstance.State == GameStateType.Calendar));
 				Assert.True(game.StepUntil(() => calendar.enabled));
 				Assert.True(game.StepUntil(() => seasonText.text == (gameComplete ? "Victory!" : "Spring\n1-2")));
@@ -226,14 +223,14 @@ namespace Briralio.Tests
 			return names;
 		}
 
-		/// <summary>The scene's game camera, with the trigger collider that enters battle areas.</summary>
-		private static Collider2D SpawnCamera()
+		/// <summary>The scene's game camera, with the body and the collider that enter battle areas.</summary>
+		private static void SpawnCamera()
 		{
 			var go = new GameObject("Main Camera") { tag = "MainCamera" };
 			go.AddComponent<Camera>();
-			BoxCollider2D collider = go.AddComponent<BoxCollider2D>();
+			go.AddComponent<Rigidbody2D>();
+			go.AddComponent<BoxCollider2D>();
 			go.AddComponent<GameCamera>();
-			return collider;
 		}
 
 		private static BattleWaveData Wave(GameObject actor, Vector2 startPos)
