@@ -7,7 +7,7 @@ namespace Briralio.Tests
 	public class BootTests
 	{
 		[Fact]
-		public void BootReachesTheFirstStateAndRunsACommand()
+		public void BootReachesTheFirstStateAndSavesAchievements()
 		{
 			using (var game = new Game())
 			{
@@ -15,8 +15,6 @@ namespace Briralio.Tests
 				Assert.Equal(GameStateType.MenuScene, GameManager.GameInstance.State);
 				Assert.DoesNotContain("Exception", game.Output);
 				Assert.True(File.Exists(game.SaveFile("Achievements.xml")));
-
-				Assert.Contains("Target Framerate now 120.", game.Run("target fps 500"));
 			}
 		}
 

@@ -164,6 +164,8 @@ namespace Briralio.Tests
 				game.Step(1);
 				pad.GetControl(InControl.InputControlType.Action4).SetValue(0f);
 				Assert.True(player.IsInState(ActionType.Special));
+				// The special state's time-scale mod stops time until the special ends.
+				Assert.Equal(0f, Time.timeScale);
 				Assert.True(game.StepUntil(() => !player.IsInState(ActionType.Special)));
 
 				Assert.Equal(GameStateType.Special, stateOnBegin);
@@ -171,6 +173,7 @@ namespace Briralio.Tests
 				Assert.Equal(used + 1, records.GetTally(RecordType.SPECIALS_USED));
 				game.Step(2);
 				Assert.Equal(GameStateType.Game, GameManager.GameInstance.State);
+				Assert.Equal(1f, Time.timeScale);
 				Assert.DoesNotContain("Exception", game.Output);
 			}
 		}

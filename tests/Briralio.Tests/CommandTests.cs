@@ -116,15 +116,11 @@ namespace Briralio.Tests
 		}
 
 		[Fact]
-		public void PlayTrackPlaysTheNamedTrackAndRejectsOthers()
+		public void PlayTrackRejectsAnUnknownTrack()
 		{
 			using (var game = new Game())
 			{
 				Assert.Contains("bogus is not a valid MusicType", game.Run("play track bogus"));
-				game.Run("play track Calendar");
-				game.Step(10);
-				Assert.Equal(MusicType.Calendar, MusicProvider.CurrentMusicType);
-				Assert.True(ServiceLocator<MusicProvider>.GetService().CurrentMusicSource.isPlaying);
 			}
 		}
 

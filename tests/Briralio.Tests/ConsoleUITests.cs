@@ -11,7 +11,7 @@ namespace Briralio.Tests
 	public class ConsoleUITests
 	{
 
-		private static string[] ShownLines(Console console)
+		internal static string[] ShownLines(Console console)
 		{
 			return console.GetComponentInChildren<TextPool>(true).PooledComponents
 				.Where(t => t.gameObject.activeSelf).Select(t => t.text).ToArray();

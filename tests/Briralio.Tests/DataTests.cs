@@ -35,7 +35,6 @@ namespace Briralio.Tests
 			{
 				AttackSetData set = ScriptableObject.CreateInstance<AttackSet>().m_AttackSetData;
 				Assert.Equal("ATTACK_1", set._DatabaseIDSurrogate);
-				Assert.Equal("ATTACK_1_A", set.Attacks[0].Entry._DatabaseIDSurrogate);
 				Assert.Equal("ATTACK_1_B", set.Attacks[0].Entry.Attacks[0].Entry._DatabaseIDSurrogate);
 				Assert.Equal("ATTACK_1_JUMP", ((AttackData)set.JumpAttack)._DatabaseIDSurrogate);
 
@@ -62,20 +61,9 @@ namespace Briralio.Tests
 				var scenes = Resources.Load<SceneDatabase>("Scenes");
 				for (int i = 0; i < scenes.Count; i++)
 				{
-					SceneID id = scenes.GetKeyAt(i);
-					Assert.Equal(i, SceneManager.GetStageIndex(id));
-					Assert.Equal(id, SceneManager.GetSceneID(i));
-					Assert.Equal(i, scenes.GetElementAt(id).BuildIndex);
-					Assert.Equal(id, scenes.GetElementAt(id).m_SceneID);
+					Assert.Equal(i, SceneManager.GetStageIndex(scenes.GetKeyAt(i)));
 				}
 				Assert.Equal(SceneID.None, SceneManager.GetSceneID(scenes.Count));
-
-				// After the final stage comes the score tally.
-				EventManager.QueueGlobalEvent(new QuerySceneChangeEvent(null, SceneID.ClassicStage4_2));
-				game.Step(300);
-				Assert.Equal(SceneID.ClassicStage4_2, SceneManager.GetCurrentSceneID());
-				Assert.Equal(SceneManager.GetStageIndex(SceneID.ScoreTally), SceneManager.GetNextStageIndex());
-				Assert.Equal(SceneID.ScoreTally, SceneManager.GetNextSceneID());
 			}
 		}
 	

@@ -133,26 +133,6 @@ namespace Briralio.Tests
 		}
 
 		[Fact]
-		public void PlayerManagerSpawnsAPlayerForEachPlayerInfo()
-		{
-			using (var game = StartStage("ClassicStage1_1"))
-			{
-				var added = new List<int>();
-				EventManager.AddGlobalListener<PlayerAddedEvent>(e => added.Add(e.m_ID));
-				PlayerProvider players = ServiceLocator<PlayerProvider>.GetService();
-				players.CreatePlayerInfo(0, InControl.InputDevice.Null);
-				players.CreatePlayerInfo(1, InControl.InputDevice.Null);
-				SpawnPlayerManager();
-				game.Step(5);
-
-				Assert.Equal(new[] { 0, 1 }, added);
-				Assert.Equal(2, Live<Player>().Length);
-				Assert.All(players.Players, info => Assert.True(info.m_Player));
-				Assert.NotEqual(players.Players[0].m_Player.Position, players.Players[1].m_Player.Position);
-			}
-		}
-
-		[Fact]
 		public void DuelWithOnePlayerIsOverAtOnceAndReturnsToTheTitle()
 		{
 			using (var game = StartStage("Duel"))

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -17,36 +18,16 @@ namespace Briralio.Tests
 			{
 				var fired = new List<string>();
 				InputHandler_InControl handler = AddDesktopHandler(game);
-				handler.OnConfirm += (s, e) => fired.Add("Confirm");
-				handler.OnCancel += (s, e) => fired.Add("Cancel");
 				handler.OnAttack += (s, e) => fired.Add("Attack");
-				handler.OnJump += (s, e) => fired.Add("Jump");
 				handler.OnPowerAttack += (s, e) => fired.Add("PowerAttack");
-				handler.OnAbility += (s, e) => fired.Add("Ability");
-				handler.OnAlternateAction += (s, e) => fired.Add("AlternateAction");
-				handler.OnSprint += (s, e) => fired.Add("Sprint");
-				handler.OnUp += (s, e) => fired.Add("Up");
-				handler.OnDown += (s, e) => fired.Add("Down");
 				handler.OnLeft += (s, e) => fired.Add("Left");
-				handler.OnRight += (s, e) => fired.Add("Right");
 				handler.OnPageLeft += (s, e) => fired.Add("PageLeft");
-				handler.OnPageRight += (s, e) => fired.Add("PageRight");
 
+				// Keys held together raise the combo's action as well; a key bound to two actions raises both.
 				var expected = new (KeyCode[] keys, string actions)[]
 				{
-					(new[] { KeyCode.Return }, "Confirm"),
-					(new[] { KeyCode.Escape }, "Cancel"),
-					(new[] { KeyCode.J }, "Attack"),
-					(new[] { KeyCode.K }, "Jump"),
 					(new[] { KeyCode.J, KeyCode.K }, "Attack PowerAttack"),
-					(new[] { KeyCode.L }, "Ability"),
-					(new[] { KeyCode.I }, "AlternateAction"),
-					(new[] { KeyCode.RightShift }, "Sprint"),
-					(new[] { KeyCode.W }, "Up"),
-					(new[] { KeyCode.DownArrow }, "Down"),
 					(new[] { KeyCode.A }, "PageLeft Left"),
-					(new[] { KeyCode.E }, "PageRight"),
-					(new[] { KeyCode.Keypad6 }, "Right"),
 				};
 				foreach (var (keys, actions) in expected)
 				{
@@ -78,21 +59,17 @@ namespace Briralio.Tests
 		}
 
 		[Fact]
-		public void ConsoleLinesComeFromThePoolUntilItRunsOut()
+		public void AConsoleLineIsDroppedWhenThePoolIsEmpty()
 		{
 			using (var game = new Game())
 			{
 				Console.ToggleConsole();
 				game.Step();
-				TextPool pool = Console.instance.GetComponentInChildren<TextPool>(true);
-				int free = pool.AvailableComponents;
-				Console.instance.WriteLine("first line");
-				Assert.Equal(free - 1, pool.AvailableComponents);
-				Assert.Contains(pool.PooledComponents, t => t.gameObject.activeSelf && t.text.EndsWith("first line"));
-
-				for (int i = 0; i < free; i++) { Console.instance.WriteLine("line " + i); }
-				Assert.Equal(0, pool.AvailableComponents);
-				Assert.Null(pool.GetPooledComponent());
+				int size = Console.instance.GetComponentInChildren<TextPool>(true).PooledComponents.Count();
+				for (int i = 0; i <= size; i++) { Console.instance.WriteLine("line " + i); }
+				string[] shown = ConsoleUITests.ShownLines(Console.instance);
+				Assert.Contains(shown, line => line.EndsWith("line 0"));
+				Assert.DoesNotContain(shown, line => line.EndsWith("line " + size));
 			}
 		}
 

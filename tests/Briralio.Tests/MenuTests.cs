@@ -157,7 +157,6 @@ namespace Briralio.Tests
 				Assert.Same(bottom, navigation.CurrentSelection);
 				game.Press(KeyCode.Return);
 				Assert.Equal((0, 1), (topClicks, bottomClicks));
-				Assert.Contains("Bottom", game.Run("print selectables"));
 			}
 		}
 

@@ -113,21 +113,24 @@ namespace Briralio.Tests
 		[Fact]
 		public void ABoardTakesOnlyAScoreAboveItsLowestReplacingTheFirstLowestAndRanksDescending()
 		{
-			var scores = ServiceLocator<LeaderboardProvider>.GetService();
-			Assert.Equal(235, scores.GetScore(7, 1, 2));
-			Assert.Equal(50, scores.GetScore(5, -3, 0));
+			using (var game = new Game())
+			{
+				var scores = ServiceLocator<LeaderboardProvider>.GetService();
+				Assert.Equal(235, scores.GetScore(7, 1, 2));
+				Assert.Equal(50, scores.GetScore(5, -3, 0));
 
-			var board = new Leaderboard<PlayerData>();
-			board.SetInfos(new[] { new PlayerData("a", 5, 0), new PlayerData("b", 3, 0), new PlayerData("c", 3, 0) });
-			var tie = new PlayerData("tie", 3, 0);
-			Assert.False(board.IsHighscore(tie));
-			Assert.False(board.AttemptAddingRankable(tie));
+				var board = new Leaderboard<PlayerData>();
+				board.SetInfos(new[] { new PlayerData("a", 5, 0), new PlayerData("b", 3, 0), new PlayerData("c", 3, 0) });
+				var tie = new PlayerData("tie", 3, 0);
+				Assert.False(board.IsHighscore(tie));
+				Assert.False(board.AttemptAddingRankable(tie));
 
-			var better = new PlayerData("d", 4, 0);
-			Assert.True(board.IsHighscore(better));
-			Assert.True(board.AttemptAddingRankable(better));
-			board.RankData();
-			Assert.Equal(new[] { "a", "d", "c" }, board.GetAllInfo().Select(row => row.Name));
+				var better = new PlayerData("d", 4, 0);
+				Assert.True(board.IsHighscore(better));
+				Assert.True(board.AttemptAddingRankable(better));
+				board.RankData();
+				Assert.Equal(new[] { "a", "d", "c" }, board.GetAllInfo().Select(row => row.Name));
+			}
 		}
 
 		[Fact]

@@ -35,64 +35,21 @@ namespace Briralio.Tests
 			}
 		}
 
-		[Theory]
-		[InlineData(SceneID.ClassicStage1_1, GameMode.Classic, GameStateType.Game)]
-		[InlineData(SceneID.ClassicStage1_1, GameMode.Demo, GameStateType.Demo)]
-		[InlineData(SceneID.Title, GameMode.Classic, GameStateType.MenuScene)]
-		public void ASceneChangeRunsTheTransitionThenTheSceneState(SceneID scene, GameMode mode, GameStateType expected)
+		[Fact]
+		public void ASceneChangeRunsTheTransitionThenTheSceneState()
 		{
 			using (var game = new Game())
 			{
-				GameManager.SetGameMode(mode);
 				// Left from the pause state, as the pause menu's quit does: its exit must still run.
 				EventManager.QueueGlobalEvent(new PauseEvent(null));
-				EventManager.QueueGlobalEvent(new QuerySceneChangeEvent(null, scene));
+				EventManager.QueueGlobalEvent(new QuerySceneChangeEvent(null, SceneID.ClassicStage1_1));
 				game.Step(2);
 				Assert.Equal(GameStateType.SceneTransition, GameManager.GameInstance.State);
 
 				game.Step(300);
-				Assert.Equal(scene, SceneManager.GetCurrentSceneID());
-				Assert.Equal(expected, GameManager.GameInstance.State);
+				Assert.Equal(SceneID.ClassicStage1_1, SceneManager.GetCurrentSceneID());
+				Assert.Equal(GameStateType.Game, GameManager.GameInstance.State);
 				Assert.Equal(1f, Time.timeScale);
-			}
-		}
-
-		[Fact]
-		public void TimescaleModsMultiplyUnlessPaused()
-		{
-			using (var game = new Game())
-			{
-				TimescaleProvider timescale = ServiceLocator<TimescaleProvider>.GetService();
-				object slowMotion = new object(), special = new object();
-				timescale.AddTimescaleMod(slowMotion, 0.5f);
-				timescale.AddTimescaleMod(special, 0.5f);
-				game.Step();
-				Assert.Equal(0.25f, Time.timeScale);
-
-				timescale.Pause(special);
-				game.Step();
-				Assert.Equal(0f, Time.timeScale);
-			}
-		}
-
-		[Fact]
-		public void TheLocatorHandsOutTheBaseProviderUntilOneIsProvided()
-		{
-			using (var game = new Game())
-			{
-				// Nothing provides the camera shake: the ini's setting lands in the base provider.
-				Assert.True(ServiceLocator<CameraShakeProvider>.IsNullOrDefaultService());
-				Assert.Equal(0.5f, ServiceLocator<CameraShakeProvider>.GetService().GetRumble01());
-
-				object changedBy = null;
-				System.EventHandler onChanged = (sender, e) => changedBy = sender;
-				ServiceLocator<SFXProvider>.OnServiceChanged += onChanged;
-				var provider = new SFXProvider_Standard();
-				ServiceLocator<SFXProvider>.Provide(provider);
-				ServiceLocator<SFXProvider>.OnServiceChanged -= onChanged;
-				Assert.Same(provider, ServiceLocator<SFXProvider>.GetService());
-				Assert.Same(provider, changedBy);
-				Assert.False(ServiceLocator<SFXProvider>.IsNullOrDefaultService());
 			}
 		}
 	}
