@@ -9,13 +9,6 @@ namespace UnityEngine
 		StopEmitting,
 	}
 
-	public enum ParticleSystemCurveMode
-	{
-		Constant,
-		Curve,
-		TwoConstants,
-	}
-
 	/// <summary>Keeps its main settings; no particle is simulated, so Play, Stop and Emit change nothing.</summary>
 	public class ParticleSystem : Component
 	{
@@ -55,28 +48,16 @@ namespace UnityEngine
 			public Vector3 position { get; set; }
 		}
 
-		/// <summary>A value that is a constant, a random pick between two constants, or a curve times a multiplier.</summary>
+		/// <summary>A constant value, the only mode the code's systems use.</summary>
 		[Serializable]
 		public struct MinMaxCurve
 		{
-			public ParticleSystemCurveMode mode;
 			public float constant;
-			public float constantMax;
-			public AnimationCurve curve;
-			public float curveMultiplier;
 
-			public MinMaxCurve(float constant) : this() { mode = ParticleSystemCurveMode.Constant; this.constant = constant; }
+			public MinMaxCurve(float constant) { this.constant = constant; }
 
-			/// <summary>The value at time (0 to 1 of the duration); between two constants, the upper one.</summary>
-			public float Evaluate(float time)
-			{
-				switch (mode)
-				{
-					case ParticleSystemCurveMode.TwoConstants: return constantMax;
-					case ParticleSystemCurveMode.Curve: return curve != null ? curve.Evaluate(time) * curveMultiplier : 0f;
-					default: return constant;
-				}
-			}
+			/// <summary>The value at time (0 to 1 of the duration): the constant.</summary>
+			public float Evaluate(float time) => constant;
 
 			public static implicit operator MinMaxCurve(float constant) => new MinMaxCurve(constant);
 		}

@@ -362,7 +362,7 @@ namespace UnityEngine
 		public static void Label(Rect position, string text) { }
 	}
 
-	/// <summary>Reads a local file ("file://" URL or path) at once, so it is done when first yielded.</summary>
+	/// <summary>Reads a local file ("file://" URL or path) at once, so it is done when first yielded; a file it cannot read gives no bytes.</summary>
 	public class WWW
 	{
 		readonly byte[] m_Bytes;
@@ -371,10 +371,8 @@ namespace UnityEngine
 		{
 			string path = url.StartsWith("file://", StringComparison.OrdinalIgnoreCase) ? url.Substring("file://".Length) : url;
 			try { m_Bytes = File.ReadAllBytes(path); }
-			catch (Exception e) when (e is IOException || e is UnauthorizedAccessException || e is ArgumentException) { error = e.Message; }
+			catch (Exception e) when (e is IOException || e is UnauthorizedAccessException || e is ArgumentException) { }
 		}
-
-		public string error { get; }
 
 		/// <summary>A texture the size of the downloaded image (an 8x8 placeholder when it is not a PNG).</summary>
 		public Texture2D texture

@@ -48,7 +48,6 @@ namespace UnityEngine.SceneManagement
 
 		static SceneManager() { Reset(); }
 
-		public static event Action<Scene, LoadSceneMode> sceneLoaded;
 		internal static int ActiveHandle => s_Active.Handle;
 
 		public static Scene GetActiveScene() => new Scene(s_Active.Handle);
@@ -113,11 +112,6 @@ namespace UnityEngine.SceneManagement
 				if (op.Load is not null) LoadNow(op.Load, op.Mode);
 				else if (s_Loaded.Count > 1) UnloadNow(op.Unload);
 				op.Complete();
-				if (op.Load is not null)
-				{
-					try { sceneLoaded?.Invoke(new Scene(op.Load.Handle), op.Mode); }
-					catch (Exception e) { Debug.LogException(e); }
-				}
 			}
 		}
 
