@@ -69,8 +69,6 @@ namespace Briralio
         GroundPound,
         GroundSlam,
         GroundSlam_Trail,
-        GroundSlamA,
-        GroundSlamRecover,
         Hammernado,
         Hefted,
         HeldHefted,

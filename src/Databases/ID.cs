@@ -10,11 +10,6 @@ namespace Databases
     {
         private readonly string value;
 
-        public ID(string value)
-        {
-            this.value = value;
-        }
-
         public override string ToString()
         {
             return value;

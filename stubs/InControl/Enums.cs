@@ -1,5 +1,5 @@
 // Stand-in for InControl (the input library, absent here): its enums, the dead-zone delegate and the version.
-// Written from the calls in src/; only the members the code names.
+// Written from the calls in src/; only the members the code names, and the Unknown that a device's class and style print.
 using UnityEngine;
 
 namespace InControl
@@ -7,10 +7,10 @@ namespace InControl
 	/// <summary>Keyboard keys a binding can name; each reads UnityEngine.Input through <see cref="KeyBindingSource"/>.</summary>
 	public enum Key
 	{
-		A, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z,
-		Key0, Key1, Key2, Key3, Key4, Key5, Key6, Key7, Key8, Key9,
-		Pad0, Pad1, Pad2, Pad3, Pad4, Pad5, Pad6, Pad7, Pad8, Pad9, PadEnter,
-		F1, F2, F3, F4, F5, F6, F7, F8, F9, F10, F11, F12,
+		A, C, D, E, F, G, I, J, K, L, P, Q, R, S, V, W, X, Z,
+		Key5, Key6,
+		Pad2, Pad4, Pad6, Pad8, PadEnter,
+		F10,
 		UpArrow, DownArrow, LeftArrow, RightArrow,
 		LeftShift, RightShift, LeftControl, RightControl, LeftAlt, RightAlt, LeftCommand, RightCommand,
 		Return, Space, Tab, Escape, Backspace,
@@ -33,7 +33,7 @@ namespace InControl
 	public enum InputDeviceStyle { Unknown }
 
 	/// <summary>Why a binding found while listening was not added.</summary>
-	public enum BindingSourceRejectionType { None, DuplicateBinding }
+	public enum BindingSourceRejectionType { }
 
 	/// <summary>Maps a stick's raw (x, y) to its value, given the lower and upper dead zones.</summary>
 	public delegate Vector2 DeadZoneFunc(float x, float y, float lowerDeadZone, float upperDeadZone);

@@ -83,7 +83,7 @@ namespace InControl
 		}
 	}
 
-	/// <summary>A device's named control. Host and tests hold its raw value with <see cref="SetValue"/>.</summary>
+	/// <summary>A device's named control. Only the tests hold its raw value, with <see cref="SetValue"/>.</summary>
 	public class InputControl : OneAxisInputControl
 	{
 		private float raw;
@@ -97,7 +97,7 @@ namespace InControl
 
 		public string Handle => Target.ToString();
 
-		/// <summary>Holds the raw value (1 pressed, 0 released; sticks 0..1 per direction) until set again.</summary>
+		/// <summary>Holds the raw value (1 pressed, 0 released; sticks 0..1 per direction) until set again. Only the tests call it.</summary>
 		internal void SetValue(float value) => raw = value;
 
 		protected override float ReadValue() => raw;

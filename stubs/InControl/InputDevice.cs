@@ -1,5 +1,5 @@
 // Stand-in for InControl (the input library, absent here): a device with one control per InputControlType.
-// Real gamepads are hardware and are not simulated: host and tests attach devices with InputManager.AttachDevice and
+// Real gamepads are hardware and are not simulated: only the tests attach devices, with InputManager.AttachDevice, and
 // hold a control's value with InputControl.SetValue, e.g. device.GetControl(InputControlType.Action1).SetValue(1f).
 using System;
 using System.Collections.ObjectModel;

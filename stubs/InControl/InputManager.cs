@@ -1,5 +1,5 @@
 // Stand-in for InControl (the input library, absent here): the static device list and input state.
-// Host and tests attach and detach devices with the internal AttachDevice/DetachDevice; InControlManager.Update
+// Only the tests attach and detach devices, with the internal AttachDevice/DetachDevice; InControlManager.Update
 // calls the internal Update so every control and action set is evaluated each frame.
 using System;
 using System.Collections.Generic;

@@ -1,12 +1,12 @@
-// Stand-in for UnityEngine (the engine, absent here): Input and KeyCode; keyboard and mouse state is set by the start or by tests.
+// Stand-in for UnityEngine (the engine, absent here): Input and KeyCode; keyboard and mouse state is set only by tests.
 using System.Collections.Generic;
 
 namespace UnityEngine
 {
 	/// <summary>
-	/// Keys and mouse buttons held now, with the presses of the current frame. The host sets the
-	/// state with SetKey/SetMouseButton; EngineLoop.Step calls EndFrame after each frame, so a key
-	/// reads "down" in the first frame it is held.
+	/// Keys and mouse buttons held now, with the presses of the current frame. Only the tests set
+	/// the state, with SetKey/SetMouseButton (the start presses nothing); EngineLoop.Step calls
+	/// EndFrame after each frame, so a key reads "down" in the first frame it is held.
 	/// </summary>
 	public static class Input
 	{
@@ -56,34 +56,23 @@ namespace UnityEngine
 		}
 	}
 
+	/// <summary>The keys the code and its key bindings name, with Unity's values; Mouse0 + n is mouse button n.</summary>
 	public enum KeyCode
 	{
-		None = 0,
 		Backspace = 8,
 		Tab = 9,
 		Return = 13,
 		Escape = 27,
 		Space = 32,
-		Quote = 39,
-		Comma = 44,
-		Minus = 45,
-		Period = 46,
-		Slash = 47,
-		Alpha0 = 48, Alpha1, Alpha2, Alpha3, Alpha4, Alpha5, Alpha6, Alpha7, Alpha8, Alpha9,
-		Semicolon = 59,
-		Equals = 61,
-		LeftBracket = 91,
+		Alpha1 = 49, Alpha2, Alpha5 = 53, Alpha6,
 		Backslash = 92,
-		RightBracket = 93,
 		BackQuote = 96,
-		A = 97, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z,
+		A = 97, C = 99, D, E, F, G, I = 105, J, K, L, P = 112, Q, R, S, V = 118, W, X, Z = 122,
 		Delete = 127,
-		Keypad0 = 256, Keypad1, Keypad2, Keypad3, Keypad4, Keypad5, Keypad6, Keypad7, Keypad8, Keypad9,
-		KeypadPeriod, KeypadDivide, KeypadMultiply, KeypadMinus, KeypadPlus, KeypadEnter, KeypadEquals,
-		UpArrow, DownArrow, RightArrow, LeftArrow, Insert, Home, End, PageUp, PageDown,
-		F1, F2, F3, F4, F5, F6, F7, F8, F9, F10, F11, F12, F13, F14, F15,
-		CapsLock = 301,
+		Keypad1 = 257, Keypad2, Keypad4 = 260, Keypad5, Keypad6, Keypad8 = 264, KeypadEnter = 271,
+		UpArrow = 273, DownArrow, RightArrow, LeftArrow,
+		F8 = 289, F9, F10, F12 = 293,
 		RightShift = 303, LeftShift, RightControl, LeftControl, RightAlt, LeftAlt, RightCommand, LeftCommand,
-		Mouse0 = 323, Mouse1, Mouse2, Mouse3, Mouse4, Mouse5, Mouse6,
+		Mouse0 = 323,
 	}
 }

@@ -74,7 +74,7 @@ namespace UnityEngine.UI
 
 	public class AspectRatioFitter : MonoBehaviour
 	{
-		public enum AspectMode { None, WidthControlsHeight, HeightControlsWidth, FitInParent, EnvelopeParent }
+		public enum AspectMode { WidthControlsHeight = 1 }
 
 		[SerializeField] AspectMode m_AspectMode;
 
