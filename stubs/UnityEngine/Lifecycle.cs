@@ -44,6 +44,13 @@ namespace UnityEngine
 			return null;
 		}
 
+		/// <summary>Sends a message to every script on the object, enabled or not (physics and visibility messages).</summary>
+		internal static void SendToScripts(GameObject go, string message, params object[] args)
+		{
+			foreach (Component c in go.m_Components.ToArray())
+				if (c is MonoBehaviour mb && !mb.m_Destroyed) Send(mb, message, args);
+		}
+
 		static bool Running(MonoBehaviour mb) => mb.m_OnEnableSent && !mb.m_Destroyed && mb.m_GameObject.IsLive;
 
 		/// <summary>Sends a message to every running script (used for Update, LateUpdate and FixedUpdate).</summary>

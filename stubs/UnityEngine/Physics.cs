@@ -120,8 +120,13 @@ namespace UnityEngine
 
 		public static bool IsTouching(Collider2D collider1, Collider2D collider2)
 		{
-			List<Collider2D> all = Colliders(~0);
-			return all.Contains(collider1) && all.Contains(collider2) && Overlaps(collider1.bounds, collider2.bounds);
+			return Active(collider1) && Active(collider2) && Overlaps(collider1.bounds, collider2.bounds);
+		}
+
+		/// <summary>Enabled, on an active live object.</summary>
+		static bool Active(Collider2D c)
+		{
+			return c && c.enabled && c.gameObject.IsLive && c.gameObject.activeInHierarchy;
 		}
 
 		/// <summary>The enabled colliders on active live objects whose layer is in the mask, in creation order.</summary>
@@ -194,9 +199,10 @@ namespace UnityEngine
 			}
 			var touching = new HashSet<(Collider2D, Collider2D)>();
 			List<Collider2D> all = Colliders(~0);
+			List<Rigidbody2D> bodies = all.ConvertAll(Body);
 			for (int i = 0; i < all.Count; i++)
 				for (int j = i + 1; j < all.Count; j++)
-					if ((all[i].isTrigger || all[j].isTrigger) && Body(all[i]) != Body(all[j]) && Overlaps(all[i].bounds, all[j].bounds))
+					if ((all[i].isTrigger || all[j].isTrigger) && bodies[i] != bodies[j] && Overlaps(all[i].bounds, all[j].bounds))
 						touching.Add((all[i], all[j]));
 			foreach ((Collider2D a, Collider2D b) in touching)
 				SendTrigger(a, b, s_Touching.Remove((a, b)) ? "OnTriggerStay2D" : "OnTriggerEnter2D");
@@ -220,9 +226,7 @@ namespace UnityEngine
 		{
 			foreach ((Collider2D to, Collider2D other) in new[] { (a, b), (b, a) })
 			{
-				if (!to || !to.gameObject.IsLive) continue;
-				foreach (Component c in to.gameObject.m_Components.ToArray())
-					if (c is MonoBehaviour mb && !mb.m_Destroyed) Lifecycle.Send(mb, message, other);
+				if (to && to.gameObject.IsLive) Lifecycle.SendToScripts(to.gameObject, message, other);
 			}
 		}
 	}

@@ -101,8 +101,7 @@ namespace UnityEngine
 				bool visible = renderer.isVisible;
 				if (visible == renderer.m_WasVisible) continue;
 				renderer.m_WasVisible = visible;
-				foreach (Component c in renderer.gameObject.m_Components.ToArray())
-					if (c is MonoBehaviour mb && !mb.m_Destroyed) Lifecycle.Send(mb, visible ? "OnBecameVisible" : "OnBecameInvisible");
+				Lifecycle.SendToScripts(renderer.gameObject, visible ? "OnBecameVisible" : "OnBecameInvisible");
 			}
 		}
 
