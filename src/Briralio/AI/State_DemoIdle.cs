@@ -81,9 +81,9 @@ namespace Briralio.AI
             // 100% chance to attack if you have acquired a heftable prop
             if (npc.m_Heftable)
             {
-                // Without a return this falls through to the default approach after attacking, so
-                // the attack and the approach both start this frame.
+                // Return after attacking so the default approach does not also start this frame.
                 npc.Attack();
+                return;
             }
             // Determine if a strong weapon is in front. If not, go after the target
             else if (UnityEngine.Random.value > 0.5f && npc.BackScan(out _))
