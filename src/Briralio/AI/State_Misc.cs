@@ -53,9 +53,9 @@ namespace Briralio.AI
             // timer is paused.
             if (!owner.IsInView)
             {
-                // The target is kept in world space and mapped back through the camera transform
-                // each frame, so the burrow target follows the camera as it scrolls.
-                Vector3 targetScreenPosition = GameCamera.m_Camera.transform.InverseTransformPoint(cameraRelativeTarget);
+                // The target is kept in camera space and mapped to world space through the camera
+                // transform each frame, so the burrow target follows the camera as it scrolls.
+                Vector3 targetScreenPosition = GameCamera.m_Camera.transform.TransformPoint(cameraRelativeTarget);
                 Vector2 targetPosition = new Vector2(targetScreenPosition.x, targetScreenPosition.y);
 
                 a.UpdateDesiredMoveDirection(targetPosition - owner.Position);
@@ -97,7 +97,7 @@ namespace Briralio.AI
               , camera.transform.position.z
             );
             Vector3 localPosition = camera.ViewportToWorldPoint(viewPosition);
-            cameraRelativeTarget = camera.transform.TransformPoint(localPosition);
+            cameraRelativeTarget = camera.transform.InverseTransformPoint(localPosition);
         }
 
         /// <summary>
