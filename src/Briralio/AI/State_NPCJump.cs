@@ -18,8 +18,9 @@ public class State_NPCJump : Common.State<ActionType, Actor> {
     public override void Enter(Actor owner) {
         // A short grace period so landing is not detected before the actor has left the ground.
         jumpTimer = 0.1f;
-        owner.Jump(BASE_JUMP_HEIGHT * jumpHeightMultiplier);
+        // The direction is chosen first, since a subclass may raise the height multiplier there.
         Dir = GetJumpVector(owner);
+        owner.Jump(BASE_JUMP_HEIGHT * jumpHeightMultiplier);
     }
     public override void Execute(Actor owner, float deltaTime) {
         // Non-NPC actors leave at once.

@@ -9,12 +9,15 @@ public class State_RaccoonDodge : State_NPCJump {
     private const float MIN_POUND_HEIGHT = 1.5f;
     bool shouldGroundPound = true;
     bool isInInvincibleState;
+    float initialJumpHeightMultiplier;
     public State_RaccoonDodge(float jumpHeightMultiplier, float counterChance01, float speedMultiplier = 1f) : base(jumpHeightMultiplier, Entity.AttackDirection.Behind, speedMultiplier) {
         this.counterChance01 = counterChance01;
+        initialJumpHeightMultiplier = jumpHeightMultiplier;
     }
     public override void Enter(Actor owner) {
         // Reset before base.Enter, which calls GetJumpVector and may set the flag again.
         isInInvincibleState = false;
+        jumpHeightMultiplier = initialJumpHeightMultiplier;
 
         base.Enter(owner);
         //when dodging, always face the direction of the target.
