@@ -22,8 +22,8 @@ namespace Briralio.AI
 
 		public override void Enter(Actor owner)
 		{
-			shouldTimeout = true;
-			// After TIMEOUT_DURATION (2.8s) the boulder starts fading out.
+			shouldTimeout = false;
+			// Once off screen, after TIMEOUT_DURATION (2.8s) the boulder starts fading out.
 			timer = TIMEOUT_DURATION;
 			owner.SetDefaultState (ActionType.Idle);
 			owner.m_Avatar.enabled = true;
