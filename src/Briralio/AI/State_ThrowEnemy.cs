@@ -94,7 +94,7 @@ namespace Briralio.AI
 					{
 						owner.damageInfo.isKnockdown = true;
 
-						if (owner.lastThrower.DamageSphere_Thrown(owner, Entity.AttackDirection.Behind, LUNGE_RANGE_DIST_MULTIPLIER) && ThrownHit(owner, p))
+						if (owner.lastThrower != null && owner.lastThrower.DamageSphere_Thrown(owner, Entity.AttackDirection.Behind, LUNGE_RANGE_DIST_MULTIPLIER) && ThrownHit(owner, p))
 						{
 							// One hit ends the flight for this frame; ThrownHit already knocks the
 							// actor down.
