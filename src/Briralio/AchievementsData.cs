@@ -48,7 +48,7 @@ namespace Briralio {
 
                 if (data != null)
                 {
-                    SaveData();
+                    data.SaveData();
                 }
             }
 
