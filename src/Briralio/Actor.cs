@@ -1361,7 +1361,7 @@ namespace Briralio
             if (m_Rigidbody)
                 m_Rigidbody.velocity = move;
             else
-                transform.Translate(move);
+                transform.Translate(move * deltaTime);
         }
 
         protected void CheckLedgeJump(Vector3 start, Vector3 vel)
