@@ -16,9 +16,11 @@ namespace Briralio
 
         #region Methods
 
-        private void Start()
+        private bool spawning = false;
+
+        private void OnEnable()
         {
-            // Listens from Start and stops listening in OnDisable, and nothing subscribes again
+            // Listens from OnEnable and stops listening in OnDisable, so it subscribes again
             // when it is re-enabled.
             EventManager.AddGlobalListener<DeathEvent>(HandleOnDeath);
             EventManager.AddGlobalListener<ExitStageEvent>(HandleOnExitStage);
@@ -27,6 +29,7 @@ namespace Briralio
         private void OnDisable()
         {
             StopAllCoroutines();
+            spawning = false;
             EventManager.RemoveGlobalListener<DeathEvent>(HandleOnDeath);
             EventManager.RemoveGlobalListener<ExitStageEvent>(HandleOnExitStage);
         }
@@ -39,19 +42,20 @@ namespace Briralio
         private void HandleOnDeath(DeathEvent e)
         {
             if (!(e.Victim is Actor)) { return; }
-            // Only actors this spawner made count, so OnDone fires the moment the tracked list
-            // empties.
-            if (spawns.Remove(e.Victim as Actor) && Count <= 0) { OnDone.Fire(this, System.EventArgs.Empty); }
+            // Only actors this spawner made count, so OnDone fires once spawning has finished and
+            // the tracked list empties.
+            if (spawns.Remove(e.Victim as Actor) && !spawning && Count <= 0) { OnDone.Fire(this, System.EventArgs.Empty); }
         }
 
         private void HandleOnExitStage(ExitStageEvent e)
         {
             if (!(e.Victim is Actor)) { return; }
-            if (spawns.Remove(e.Victim as Actor) && Count <= 0) { OnDone.Fire(this, System.EventArgs.Empty); }
+            if (spawns.Remove(e.Victim as Actor) && !spawning && Count <= 0) { OnDone.Fire(this, System.EventArgs.Empty); }
         }
 
         IEnumerator Loop()
         {
+            spawning = true;
             yield return YieldUtility.Get(initialDelay);
 
             for (int i = 0; i < spawnInfos.Length; ++i)
@@ -64,6 +68,9 @@ namespace Briralio
 
                 yield return YieldUtility.Get(spawnInfos[i].spawnCooldown);
             }
+
+            spawning = false;
+            if (Count <= 0) { OnDone.Fire(this, System.EventArgs.Empty); }
         }
 
         private void OnDrawGizmos()
