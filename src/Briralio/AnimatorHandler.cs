@@ -344,9 +344,9 @@ namespace Briralio
 
 		protected override void BeginGroundPound()
 		{
-			// Ground pound start plays the Lunge trigger; the GroundPound entry in the trigger
-			// table is never set here.
-			SetTrigger(AnimationTriggerType.Lunge);
+			// Ground pound start plays the GroundPound trigger from the trigger
+			// table.
+			SetTrigger(AnimationTriggerType.GroundPound);
 		}
 
 		protected override void GroundPoundHit()
