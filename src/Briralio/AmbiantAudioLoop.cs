@@ -11,6 +11,7 @@ namespace Briralio
     {
         [SerializeField] AudioSource source;
         private float defaultVolume;
+        private bool started;
 
         private void Awake()
         {
@@ -21,10 +22,12 @@ namespace Briralio
         void Start()
         {
             UpdateStatus();
+            started = true;
         }
 
         private void OnEnable()
         {
+            if (started) UpdateStatus();
             SFXProvider.OnVolumeChange += SFXProvider_OnVolumeChange;
             ServiceLocator<SFXProvider>.OnServiceChanged += Handle_OnServiceChanged;
 

@@ -9,6 +9,7 @@ namespace Briralio
     {
         [SerializeField] AudioSource source;
         private float defaultVolume;
+        private bool started;
 
         private void Awake()
         {
@@ -18,10 +19,12 @@ namespace Briralio
         void Start()
         {
             UpdateStatus();
+            started = true;
         }
 
         private void OnEnable()
         {
+            if (started) UpdateStatus();
             SFXProvider.OnVolumeChange += SFXProvider_OnVolumeChange;
             // Re-applies the volume when the provider is replaced, since the new one may hold a
             // different setting.
