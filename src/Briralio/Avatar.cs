@@ -322,7 +322,7 @@ namespace Briralio
 			// The scale catch-up runs three times faster than the colour fade, reaching its rest
 			// size at lerp 1/3.
 			SetScale(Vector3.Lerp(punchScale, Vector3.one * ScaleMultiplier, 3 * lerp));
-			AddColorSource(this, Color.Lerp(flashColor, defaultColor, lerp));
+			AddColorSource(this, Color.Lerp(flashColor, Color.white, lerp));
 			// With lerp at 1 or more, the tint source is removed and the scale settles on the rest
 			// size before the state pops.
 			if (lerp >= 1)
