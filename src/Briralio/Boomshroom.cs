@@ -16,6 +16,8 @@ namespace Briralio
 
         private BoxCollider2D boxCollider;
 
+        private bool boomStarted;
+
         protected override void StartSetup()
         {
             base.StartSetup();
@@ -35,6 +37,7 @@ namespace Briralio
             base.Disable();
 
             StopAllCoroutines();
+            boomStarted = false;
             // Restores the swollen scale so a reused instance starts at normal size after
             // BoomRoutine was cut short.
             m_Avatar.UpdateScale(1f);
@@ -60,9 +63,13 @@ namespace Briralio
             PlayHitSound(damageInfo.hitSound, damageInfo.isKnockdown);
             FireHitEvent(damageInfo);
 
-            // Runs regardless of remaining health after the damage, so any accepted hit triggers
-            // the explosion.
-            StartCoroutine(BoomRoutine());
+            // Runs regardless of remaining health after the damage, so the first accepted hit
+            // triggers the explosion.
+            if (!boomStarted)
+            {
+                boomStarted = true;
+                StartCoroutine(BoomRoutine());
+            }
         }
 
         private IEnumerator BoomRoutine()
