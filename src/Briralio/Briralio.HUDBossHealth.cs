@@ -31,7 +31,10 @@ namespace Briralio
         {
             foreach (KeyValuePair<Actor, HUDHealth> pair in bossLookup)
             {
-                pair.Value.enabled = isVisible;
+                if (!isVisible)
+                {
+                    pair.Value.enabled = false;
+                }
             }
 
             for (int i = 0; i < miscGraphics.Length; i++)
@@ -61,6 +64,7 @@ namespace Briralio
                         // follows the HUD layout.
                         HUDHealth newBoss = Instantiate(bossHealthPrefab, transform, false);
                         newBoss.SetTargetActor(e.Boss);
+                        newBoss.enabled = true;
                         bossLookup.Add(e.Boss, newBoss);
                     }
                 }
