@@ -19,6 +19,7 @@ namespace Briralio
 		Vector2 zoomRange = new Vector2(3, 5);
 
 		private Vector2 lastTargetDir;
+		private Vector2 lastTargetDirVelocity;
 		private Camera m_Camera;
 		private Vector3 targetPos;
 		private float lastXPos;
@@ -181,7 +182,7 @@ namespace Briralio
 			targetDir.y *= (battleArea ? 0.5f : 1.0f);
 
 			// Smooth damping
-			lastTargetDir = Vector2.SmoothDamp(lastTargetDir, targetDir, ref lastTargetDir, deltaTime);
+			lastTargetDir = Vector2.SmoothDamp(lastTargetDir, targetDir, ref lastTargetDirVelocity, deltaTime);
 
 			// Apply our tracked vector
 			targetPos.x += lastTargetDir.x * deltaTime;
