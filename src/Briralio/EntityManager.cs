@@ -147,11 +147,11 @@ namespace Briralio
             float closestMag = float.MaxValue;
             for (int i = 0; i < entities.Count; ++i)
             {
-                // Skips pickups, carryables, kickables and Boomshroom. Non-Actor entities that
-                // pass the filter give null from the as-cast, yet can still win as the closest.
+                // Skips pickups, carryables, kickables and Boomshroom. Non-Actor entities are
+                // skipped as well, so only actors can win as the closest.
                 if (entities[i].IsPlayer || !entities[i].IsInView || entities[i] is Pickup || entities[i] is Heftable
                     || entities[i] is Kickable || entities[i] is Boomshroom ||
-                    (entities[i] is Actor && !(entities[i] as Actor).IsInVulnerableState())
+                    !(entities[i] is Actor) || !(entities[i] as Actor).IsInVulnerableState()
                     )
                     continue;
 
