@@ -121,6 +121,7 @@ namespace Briralio
 		{
 			isShaking = false;
 			shakeVector = Vector3.zero;
+			duration = 0.0f;
 		}
 
 		private void HandleOnCameraShake(CameraShakeEvent e)

@@ -73,6 +73,8 @@ namespace Briralio
       if (globalRumbles > float.Epsilon)
       {
         globalRumbles -= unscaledDeltaTime / globalRumbleFalloff;
+        // A finished rumble no longer lengthens the next one.
+        if (globalRumbles <= float.Epsilon) globalRumbleFalloff = 0f;
       }
 
       if (head == tail)
