@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using UnityEngine;
 
@@ -54,19 +55,19 @@ namespace Briralio
                         }
                         // The volume and rumble values are passed through unclamped here. The 0 to
                         // 1 range is left to each provider's setter.
-                        if (float.TryParse(IniReadValue(section, GameKeys.SFX), out fResult))
+                        if (float.TryParse(IniReadValue(section, GameKeys.SFX), NumberStyles.Float, CultureInfo.InvariantCulture, out fResult))
                         {
                             ServiceLocator<SFXProvider>.GetService().SetVolume01(fResult);
                         }
-                        if (float.TryParse(IniReadValue(section, GameKeys.Music), out fResult))
+                        if (float.TryParse(IniReadValue(section, GameKeys.Music), NumberStyles.Float, CultureInfo.InvariantCulture, out fResult))
                         {
                             ServiceLocator<MusicProvider>.GetService().SetVolume01(fResult);
                         }
-                        if (float.TryParse(IniReadValue(section, GameKeys.Rumble), out fResult))
+                        if (float.TryParse(IniReadValue(section, GameKeys.Rumble), NumberStyles.Float, CultureInfo.InvariantCulture, out fResult))
                         {
                             ServiceLocator<RumbleProvider>.GetService().SetRumble01(fResult);
                         }
-                        if (float.TryParse(IniReadValue(section, GameKeys.CameraShake), out fResult))
+                        if (float.TryParse(IniReadValue(section, GameKeys.CameraShake), NumberStyles.Float, CultureInfo.InvariantCulture, out fResult))
                         {
                             ServiceLocator<CameraShakeProvider>.GetService().SetRumble01(fResult);
                         }
