@@ -178,6 +178,7 @@ namespace Briralio
         public void SetArcadeInputDevice(InputDevice inputDevice, int index)
         {
             if (playerActions != null)playerActions.Destroy();
+            playerActions = null;
 			
             Device = inputDevice;
             if (inputDevice == null)
