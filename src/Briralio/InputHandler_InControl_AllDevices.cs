@@ -24,9 +24,9 @@ namespace Briralio
 				}
 				foreach (var device in InControl.InputManager.Devices)
 				{
-					// The first unknown-layout device in the list decides the result and later
-					// devices are not checked.
-					if (device.IsUnknown)return (device.GetControl(InputControlType.Button0).WasPressed);
+					// An unknown-layout device is read from its raw button only; later devices are
+					// still checked.
+					if (device.IsUnknown){ if (device.GetControl(InputControlType.Button0).WasPressed)return true; continue; }
 					// WasRepeated makes a held stick step repeatedly through menus.
 					if (device.DPadUp.WasPressed || device.LeftStick.Up.WasRepeated || device.LeftStick.Up.WasPressed)
 					{
@@ -47,7 +47,7 @@ namespace Briralio
 				}
 				foreach (var device in InControl.InputManager.Devices)
 				{
-					if (device.IsUnknown)return (device.GetControl(InputControlType.Button1).WasPressed);
+					if (device.IsUnknown){ if (device.GetControl(InputControlType.Button1).WasPressed)return true; continue; }
 					if (device.DPadDown.WasPressed || device.LeftStick.Down.WasRepeated || device.LeftStick.Down.WasPressed)
 					{
 						return true;
@@ -67,7 +67,7 @@ namespace Briralio
 				}
 				foreach (var device in InControl.InputManager.Devices)
 				{
-					if (device.IsUnknown)return (device.GetControl(InputControlType.Button2).WasPressed);
+					if (device.IsUnknown){ if (device.GetControl(InputControlType.Button2).WasPressed)return true; continue; }
 					if (device.DPadLeft.WasPressed || device.LeftStick.Left.WasRepeated || device.LeftStick.Left.WasPressed)
 					{
 						return true;
@@ -87,7 +87,7 @@ namespace Briralio
 				}
 				foreach (var device in InControl.InputManager.Devices)
 				{
-					if (device.IsUnknown)return (device.GetControl(InputControlType.Button3).WasPressed);
+					if (device.IsUnknown){ if (device.GetControl(InputControlType.Button3).WasPressed)return true; continue; }
 					if (device.DPadRight.WasPressed || device.LeftStick.Right.WasRepeated || device.LeftStick.Right.WasPressed)
 					{
 						return true;
