@@ -80,7 +80,7 @@ namespace Briralio
             {
                 // Exceptions are logged twice, first as a prefixed message line and then as the
                 // full exception through the original handler.
-                LogFormat(LogType.Exception, context, exception.Message);
+                LogFormat(LogType.Exception, context, "{0}", exception.Message);
                 m_DefaultLogHandler.LogException(exception, context);
             }
 
@@ -144,7 +144,7 @@ namespace Briralio
 
             public void LogException(Exception exception, UnityEngine.Object context)
             {
-                LogFormat(LogType.Exception, context, exception.Message);
+                LogFormat(LogType.Exception, context, "{0}", exception.Message);
                 m_DefaultLogHandler.LogException(exception, context);
             }
 
