@@ -28,14 +28,12 @@ namespace Briralio
                 return;
             }
 
-            // Integer division truncates the playback time to whole seconds before any beat math.
-            float currentTime = m_Audio.timeSamples / m_Audio.clip.frequency;
-            // Integer division: 120 gives 2, and any tempo below 60 gives 0, which makes the
-            // modulo below yield NaN.
-            int currentBeat = tempo / 60;
-            // At tempo 120, whole seconds 0,1,2,3 give 0,1,0,1, so the beat value changes once per
-            // second.
-            int currentBeatRelativeToClip = (int)(currentTime % currentBeat);
+            // Playback time in seconds, kept fractional for the beat math.
+            float currentTime = m_Audio.timeSamples / (float)m_Audio.clip.frequency;
+            // Length of one beat in seconds.
+            float currentBeat = 60f / tempo;
+            // Index of the current beat, which changes once per beat.
+            int currentBeatRelativeToClip = (int)(currentTime / currentBeat);
 
             if (lastBeat != currentBeatRelativeToClip)
             {
