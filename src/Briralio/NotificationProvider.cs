@@ -54,8 +54,8 @@ public class NotificationProvider : Service, IService
 		}
 
 		/// <summary>
-		/// DispatchTime changes as delay ticks down, but only messages already in the active list
-		/// are updated.
+		/// DispatchTime changes as delay ticks down; only the head of the queue and the active
+		/// messages are updated.
 		/// </summary>
 		int System.IComparable<Message>.CompareTo(Message other)
 		{

@@ -70,6 +70,10 @@ public class NotificationProvider_Standard : NotificationProvider {
 			{
 				activeMessages.Add (messageQueue.Dequeue ());
 			}
+			else
+			{
+				message.Update (deltaTime);
+			}
 		}
 	}
 
