@@ -206,7 +206,7 @@ namespace Briralio
 			if (!IsPlayerIDInUse(1))
 			{
 				if (Input.GetKeyDown(KeyCode.Alpha2) || Input.GetKeyDown(KeyCode.Keypad2))
-					CreatePlayerInfo(new InputDevice(ARCADE_P2));
+					CreatePlayerInfo(new InputDevice(ARCADE_P2), 1);
 			}
 		}
 		/// <summary>
@@ -543,12 +543,13 @@ namespace Briralio
 		/// Only registers the PlayerInfo. The character itself is spawned later through
 		/// CreatePlayerFor.
 		/// </summary>
-		void CreatePlayerInfo(InputDevice inputDevice)
+		void CreatePlayerInfo(InputDevice inputDevice, int playerId = -1)
 		{
 			if (LocalPlayerCount >= MAX_PLAYERS) 
 				return;
             
-			int playerId = GetFirstAvailableSlot();
+			if (playerId < 0)
+				playerId = GetFirstAvailableSlot();
 			Vector3 pos = playerPositions[playerId];
 
             PlayerInfo playerInfo = new PlayerInfo(playerId, inputDevice);
