@@ -365,10 +365,10 @@ namespace Briralio {
 
             // check for a match for i player and then every other player that is active
             while(IsChoiceTaken(playerID, playerInfo.playerChoiceId)) {
-                // An input of zero would never move, so it is forced to step forward while
-                // searching for a free pick.
-                if (Mathf.Abs(input) < float.Epsilon) {
-                    input = 1f;
+                // An input that truncates to zero would never move, so it is forced to a whole
+                // step in its direction (forward for zero) while searching for a free pick.
+                if ((int)input == 0) {
+                    input = input < 0f ? -1f : 1f;
                 }
 
                 playerInfo.UpdatePlayerChoiceID(playerInfo.playerChoiceId + (int)input);
