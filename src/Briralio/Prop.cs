@@ -354,9 +354,9 @@ namespace Briralio {
 			AttackSide att;
 			//Existing - Remove the old attack side.  Enemy will switch to a free side if there are spots still available
 			if( attackersLookup.TryGetValue( actor, out att ) ) {			
-				if( IsSideFree( side ) ) {
+				if( IsSideFree( actor, side ) ) {
 					attackersLookup[actor] = side;
-				} else if( IsSideFree( side.GetOppositeAttackSide() ) ) {
+				} else if( IsSideFree( actor, side.GetOppositeAttackSide() ) ) {
 					attackersLookup[actor] = side.GetOppositeAttackSide();
 				} else {
 					ClearAttacker( actor );
