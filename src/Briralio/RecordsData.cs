@@ -90,8 +90,7 @@ namespace Briralio
 
         /// <summary>
         /// Loads into a temporary list so a failed load keeps the seeded defaults instead of
-        /// nulling the field. A legacy-only file is re-saved to the current directory before being
-        /// adopted.
+        /// nulling the field. A legacy-only file is adopted and re-saved to the current directory.
         /// </summary>
         public bool RetrieveData()
         {
@@ -99,7 +98,11 @@ namespace Briralio
             if(newRecords == null)
             {
                 newRecords = ServiceLocator<SerializationProvider>.GetService().DeserializeFromFile<List<RecordData>>(FILE_NAME, GetLegacyLoadDirectory());
-                if(newRecords != null) SaveData();
+                if(newRecords != null)
+                {
+                    records = newRecords;
+                    SaveData();
+                }
             }
             if(newRecords != null) 
             {
