@@ -31,6 +31,7 @@ namespace Briralio
       base.m_Update(unscaledDeltaTime);
 
       PlayerProvider playerProvider = ServiceLocator<PlayerProvider>.GetService();
+      Dictionary<InputDevice, Vector2> positionalRumbles = new Dictionary<InputDevice, Vector2>();
 
       // Process rumblers
       for (int i = rumblerQueue.Count - 1; i >= 0; --i)
@@ -47,6 +48,11 @@ namespace Briralio
           }
           InputHandler_InControl input = player.m_InputHandler as InputHandler_InControl;
           InputDevice activeDevice = input.Device;
+          Vector2 strength;
+          positionalRumbles.TryGetValue(activeDevice, out strength);
+          positionalRumbles[activeDevice] = new Vector2(
+            Mathf.Max(strength.x, rumblerQueue[i].GetLeftStrength(player.Position)),
+            Mathf.Max(strength.y, rumblerQueue[i].GetRightStrength(player.Position)));
           activeDevice.Vibrate(
             rumblerQueue[i].GetLeftStrength(player.Position),
             rumblerQueue[i].GetRightStrength(player.Position)
@@ -64,6 +70,8 @@ namespace Briralio
       // Globals
       foreach (InputDevice device in InControl.InputManager.Devices)
       {
+        Vector2 positional;
+        positionalRumbles.TryGetValue(device, out positional);
         // Specific rumble handling
         if (rumbleLookup.ContainsKey(device))
         {
@@ -73,12 +81,13 @@ namespace Briralio
             float falloff = (rumbleFalloffLookup.ContainsKey(device) ? rumbleFalloffLookup[device] : globalRumbleFalloff);
             rumbleLookup[device] -= unscaledDeltaTime / falloff;
           }
-          device.Vibrate(Mathf.Max(globalRumbles, rumbleLookup[device]));
+          float specific = Mathf.Max(globalRumbles, rumbleLookup[device]);
+          device.Vibrate(Mathf.Max(specific, positional.x), Mathf.Max(specific, positional.y));
         }
         else
         {
           // Global handling
-          device.Vibrate(globalRumbles);
+          device.Vibrate(Mathf.Max(globalRumbles, positional.x), Mathf.Max(globalRumbles, positional.y));
         }
       }
 
