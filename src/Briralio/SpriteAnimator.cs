@@ -20,6 +20,7 @@ namespace Briralio
         internal AnimationTriggerType CurrentAnimationType => playingAnimations != null && playingAnimations.Count > 0 ? playingAnimations[playingAnimations.Count - 1] : AnimationTriggerType.None;
 
         private float animationTime;
+        private Coroutine playRoutine;
 
         public int CurrentFrame { get; private set; }
         public bool ShouldLoop { get; private set; }
@@ -43,6 +44,11 @@ namespace Briralio
 
         private void OnEnable()
         {
+            // A one-shot run stopped by deactivation starts again from its current frame.
+            if (!ShouldLoop && playingAnimations.Count > 0)
+            {
+                RestartRun(GetAnimation(CurrentAnimationType), CurrentFrame);
+            }
             // Each enable replays the start animation, so a re-enabled object resets its sprite
             // rather than resuming.
             Play(startAnimation);
@@ -57,17 +63,17 @@ namespace Briralio
         {
             var currentAnimation = GetAnimation(CurrentAnimationType);
 
-            if (!currentAnimation)
+            // Non-looping runs are stepped by PlayAnimation.
+            if (!currentAnimation || !ShouldLoop)
             {
                 return;
             }
 
-            // animationTime counts frames, not seconds: at 12 fps, 0.5 s adds 6. It keeps growing
-            // while the top layer changes, so a new animation picks up at the shared count instead
-            // of frame 0.
+            // animationTime counts frames, not seconds: at 12 fps, 0.5 s adds 6. It is set to the
+            // start frame whenever the top layer changes.
             animationTime += Time.deltaTime * currentAnimation.fps;
-            // The modulo wraps the frame index, so every animation shown by Update loops
-            // regardless of ShouldLoop; 14.7 frames into a 6-sprite animation shows sprite 2.
+            // The modulo wraps the frame index of a looping animation; 14.7 frames into a
+            // 6-sprite animation shows sprite 2.
             UpdateSprite(currentAnimation, (int)(animationTime % currentAnimation.sprites.Length));
         }
 
@@ -105,6 +111,7 @@ namespace Briralio
                     CurrentFrame = startFrame;
                     UpdateSprite(animation, CurrentFrame);
                     playingAnimations.Add(type);
+                    RestartRun(animation, startFrame);
                 }
                 else if (layer == playingAnimations.Count - 1)
                 {
@@ -113,6 +120,7 @@ namespace Briralio
                     CurrentFrame = startFrame;
                     UpdateSprite(animation, CurrentFrame);
                     playingAnimations[layer] = type;
+                    RestartRun(animation, startFrame);
                 }
                 else
                 {
@@ -121,6 +129,16 @@ namespace Briralio
                     playingAnimations[layer] = type;
                 }
             }
+        }
+
+        private void RestartRun(AnimationTemplate animation, int startFrame)
+        {
+            animationTime = startFrame;
+            if (playRoutine != null)
+            {
+                StopCoroutine(playRoutine);
+            }
+            playRoutine = ShouldLoop ? null : StartCoroutine(PlayAnimation(animation));
         }
 
         internal bool IsPlaying(AnimationTriggerType type)
@@ -151,7 +169,7 @@ namespace Briralio
 
         /// <summary>
         /// Coroutine that steps frames on its own timer and pops its layer when a non-looping run
-        /// reaches the last frame. Nothing here starts it.
+        /// reaches the last frame. ForcePlay starts it for non-looping runs; OnEnable restarts it.
         /// </summary>
         IEnumerator PlayAnimation(AnimationTemplate animation)
         {
@@ -168,7 +186,7 @@ namespace Briralio
 
                 // Catch-up loop: a long frame may advance several sprites so playback keeps pace
                 // with time.
-                while (timer > delay)
+                while (timer >= delay)
                 {
                     timer -= delay;
                     NextFrame(animation);
@@ -178,10 +196,13 @@ namespace Briralio
             }
 
             //stop animation AFTER its done playing
-            if (playingAnimations.Remove(animation.type))
+            if (playingAnimations.Remove(animation.type) && playingAnimations.Count > 0)
             {
                 // After the finished layer is removed, the layer now on top is shown from its
-                // first sprite.
+                // first sprite and loops.
+                ShouldLoop = true;
+                CurrentFrame = 0;
+                animationTime = 0f;
                 UpdateSprite();
             }
         }
@@ -388,7 +409,7 @@ namespace Briralio
         {
             // Movement only changes animation while idle, walking or nothing is in the list, so it
             // never overrides an action layer.
-            if (!IsPlaying(AnimationTriggerType.Idle) && !IsPlaying(AnimationTriggerType.Walk) && !IsPlaying(AnimationTriggerType.None))
+            if (playingAnimations.Count > 0 && !IsPlaying(AnimationTriggerType.Idle) && !IsPlaying(AnimationTriggerType.Walk) && !IsPlaying(AnimationTriggerType.None))
             {
                 return;
             }
