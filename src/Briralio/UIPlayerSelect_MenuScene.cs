@@ -359,6 +359,11 @@ namespace Briralio
           continue;
         }
 
+        if (playerSetups[GetEmptyPlayerSetupIndex()].playerId >= 0)
+        {
+          return;
+        }
+
         if (JoinButtonWasPressedOnDevice(devices[i]))
         {
           if (!IsPlayerUsingDevice(devices[i]))
@@ -572,9 +577,9 @@ namespace Briralio
 
     void OnDeviceDetached(InputDevice inputDevice)
     {
-      // Players are walked from the highest index down because RemovePlayer lowers
-      // LocalPlayerCount during the loop. The player index is also used as the slot index here.
-      for (int i = LocalPlayerCount - 1; i >= 0; i--)
+      // Every slot is walked from the highest index down, since a remaining player may sit in a
+      // slot above LocalPlayerCount. The slot index is also used as the player index here.
+      for (int i = playerSetups.Length - 1; i >= 0; i--)
       {
         if (inputDevice == playerSetups[i].inputHandler.Device)
         {
