@@ -474,8 +474,8 @@ namespace Common
         /// <returns>Returns true if this state is the currently one.</returns>
         public bool IsInState(State<TEnum, T> testState)
         {
-            // Needs a current state, since Equals is called on it.
-            return currentState.Equals(testState);
+            // With no current state, no state counts as the current one.
+            return currentState != null && currentState.Equals(testState);
         }
 
         public bool IsInState(TEnum e)
