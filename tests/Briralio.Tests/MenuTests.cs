@@ -54,6 +54,34 @@ namespace Briralio.Tests
 		}
 
 		[Fact]
+		public void PlayerSelectTwoPadsJoiningTheLastSlotAtOnceFillItOnceAndADetachedPadLeaves()
+		{
+			using (var game = new Game())
+			{
+				BuildPlayerSelect();
+				var pads = new[] { new InControl.InputDevice("pad 0"), new InControl.InputDevice("pad 1"), new InControl.InputDevice("pad 2") };
+				foreach (var pad in pads) { InControl.InputManager.AttachDevice(pad); }
+				// The frame skips that follow a device change run out.
+				game.Step(10);
+				Press(game, pads[0], InControl.InputControlType.Action1);
+
+				// Pads 1 and 2 press join in the same frame; only one of them takes slot 1.
+				foreach (var pad in pads) { pad.GetControl(InControl.InputControlType.Action1).SetValue(pad == pads[0] ? 0f : 1f); }
+				game.Step(1);
+				foreach (var pad in pads) { pad.GetControl(InControl.InputControlType.Action1).SetValue(0f); }
+				game.Step(1);
+				Assert.Equal(new[] { "pad 0", "pad 2" }, PlayerManager.Players.ConvertAll(p => p.inputDevice.Name));
+
+				// Slot 0 leaves, then the pad in slot 1 is unplugged: nobody stays joined.
+				game.Step(30);
+				Press(game, pads[0], InControl.InputControlType.Action2);
+				InControl.InputManager.DetachDevice(pads[2]);
+				game.Step(2);
+				Assert.Equal(0, PlayerManager.LocalPlayerCount);
+			}
+		}
+
+		[Fact]
 		public void PlayerSelectEscapeTwiceInAnEmptyRoomReturnsToTitle()
 		{
 			using (var game = new Game())
@@ -157,6 +185,14 @@ namespace Briralio.Tests
 				Assert.Same(bottom, navigation.CurrentSelection);
 				game.Press(KeyCode.Return);
 				Assert.Equal((0, 1), (topClicks, bottomClicks));
+
+				// A pad listed after an unknown-layout device still navigates.
+				var pad = new InControl.InputDevice("pad");
+				InControl.InputManager.AttachDevice(new InControl.InputDevice("unknown") { IsUnknown = true });
+				InControl.InputManager.AttachDevice(pad);
+				game.Step(10);
+				Press(game, pad, InControl.InputControlType.DPadUp);
+				Assert.Same(top, navigation.CurrentSelection);
 			}
 		}
 
@@ -218,6 +254,31 @@ namespace Briralio.Tests
 				Assert.Same(InControl.InputDevice.Null, PlayerManager.Players[0].inputDevice);
 				game.Press(KeyCode.Space);
 				Assert.Same(PlayerManager.DesktopInputDevice, ((InputHandler_InControl)PlayerManager.Players[0].m_Player.m_InputHandler).Device);
+			}
+		}
+
+		[Fact]
+		public void ArcadeKeysTwoThenOneJoinCabinetSlotsOneAndZero()
+		{
+			using (var game = new Game())
+			{
+				game.EnterScene("ClassicStage1_1");
+				Assert.True(game.StepUntil(() => GameManager.GameInstance.State == GameStateType.Game));
+				new GameObject("Player Manager").AddComponent<PlayerManager>();
+				game.Run("arcade");
+				try
+				{
+					// The join delay runs out.
+					game.Step(10);
+					game.Press(KeyCode.Alpha2);
+					game.Press(KeyCode.Alpha1);
+					game.Press(KeyCode.Alpha2);
+					Assert.Equal(new[] { "0 Arcade P1", "1 Arcade P2" }, PlayerManager.Players.ConvertAll(p => p.id + " " + p.inputDevice.Name));
+				}
+				finally
+				{
+					InputManager.SetArcadeInput(false);
+				}
 			}
 		}
 
