@@ -201,6 +201,36 @@ namespace Briralio.Tests
 			}
 		}
 
+		[Fact]
+		public void DemoPlayerTargetsTheEnemyBeyondANearerCrate()
+		{
+			using (var game = StartStage())
+			{
+				// A crate as a stage holds it (body, collider, a child sprite, an avatar), beside where the demo player lands.
+				GameObject crate = GameObject.CreateAsset("Crate");
+				crate.transform.position = new Vector3(0.5f, 0f, 0f);
+				crate.AddComponent<Rigidbody2D>();
+				crate.AddComponent<BoxCollider2D>();
+				SpriteRenderer sprite = Game.Child(crate, "Graphic").AddComponent<SpriteRenderer>();
+				sprite.sprite = Sprite.Create(new Texture2D(32, 32), new Rect(0f, 0f, 32f, 32f), new Vector2(0.5f, 0f), 32f);
+				Game.Set(crate.AddComponent<Smashable>(), "health", 3);
+				Game.Set(crate.AddComponent<Avatar>(), "spriteRenderer", sprite);
+				UnityEngine.Object.Instantiate(crate);
+				Grunt grunt = Spawn<Grunt>("Grunt", new Vector3(-3f, 0f, 0f), "Enemy", 3);
+				grunt.EnterStage(EnterStageType.Appear);
+				Assert.True(game.StepUntil(() => grunt.IsInState(ActionType.Idle)));
+
+				DemoPlayer demo = Spawn<DemoPlayer>("Demo Player", new Vector3(0f, 0f, 0f), "Player", 10, EntityType.Grey, prefab =>
+				{
+					prefab.AddComponent<InputHandler_InControl>();
+					prefab.AddComponent<TargetSystem_Ally>();
+				});
+				// The crate is no actor to fight: the demo player's first search looks past it to the grunt.
+				Assert.True(game.StepUntil(() => demo.Target == grunt, 60));
+				Assert.DoesNotContain("Exception", game.Output);
+			}
+		}
+
 		/// <summary>Boots and changes to the first stage, as the program does (the Game state then runs), with its camera.</summary>
 		private static Game StartStage()
 		{
