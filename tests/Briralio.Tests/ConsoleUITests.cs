@@ -94,6 +94,10 @@ namespace Briralio.Tests
 				// Five seconds on screen.
 				game.Step(300);
 				Assert.False(slot.gameObject.activeSelf);
+
+				// A Classic clear is announced after its 8.5 second delay.
+				EventManager.QueueGlobalEvent(new GameCompleteEvent(null, 0f));
+				Assert.True(game.StepUntil(() => slot.Find("Title").GetComponent<Text>().text == "Classic Mode Completed!", 600));
 			}
 		}
 	}

@@ -71,6 +71,33 @@ namespace Briralio.Tests
 		}
 
 		[Fact]
+		public void RecordsAndAchievementsFoundOnlyInTheLegacyFolderAreMovedAndKept()
+		{
+			var game = new Game();
+			try
+			{
+				var records = ServiceLocator<RecordsProvider>.GetService();
+				records.TallyRecord(RecordType.CLASSIC_CLEARS_GREY);
+				game.Step(2);
+				// Only Achievements.xml may bring the unlock back, and only Records.xml the deaths.
+				records.EraseData(RecordType.CLASSIC_CLEARS_GREY);
+				records.TallyRecord(RecordType.DEATHS, 3);
+				game.Run("save records");
+				// Saves of older versions sit straight in the data folder.
+				foreach (string name in new[] { "Records.xml", "Achievements.xml" })
+				{
+					File.Move(game.SaveFile(name), Path.Combine(game.DataPath, name));
+				}
+
+				// The first start moves them to the save folder, the second reads them there.
+				game = game.Restart().Restart();
+				Assert.Contains("DEATHS = 3", game.Run("print records"));
+				Assert.True(ServiceLocator<AchievementProvider>.GetService().IsUnlocked(AchievementID.BALANCE_IS_KEY));
+			}
+			finally { game.Dispose(); }
+		}
+
+		[Fact]
 		public void AScoreAtGameOverIsSavedToTheBoardLoadedOnTheNextStartAndCleared()
 		{
 			var game = new Game();
