@@ -54,6 +54,36 @@ namespace Briralio.Tests
 		}
 
 		[Fact]
+		public void ASpriteAnimatedHitPlaysOnceOverTheIdleLayer()
+		{
+			using (var game = StartStage())
+			{
+				Grunt grunt = Spawn<Grunt>("Grunt", new Vector3(2f, 0f, 0f), "Enemy", 3, extra: prefab =>
+				{
+					SpriteAnimator sprites = prefab.AddComponent<SpriteAnimator>();
+					Game.Set(sprites, "spriteRenderer", prefab.GetComponentInChildren<SpriteRenderer>());
+					Game.Set(sprites, "animations", new[] { Animation(AnimationTriggerType.Idle, 2), Animation(AnimationTriggerType.Hit, 3) });
+				});
+				SpriteAnimator animator = grunt.GetComponent<SpriteAnimator>();
+				grunt.EnterStage(EnterStageType.Appear);
+				Assert.True(game.StepUntil(() => grunt.IsInState(ActionType.Idle)));
+				Assert.Equal(AnimationTriggerType.Idle, animator.CurrentAnimationType);
+
+				// The hit plays once over the idle layer, which then shows again.
+				grunt.Hit(new DamageInfo(null, grunt, 1, DamageType.Standard));
+				Assert.Equal(AnimationTriggerType.Hit, animator.CurrentAnimationType);
+				Assert.True(game.StepUntil(() => animator.CurrentAnimationType == AnimationTriggerType.Idle, 30));
+
+				// A hit cut short by deactivation still ends once the actor is active again.
+				grunt.Hit(new DamageInfo(null, grunt, 1, DamageType.Standard));
+				grunt.gameObject.SetActive(false);
+				grunt.gameObject.SetActive(true);
+				Assert.True(game.StepUntil(() => animator.CurrentAnimationType == AnimationTriggerType.Idle, 30));
+				Assert.DoesNotContain("Exception", game.Output);
+			}
+		}
+
+		[Fact]
 		public void BossGlobalStateRollsItsSpinAtLowHealth()
 		{
 			using (var game = StartStage())
@@ -267,6 +297,16 @@ namespace Briralio.Tests
 			T pickup = Spawn<T>(name, position, "Untagged", 1, extra: prefab => Game.Set(prefab.GetComponent<T>(), "collectMask", (LayerMask)Masks.Character));
 			pickup.EnterStage(EnterStageType.Appear);
 			return pickup;
+		}
+
+		/// <summary>A sprite animation of the given type with blank sprites, at the default rate.</summary>
+		private static AnimationTemplate Animation(AnimationTriggerType type, int sprites)
+		{
+			AnimationTemplate animation = ScriptableObject.CreateInstance<AnimationTemplate>();
+			animation.type = type;
+			animation.sprites = new Sprite[sprites];
+			animation.triggers = new AnimationTrigger[0];
+			return animation;
 		}
 
 		/// <summary>A prefab as a scene would hold it, then its live instance.</summary>
