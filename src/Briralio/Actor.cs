@@ -540,8 +540,8 @@ namespace Briralio
 
             // Insets the view by half a unit on each side: if the view spans x 0..10 at the
             // actor's depth, the allowed range is 0.5..9.5.
-            Vector3 min = cam.ViewportToWorldPoint(Vector3.forward * cameraDepth) - (Vector3.one * -0.5f);
-            Vector3 max = cam.ViewportToWorldPoint(new Vector3(1f, 1f, cameraDepth)) + (Vector3.one * -0.5f);
+            Vector3 min = cam.ViewportToWorldPoint(Vector3.forward * cameraDepth) - (Vector3.one * CAMERA_VIEW_PADDING);
+            Vector3 max = cam.ViewportToWorldPoint(new Vector3(1f, 1f, cameraDepth)) + (Vector3.one * CAMERA_VIEW_PADDING);
 
             min = cam.transform.InverseTransformPoint(min);
             max = cam.transform.InverseTransformPoint(max);
@@ -1534,7 +1534,7 @@ namespace Briralio
             else
             {
                 // Carrying a Heftable slows movement by 25%, as HEFTABLE_SPEED_MULTIPLIER.
-                moveVector *= (m_Heftable ? 0.75f : 1f);
+                moveVector *= (m_Heftable ? HEFTABLE_SPEED_MULTIPLIER : 1f);
                 moveVector *= speedMultiplier;
 
                 if (!IsGrounded)
@@ -1587,7 +1587,7 @@ namespace Briralio
 
             // A jump started from a sprint is 1.5x higher, and carrying a Heftable cuts it to
             // 0.75x. Both together with jumpHeight 1 give 1.125.
-            JumpVelocity = CalculateJumpVerticalSpeed(multiplier * (isHighJumping ? jumpHeight * 1.5f : jumpHeight) * (m_Heftable ? 0.75f : 1f));
+            JumpVelocity = CalculateJumpVerticalSpeed(multiplier * (isHighJumping ? jumpHeight * SPRINT_JUMP_MULTIPLIER : jumpHeight) * (m_Heftable ? HEFTABLE_JUMP_MULTIPLIER : 1f));
         }
 
         protected void Roll(Vector2 dir)
@@ -1906,7 +1906,7 @@ namespace Briralio
             }
         }
 
-        internal void Knockdown(float slamForce = 7f)
+        internal void Knockdown(float slamForce = BASE_SLAM_FORCE)
         {
             lastSlamForce = slamForce;
             ChangeState(ActionType.Slammed);

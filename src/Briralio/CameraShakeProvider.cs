@@ -12,7 +12,7 @@ namespace Briralio
 
         private const int LEVELS = 10;
 
-        public CameraShakeProvider() : this(10) { }
+        public CameraShakeProvider() : this(LEVELS) { }
 
         public CameraShakeProvider(int startLevel)
         {
@@ -30,13 +30,13 @@ namespace Briralio
 		/// </summary>
 		public void SetRumbleLevel(int level) 
 		{
-			SetRumble01(level / 10f);
+			SetRumble01((float)level / LEVELS);
 		}
 
 		public void SetRumble01(float value01) 
 		{
 			// Ceil rounds a fraction up: 0.55 gives 6.
-			shakeLevel = Mathf.CeilToInt(Mathf.Clamp01(value01) * 10);
+			shakeLevel = Mathf.CeilToInt(Mathf.Clamp01(value01) * LEVELS);
 		}
 
 		/// <summary>
@@ -72,7 +72,7 @@ namespace Briralio
 
 		public float GetRumble01()
 		{
-			return (float)shakeLevel / 10;
+			return (float)shakeLevel / LEVELS;
 		}
 	}
 }

@@ -186,10 +186,10 @@ namespace Briralio
 
 		public float JumpVelocity { get; protected set; }
 
-		protected float JumpAcceleration = -9.8f;
+		protected float JumpAcceleration = GRAVITY;
 
 		protected float Gravity { get { return gravity; } }
-		float gravity = -9.8f;
+		float gravity = GRAVITY;
 		#endregion
 
 		#region constants

@@ -101,7 +101,7 @@ namespace Briralio.AI
 					}
 				}
 				// NPCs stay down 0.75 seconds, players 0.5.
-				getupTimer = ((!owner.IsPlayer) ? 0.75f : 0.5f);
+				getupTimer = ((!owner.IsPlayer) ? KNOCKDOWN_RELAX_TIME : PLAYER_KNOCKDOWN_RELAX_TIME);
 			}
 			// Bracing is cleared on both paths, so it affects only this one landing.
 			owner.ResetBracingForLanding();

@@ -110,7 +110,7 @@ namespace Briralio.AI
 				hitCount++;
 				// Players are beaten on the third hit, other actors on the fourth; the counter is
 				// reset so it can trigger again.
-				if ((GetOwner().IsPlayer && hitCount >= 3) || (!GetOwner().IsPlayer && hitCount >= 4))
+				if ((GetOwner().IsPlayer && hitCount >= PLAYER_BEATEN_COUNT) || (!GetOwner().IsPlayer && hitCount >= BEATEN_COUNT))
 				{
 					hitCount = 0;
 					fsm.Owner.ChangeState(ActionType.Beaten);

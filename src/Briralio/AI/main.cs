@@ -310,7 +310,7 @@ namespace Briralio.AI {
       this.attackData.CopyValues(owner.GetLastAttackData());
       owner.ResetAttackInfo();
       // Fixed 0.15 second duration; damage and sound happen once on entry, not per tick.
-      this.attackTimer = 0.15f;
+      this.attackTimer = MIN_ATTACK_DURATION;
       owner.FireOnJumpAttack();
       owner.DamageSphere(DamageType.Standard, Entity.AttackDirection.Front);
       ServiceLocator<SFXProvider>.GetService().EnqueueSound(this.attackData.MissSound, owner.Position, 1f, 1f);
@@ -851,7 +851,7 @@ namespace Briralio.AI {
       owner.m_Avatar.AddColorSource(this, this.bgTint);
       owner.m_Avatar.enabled = true;
       // The jump comes after 1.25 to 2.5 seconds, counted only once fade-in to full alpha is done.
-      this.jumpTimer = 1.25f + UnityEngine.Random.value * 1.25f;
+      this.jumpTimer = JUMP_DELAY + UnityEngine.Random.value * JUMP_DELAY;
     }
     public override void Execute(Actor owner, float deltaTime) {
       if (!owner.m_Avatar.enabled) {
@@ -868,7 +868,7 @@ namespace Briralio.AI {
           return;
         }
       } else if (owner.JumpVelocity <= 0f) {
-        owner.transform.Translate(Vector3.down * (owner.GetYOffset(OffsetType.Jump) * 0.4f), Space.World);
+        owner.transform.Translate(Vector3.down * (owner.GetYOffset(OffsetType.Jump) * TRANSLATE_SPEED), Space.World);
         owner.AddOffset(OffsetType.Jump, owner.GetYOffset(OffsetType.Jump) * 1.5f);
         owner.m_Avatar.UpdateScale(1f);
         owner.m_Avatar.ResetSortingLayerID();
