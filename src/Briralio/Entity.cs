@@ -566,7 +566,7 @@ namespace Briralio
 				// character.
 				shadowInstance.sortingOrder = m_Renderer.sortingOrder - 1;
 				shadowInstance.transform.localPosition
-					= (Vector2)new Vector2 (-(GetPivotVector ().x - 0.5f), m_CurrentGroundLevel);
+					= new Vector2 (-(GetPivotVector ().x - 0.5f), m_CurrentGroundLevel);
 				// InverseLerp clamps to 0..1, so this goes from 1 at height 0 to 0 at
 				// shadowDisappearHeight and beyond. With the default of 2, a height of 1 gives
 				// 0.5.

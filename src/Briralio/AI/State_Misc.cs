@@ -469,7 +469,7 @@ namespace Briralio.AI
                 randomXOffset.z = 0;
                 
                 // The point is 6 units above the actor, where it hangs, not at its landing spot.
-                return (Vector3)owner.Position3D + Vector3.up*DROP_IN_HEIGHT + randomXOffset;
+                return owner.Position3D + Vector3.up*DROP_IN_HEIGHT + randomXOffset;
             }
         } // Hazard_Crumble
     /////////////////////////////////////////////////////////

@@ -580,7 +580,7 @@ namespace Briralio.AI
 			else
 			{
 				// With no player found, the run heads towards the camera.
-				currentDirection = ((Vector2)GameCamera.Position - owner.Position).normalized;
+				currentDirection = (GameCamera.Position - owner.Position).normalized;
 			}
 		}
 
