@@ -96,8 +96,8 @@ namespace Briralio.AI
               , UnityEngine.Random.Range(0.35f, 0.65f)
               , camera.transform.position.z
             );
-            Vector3 localPosition = camera.ViewportToWorldPoint(viewPosition);
-            cameraRelativeTarget = camera.transform.InverseTransformPoint(localPosition);
+            Vector3 worldPosition = camera.ViewportToWorldPoint(viewPosition);
+            cameraRelativeTarget = camera.transform.InverseTransformPoint(worldPosition);
         }
 
         /// <summary>
