@@ -14,6 +14,7 @@ namespace Briralio
     #region Fields
     private Dictionary<InputDevice, float> rumbleLookup;
     private Dictionary<InputDevice, float> rumbleFalloffLookup;
+    private Dictionary<InputDevice, Vector2> positionalRumbles = new Dictionary<InputDevice, Vector2>();
     #endregion
 
     #region Constructor
@@ -31,7 +32,7 @@ namespace Briralio
       base.m_Update(unscaledDeltaTime);
 
       PlayerProvider playerProvider = ServiceLocator<PlayerProvider>.GetService();
-      Dictionary<InputDevice, Vector2> positionalRumbles = new Dictionary<InputDevice, Vector2>();
+      positionalRumbles.Clear();
 
       // Process rumblers
       for (int i = rumblerQueue.Count - 1; i >= 0; --i)
@@ -48,15 +49,12 @@ namespace Briralio
           }
           InputHandler_InControl input = player.m_InputHandler as InputHandler_InControl;
           InputDevice activeDevice = input.Device;
+          float left = rumblerQueue[i].GetLeftStrength(player.Position);
+          float right = rumblerQueue[i].GetRightStrength(player.Position);
           Vector2 strength;
           positionalRumbles.TryGetValue(activeDevice, out strength);
-          positionalRumbles[activeDevice] = new Vector2(
-            Mathf.Max(strength.x, rumblerQueue[i].GetLeftStrength(player.Position)),
-            Mathf.Max(strength.y, rumblerQueue[i].GetRightStrength(player.Position)));
-          activeDevice.Vibrate(
-            rumblerQueue[i].GetLeftStrength(player.Position),
-            rumblerQueue[i].GetRightStrength(player.Position)
-          );
+          positionalRumbles[activeDevice] = new Vector2(Mathf.Max(strength.x, left), Mathf.Max(strength.y, right));
+          activeDevice.Vibrate(left, right);
         }
 
 
