@@ -67,14 +67,14 @@ namespace Briralio {
 			specialsLookup.Add(type, special);
 		}
 		private void Update() {
-			// While anything is queued the FSM is not ticked. The special state is pushed only if
-			// it is not already on top, and its update runs only on frames where the queue is
-			// empty.
+			// While anything is queued and no special is active, the special state is pushed and
+			// the FSM is not ticked that frame. An active special keeps ticking while others wait,
+			// so it ends and the next queued one follows.
 			if(queuedSpecials.Count > 0) {
 				if(fsm.Peek() != specialState) {
 					fsm.PushState(specialState);
+					return;
 				}
-				return;
 			}
 			fsm.m_Update(Time.unscaledDeltaTime);
 		}

@@ -204,6 +204,18 @@ namespace Briralio.Tests
 		{
 			using (var game = StartStage())
 			{
+				// The stage's specials manager, each of its specials a short one.
+				GameObject special = GameObject.CreateAsset("Special");
+				ShortSpecial shortSpecial = special.AddComponent<ShortSpecial>();
+				Game.Set(shortSpecial, "startSound", new SoundType[0]);
+				Game.Set(shortSpecial, "childParticleSystems", new ParticleSystem[0]);
+				GameObject manager = GameObject.CreateAsset("Specials Manager");
+				SpecialsManager specials = manager.AddComponent<SpecialsManager>();
+				foreach (string field in new[] { "firefliesPrefab", "dragonflyPrefab", "fallingFishPrefab", "fallingWhalePrefab", "dungBeetlePrefab", "fallingHooligansSpecial", "nonePrefab" })
+				{
+					Game.Set(specials, field, shortSpecial);
+				}
+				UnityEngine.Object.Instantiate(manager);
 				Player player = SpawnPlayer(new Vector3(0f, 0f, 0f));
 				InControl.InputDevice pad = player.GetComponent<InputHandler_InControl>().Device;
 				Assert.True(game.StepUntil(() => player.IsInState(ActionType.Idle)));
@@ -219,7 +231,11 @@ namespace Briralio.Tests
 				Assert.True(player.IsInState(ActionType.Special));
 				// The special state's time-scale mod stops time until the special ends.
 				Assert.Equal(0f, Time.timeScale);
+				// A second special begun while the first plays waits in the queue, then plays after it.
+				Assert.True(game.StepUntil(() => SpecialsManager.HasActiveSpecial));
+				EventManager.RaiseGlobalEvent(new SpecialBeginEvent(this, player, 1));
 				Assert.True(game.StepUntil(() => !player.IsInState(ActionType.Special)));
+				Assert.True(game.StepUntil(() => !SpecialsManager.HasActiveSpecial));
 
 				Assert.Equal(GameStateType.Special, stateOnBegin);
 				Assert.Equal(0, player.SpecialPoints);
@@ -297,6 +313,17 @@ namespace Briralio.Tests
 			T pickup = Spawn<T>(name, position, "Untagged", 1, extra: prefab => Game.Set(prefab.GetComponent<T>(), "collectMask", (LayerMask)Masks.Character));
 			pickup.EnterStage(EnterStageType.Appear);
 			return pickup;
+		}
+
+		/// <summary>A special that, once engaged, plays for ten frames and then disables itself.</summary>
+		private class ShortSpecial : Special
+		{
+			private int frames;
+			protected override void AwakeSetup() { }
+			protected override void m_Update(float deltaTime) { if (--frames <= 0) { enabled = false; } }
+			protected override void Enable() { frames = 10; }
+			protected override void Disable() { }
+			public override void Engage() { base.Engage(); enabled = true; }
 		}
 
 		/// <summary>A sprite animation of the given type with blank sprites, at the default rate.</summary>
