@@ -58,7 +58,7 @@ namespace Briralio
       {
         if (File.Exists(path))
         {
-          path = GetPathPreventingOverwrite(path, newFileName);
+          path = GetPathPreventingOverwrite(directory + Path.DirectorySeparatorChar, newFileName);
         }
       }
 

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
 using UnityEngine;
@@ -48,6 +49,13 @@ namespace Briralio.Tests
 				game = game.Restart();
 
 				Assert.Contains("CLASSIC_CLEARS = 1", game.Run("print records"));
+
+				// Saved again with overwrite off, the records go beside the first file under a numbered name.
+				SerializationProvider serializer = ServiceLocator<SerializationProvider>.GetService();
+				string folder = Path.GetDirectoryName(game.SaveFile("Records.xml"));
+				List<RecordData> saved = serializer.DeserializeFromFile<List<RecordData>>("Records", folder);
+				serializer.SerializeToFile(saved, "Records", folder, false);
+				Assert.Equal(saved.Count, serializer.DeserializeFromFile<List<RecordData>>("Records[1]", folder).Count);
 			}
 			finally { game.Dispose(); }
 		}
