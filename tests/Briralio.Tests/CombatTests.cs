@@ -277,6 +277,26 @@ namespace Briralio.Tests
 			}
 		}
 
+		[Fact]
+		public void AnAvoidingRaccoonBacksAwayFromItsTargetTowardTheMiddleOfTheView()
+		{
+			using (var game = StartStage())
+			{
+				Player player = SpawnPlayer(new Vector3(0f, -1f, 0f));
+				Raccoon raccoon = Spawn<Raccoon>("Raccoon", new Vector3(2f, -1.5f, 0f), "Enemy", 3);
+				raccoon.EnterStage(EnterStageType.Appear);
+				Assert.True(game.StepUntil(() => raccoon.Target == player && raccoon.IsInState(ActionType.Idle)), game.Output);
+				// The view's middle is below the raccoon: it backs away from the player and down toward it.
+				Camera.main.transform.position = new Vector3(0f, -2f, -10f);
+				float toMiddle = GameCamera.Position.y - raccoon.Position.y;
+				raccoon.ChangeState(ActionType.Avoid);
+				game.Step();
+				Assert.True(raccoon.IsInState(ActionType.Avoid));
+				Assert.True(raccoon.DesiredMoveDirection.x > 0f);
+				Assert.InRange(raccoon.DesiredMoveDirection.y, toMiddle - 0.1f, toMiddle + 0.1f);
+			}
+		}
+
 		/// <summary>Boots and changes to the first stage, as the program does (the Game state then runs), with its camera.</summary>
 		private static Game StartStage()
 		{

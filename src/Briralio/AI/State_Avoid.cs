@@ -4,8 +4,8 @@ using Common;
 namespace Briralio.AI
 {
     /// <summary>
-    /// Backs away from the target horizontally for a random 0.5 to 1 second, jumping back if
-    /// something is in front.
+    /// Backs away from the target horizontally, drifting toward the camera's height, for a random
+    /// 0.5 to 1 second, jumping back if something is in front.
     /// </summary>
     public class State_Avoid : Common.State<ActionType, Actor>
     {
@@ -47,8 +47,8 @@ namespace Briralio.AI
             npc.FaceTarget();
 
             vectorToTarget.y = 0;
-            // The y adds the camera height and the NPC's own height; it is not their difference.
-            vectorToTarget.y += GameCamera.Position.y + npc.Position.y;
+            // Negated below, so the NPC moves toward the camera's height while it backs away.
+            vectorToTarget.y -= GameCamera.Position.y - npc.Position.y;
             npc.UpdateDesiredMoveDirection(-vectorToTarget);
 
             // Determine if there is a character colliding into left or right
