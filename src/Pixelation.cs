@@ -126,6 +126,6 @@ public class Pixelation : MonoBehaviour
             height = Mathf.CeilToInt(Screen.height * scale);
         }
 
-        return Screen.width == width && Screen.height == height;
+        return renderTextureInstance && renderTextureInstance.width == width && renderTextureInstance.height == height;
     }
 }
