@@ -2,14 +2,6 @@ using UnityEngine;
 
 namespace Briralio
 {
-	/// <summary>
-	/// Data asset listing the animations of one sprite-based animation set.
-	/// </summary>
-	public class AnimationSetTemplate : ScriptableObject
-	{
-		public AnimationTemplate[] animations;
-	}
-
 	public class AnimationTemplate : ScriptableObject
 	{
 		public string animName;
