@@ -44,7 +44,7 @@ public class Pixelation : MonoBehaviour
     private void OnValidate()
     {
         // OnValidate also runs in the editor before Awake, when no instance exists yet.
-        if (!IsResTheSame() && renderTextureInstance)
+        if (renderTextureInstance && !IsResTheSame())
         {
             UpdateRenderTextureInstance();
         }
@@ -53,7 +53,7 @@ public class Pixelation : MonoBehaviour
     private void OnApplicationFocus(bool focus)
     {
         // The screen size may have changed while the app was in the background.
-        if (focus && !IsResTheSame() && renderTextureInstance)
+        if (focus && renderTextureInstance && !IsResTheSame())
         {
             UpdateRenderTextureInstance();
         }
@@ -61,7 +61,7 @@ public class Pixelation : MonoBehaviour
 
     private void OnApplicationPause(bool pause)
     {
-        if (!pause && !IsResTheSame() && renderTextureInstance)
+        if (!pause && renderTextureInstance && !IsResTheSame())
         {
             UpdateRenderTextureInstance();
         }
@@ -126,6 +126,6 @@ public class Pixelation : MonoBehaviour
             height = Mathf.CeilToInt(Screen.height * scale);
         }
 
-        return renderTextureInstance && renderTextureInstance.width == width && renderTextureInstance.height == height;
+        return renderTextureInstance.width == width && renderTextureInstance.height == height;
     }
 }
